@@ -1,0 +1,52 @@
+using System.Globalization;
+using System;
+
+namespace TurboEngine.Engine.Utils
+{
+    public sealed class Misc
+    {
+        public static string FileNameRemoveExtension(string fname)
+        {
+            String s = fname;
+            int i = fname.LastIndexOf('.');
+            // i > 0 keeps a name that starts with a dot whole, so ".cfg" is returned unchanged.
+            if (i > 0)
+                s = fname.Substring(0, i);
+            return s;
+        }
+
+        public static string FileNameRemovePath(string fname)
+        {
+            String s = fname;
+            // Only backslash separators are recognised, e.g. "dir\b.x" gives "b.x".
+            int i = s.LastIndexOf('\\');
+            if (i >= 0)
+            {
+                s = fname.Substring(i + 1);
+            }
+            return s;
+        }
+
+        public static string FileNameRemovePathAndExtension(string fname)
+        {
+            // The extension is stripped before the path.
+            return FileNameRemovePath(FileNameRemoveExtension(fname));
+        }
+        public static string NumberToCurrentCulture(string ns)
+        {
+            // Every dot is replaced, e.g. "1.5" becomes "1,5" under a culture that uses a comma.
+            string res = ns.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            return res;
+        }
+
+        public static string FileNameLeavePath(string fname)
+        {
+            String s = fname;
+            int i = s.LastIndexOf('\\');
+            // Without a backslash the whole string is returned.
+            if (i >= 0)
+                s = fname.Substring(0, i);
+            return s;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;											
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Storage;
+using Microsoft.Xna.Framework.Input;
+using TurboEngine_PhysX;
+
+namespace TurboEngine_PhysX
+{
+    public unsafe class EnginePhysX : IDisposable
+    {
+        //physics
+        public static NxPhysicsSDK *gPhysicsSDK = null;
+        
+        private string LastErrorMessage;
+
+        private PhysXModelCollection phModels;
+        private NxScene* gScene = null;
+
+        public EnginePhysX()
+        {
+            // Starts as an empty string so callers get a non-null message before any error.
+            LastErrorMessage = "";
+        }
+
+        private void ResetPhysics()
+        {
+           
+        }
+        
+
+        public string GetLastErrorMessage()
+        {
+            return LastErrorMessage;
+        }
+
+        public void CreateActorFromMesh(Model model)
+        {
+            PhysXModel phModel = null;
+
+            phModel = new PhysXModel();
+            phModel.Model = model;
+            // Processing runs before Add, so a model whose processing throws is never stored.
+            phModel.ProcessModel();
+         
+            phModels.Add(phModel);
+        }
+
+        #region destructors
+
+        protected virtual void Dispose(bool flag)
+        {
+            // A true flag means the call came from Dispose(), and physics is reset only then.
+            if (flag)
+            {
+                ResetPhysics();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}
