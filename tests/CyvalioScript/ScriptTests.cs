@@ -49,11 +49,48 @@ namespace Tests.CyvalioScript
         [InlineData("ext.print('a', 'b');", "External function has wrong number of parameters!")]
         [InlineData("ext.nothing(1);", "External function not registered!")]
         [InlineData("foo bar;", "Error parsing syntax!")]
+        [InlineData("var c; c = x + 1;", "Operand [x] is not a declared variable or a number!")]
         public void CompileErrorsThrowTheScriptMessage(string code, string message)
         {
             Exception e = Assert.Throws<Exception>(() => Compile(code, new RichTextBox()));
             Assert.StartsWith("Script compilation failed!\n", e.Message);
             Assert.Contains(message, e.Message);
+        }
+    
+        [Fact]
+        public void OperatorsComputeOnVariablesAndNumbers()
+        {
+            Assert.Equal("93182", Run("var a = 6; var b = 3; var c; c = a + b; ext.print(c); c = a - b; ext.print(c);" +
+                "c = a * b; ext.print(c); c = c / 9; ext.print(c);"));
+        }
+
+        [Fact]
+        public void CompilingTwiceRunsTheProgramOnce()
+        {
+            RichTextBox output = new RichTextBox();
+            string code = "var a = 2; var b = 3; var c; c = a * b; ext.print(c); c = c - 1; ext.print(c);";
+            Script script = Compile(code, output);
+            script.Compile(code);
+            script.Run();
+            Assert.Equal("65", output.Text);
+        }
+
+        public class Counter
+        {
+            public int calls;
+            public void tick() { calls++; }
+        }
+
+        [Fact]
+        public void ExternFunctionWithoutArgumentsIsCalledOncePerRun()
+        {
+            Script script = new Script();
+            Counter counter = new Counter();
+            script.AddExternFunctionHandler(new ExternFunctionHandler(typeof(Counter).GetMethod("tick"), counter, "test"));
+            script.Compile("ext.tick();");
+            script.Run();
+            script.Run();
+            Assert.Equal(2, counter.calls);
         }
     }
 }

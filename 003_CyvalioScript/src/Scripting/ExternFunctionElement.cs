@@ -56,27 +56,24 @@ namespace Cyvalio.Script.Scripting
                     }
                     index++;
                 }
-                // The lookup also checks the argument count against the handler and throws on a
-                // mismatch.
-                this.efHand = this.function.script.GetExternFunction(
-                    this.functionName, this.parameters);
-                if (this.efHand == null)
-                {
-                    function.script.OnCompileError((ScriptElement)this,
-                            "External function not registered!\nCode: " +
-                            scriptText);
-                    return false;
-                }
-                else
-                    return true;
             }
             else
             {
-                // A call with an empty argument list gets no handler lookup and reports a failed
-                // parse.
                 this.parameters = new object[0];
+            }
+            // The lookup also checks the argument count against the handler and throws on a
+            // mismatch.
+            this.efHand = this.function.script.GetExternFunction(
+                this.functionName, this.parameters);
+            if (this.efHand == null)
+            {
+                function.script.OnCompileError((ScriptElement)this,
+                        "External function not registered!\nCode: " +
+                        scriptText);
                 return false;
             }
+            else
+                return true;
         }
 
         /// <summary>

@@ -35,8 +35,8 @@ namespace Cyvalio.Script.Scripting {
 
 		public virtual bool Parse(string script) {
 
-			// Elements are not cleared here, so parsing twice appends to the earlier element list.
 			variables.Clear();
+			elements.Clear();
 
 			// Each statement is text between semicolons; empty matches are skipped below.
 			Regex rx = new Regex(@"[^;]*");

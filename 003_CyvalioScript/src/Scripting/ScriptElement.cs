@@ -153,10 +153,9 @@ namespace Cyvalio.Script.Scripting
                                 if (att.ParseTest(strText))
                                 {
                                     OperatorElement nsc = new OperatorElement(parentFunction);
-                                    // A parsed operator is never assigned to sc, so this branch
-                                    // also ends with a null result.
                                     if (nsc.Parse(strText, att.m))
                                     {
+                                        sc = nsc;
                                     }
                                     else
                                     {
