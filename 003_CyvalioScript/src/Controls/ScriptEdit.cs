@@ -56,7 +56,6 @@ namespace Cyvalio.Script.Controls
 		{
 			Width = 350;
 			Height = 200;
-			this.Font = new Font("Courier New", 11, GraphicsUnit.Pixel);
 			this.Padding = new System.Windows.Forms.Padding(20, 1, 1, 1);
 
 			// The strip width also sets the panel's left padding (30 + 2), so the docked text box
@@ -73,6 +72,7 @@ namespace Cyvalio.Script.Controls
 			// The line-number control takes the text box itself, so the box must exist before the
 			// strip is built.
 			lnCont = new LineNumbersUserControl(rtb);
+			this.Font = new Font("Courier New", 11, GraphicsUnit.Pixel);
 
 			rtbPanel.Controls.Add(lnCont);
 
@@ -86,10 +86,10 @@ namespace Cyvalio.Script.Controls
 
 			// Word wrap is off, so both scroll bars are forced on; a long line scrolls sideways
 			// instead of moving what line numbers and error lines point to.
+			rtb.BorderStyle = BorderStyle.None;
 			rtb.ScrollBars = RichTextBoxScrollBars.ForcedBoth;
 			rtb.Dock = DockStyle.Fill;
 			rtb.WordWrap = false;
-			rtb.BorderStyle = BorderStyle.None;
 			rtb.AcceptsTab = true;
 			rtb.ForeColor = this.ForeColor;
 			rtb.SelectionChanged += new EventHandler(OnRtfSelectionChanged);
@@ -301,7 +301,12 @@ namespace Cyvalio.Script.Controls
                 pObjectNames.Remove(objN);
             }
 
+            string bk = rtb.Text;
+            rtb.Text = "";
+            rtb.Text = bk;
+
             scrTextRegs.Update();
+            scrTextRegs.UpdateRegions(this, rtb.Text);
         }
 
         public void ResetErrorLine()
@@ -342,6 +347,7 @@ namespace Cyvalio.Script.Controls
         public void SetErrorLine(int lind, string text)
         {
             // Nothing checks lind, so a line past the end makes Lines[lind] throw.
+            pErrorText = text;
             int firstCharIndex = rtb.GetFirstCharIndexFromLine(lind);
             string l = rtb.Lines[lind];
 
@@ -546,7 +552,7 @@ namespace Cyvalio.Script.Controls
             // pErrorLine is -1 when unset, so no real line matches it.
             if (line == pErrorLine)
             {
-                MessageBox.Show("Error");
+                MessageBox.Show(pErrorText, "Error");
             }
         }
 
@@ -644,9 +650,9 @@ namespace Cyvalio.Script.Controls
                 return pPadding;
             }
 
-            // The value given is thrown away; pPadding keeps its starting value of 2.
             set
             {
+                pPadding = value;
                 this.Invalidate();
             }
         }

@@ -1,0 +1,26 @@
+using System;
+using System.Windows.Forms;
+
+namespace Examples
+{
+    /// <summary>
+    /// Starts the example named by the first argument.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static int Main(string[] args)
+        {
+            string name = args.Length > 0 ? args[0] : "";
+            switch (name)
+            {
+                case "script":
+                    Application.Run(new ScriptExample());
+                    return 0;
+                default:
+                    Console.WriteLine("usage: Examples.exe script");
+                    return 1;
+            }
+        }
+    }
+}

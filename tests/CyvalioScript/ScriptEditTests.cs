@@ -1,0 +1,155 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Cyvalio.Script.Controls;
+using Cyvalio.Script.Forms;
+using Cyvalio.Script.Utils;
+using Xunit;
+
+namespace Tests.CyvalioScript
+{
+    public class ScriptEditTests
+    {
+        static ScriptEdit NewEdit(string text)
+        {
+            ScriptEdit edit = new ScriptEdit();
+            edit.ScriptPatterns.Add(new ScriptPattern("\\b(var)\\b", Color.Blue));
+            edit.Text = text;
+            return edit;
+        }
+
+        // The text box sits in the editor's panel after the line numbers.
+        static RichTextBoxEx Box(ScriptEdit edit)
+        {
+            return (RichTextBoxEx)edit.Controls[0].Controls[1];
+        }
+
+        static Color ColorAt(ScriptEdit edit, int pos, bool back = false)
+        {
+            RichTextBoxEx box = Box(edit);
+            box.Select(pos, 1);
+            return back ? box.SelectionBackColor : box.SelectionColor;
+        }
+
+        static string TempFile()
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        }
+
+        [Fact]
+        public void MatchedPatternIsColouredWhenTextIsSetAndWhileTyping()
+        {
+            ScriptEdit edit = NewEdit("var a = 1;\nb = 2;\n");
+            int changes = 0;
+            edit.Changed += delegate { changes++; };
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 1).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 5).ToArgb());
+
+            RichTextBoxEx box = Box(edit);
+            box.Select(box.TextLength, 0);
+            box.SelectedText = "var c;";
+            Assert.Equal(1, changes);
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, edit.Text.Length - 5).ToArgb());
+        }
+
+        [Fact]
+        public void ObjectNameIsColouredUntilRemoved()
+        {
+            ScriptEdit edit = NewEdit("var p;\n p.x = 1;\n");
+            edit.AddObjectName("p");
+            Assert.Equal(Color.Green.ToArgb(), ColorAt(edit, 8).ToArgb());
+            edit.RemoveObjectName("p");
+            Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 8).ToArgb());
+        }
+
+        [Fact]
+        public void ErrorLineIsMarkedAndReset()
+        {
+            ScriptEdit edit = NewEdit("var a = 1;\nbad;\n");
+            edit.SetErrorLine(1, "Error parsing syntax!");
+            Assert.Equal(Color.Maroon.ToArgb(), ColorAt(edit, 12, true).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), ColorAt(edit, 12).ToArgb());
+            edit.ResetErrorLine();
+            Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 12).ToArgb());
+            Assert.NotEqual(Color.Maroon.ToArgb(), ColorAt(edit, 12, true).ToArgb());
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 0).ToArgb());
+        }
+
+        [Fact]
+        public void TextRoundTripsThroughAFileAndAnUnreadableFileReturnsFalse()
+        {
+            string file = TempFile();
+            ScriptEdit edit = NewEdit("var s = 'grüße';\next.print(s);\n");
+            Assert.True(edit.SaveToFile(file));
+            ScriptEdit loaded = NewEdit("");
+            Assert.True(loaded.LoadFromFile(file));
+            Assert.Equal(edit.Text, loaded.Text);
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(loaded, 0).ToArgb());
+            File.Delete(file);
+
+            Assert.False(loaded.LoadFromFile(file));
+            Assert.False(loaded.SaveToFile(Path.Combine(file, "missing", "x.txt")));
+            Assert.Equal(edit.Text, loaded.Text);
+        }
+
+        [Fact]
+        public void PatternSetRoundTripsThroughXml()
+        {
+            string file = TempFile();
+            ScriptEdit edit = NewEdit("");
+            edit.ScriptPatterns.Add(new ScriptPattern("'[^']*'", Color.Brown, Color.Yellow));
+            edit.SaveToXml(file);
+            ScriptEdit loaded = new ScriptEdit();
+            loaded.LoadFromXml(file);
+            File.Delete(file);
+            Assert.Equal(2, loaded.ScriptPatterns.Count);
+            Assert.Equal("'[^']*'", loaded.ScriptPatterns[1].Pattern);
+            Assert.Equal(Color.Brown.ToArgb(), loaded.ScriptPatterns[1].ForeColor.ToArgb());
+            Assert.Equal(Color.Yellow.ToArgb(), loaded.ScriptPatterns[1].BackColor.ToArgb());
+        }
+
+        [Fact]
+        public void MenuCopiesAndPastesPlainText()
+        {
+            ScriptEdit edit = NewEdit("var a;");
+            RichTextBoxEx box = Box(edit);
+            box.Select(0, 3);
+            ToolStripItemCollection items = box.ContextMenuStrip.Items;
+            items[1].PerformClick();
+            box.Select(box.TextLength, 0);
+            items[2].PerformClick();
+            Assert.Equal("var a;var", edit.Text);
+            items[4].PerformClick();
+            Assert.Equal(edit.Text.Length, box.SelectionLength);
+        }
+
+        [Fact]
+        public void ColourIsChosenFromHueSliderAndSquare()
+        {
+            using (ColorEditForm form = new ColorEditForm(Color.SteelBlue))
+            {
+                Assert.Equal(Color.SteelBlue.ToArgb(), form.SelectedColor.ToArgb(), new ColorCloseness());
+                ColorSliderUserControl slider = form.Controls.OfType<ColorSliderUserControl>().Single();
+                ColorGradientControl square = form.Controls.OfType<ColorGradientControl>().Single();
+                slider.SliderPosition = 1 / 3f;
+                Assert.InRange(square.BaseColor.GetHue(), 110, 130);
+                square.Saturation = 1;
+                square.Brightness = 0.5f;
+                Assert.Equal(Color.FromArgb(0, 128, 0).ToArgb(), form.SelectedColor.ToArgb());
+            }
+        }
+
+        class ColorCloseness : System.Collections.Generic.IEqualityComparer<int>
+        {
+            public bool Equals(int a, int b)
+            {
+                Color x = Color.FromArgb(a), y = Color.FromArgb(b);
+                return Math.Abs(x.R - y.R) <= 2 && Math.Abs(x.G - y.G) <= 2 && Math.Abs(x.B - y.B) <= 2;
+            }
+
+            public int GetHashCode(int a) { return 0; }
+        }
+    }
+}
