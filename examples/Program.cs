@@ -17,8 +17,14 @@ namespace Examples
                 case "script":
                     Application.Run(new ScriptExample());
                     return 0;
+                case "debugger":
+                    Application.Run(new DebuggerExample());
+                    return 0;
+                case "shader":
+                    new TurboEngine.Editor.Forms.ShaderEditorForm().ShowDialog();
+                    return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader");
                     return 1;
             }
         }
