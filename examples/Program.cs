@@ -23,8 +23,11 @@ namespace Examples
                 case "shader":
                     new TurboEngine.Editor.Forms.ShaderEditorForm().ShowDialog();
                     return 0;
+                case "physx":
+                    PhysXExample.Run();
+                    return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script|debugger|shader");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx");
                     return 1;
             }
         }

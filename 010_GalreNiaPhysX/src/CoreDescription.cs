@@ -14,6 +14,9 @@ namespace GalreNia.PhysX
 		/// Takes ownership of desc: Dispose deletes it natively, so the caller must not delete it
 		/// as well.
 		/// </summary>
+		public unsafe CoreDescription() : this(NativeMethods.NxPhysicsSDKDesc_New()) {
+		}
+
 		internal unsafe CoreDescription(NxPhysicsSDKDesc* desc) {
 			Debug.Assert(desc != null);
 

@@ -10,6 +10,12 @@ namespace GalreNia.PhysX
 		private unsafe NxFoundationSDK* _foundationSDK;
 		private RemoteDebugger _remoteDebugger;
 
+		internal unsafe Foundation(NxFoundationSDK* foundationSDK)
+		{
+			_foundationSDK = foundationSDK;
+			_remoteDebugger = new RemoteDebugger(NativeMethods.NxFoundationSDK_getRemoteDebugger(foundationSDK));
+		}
+
 
 		private unsafe void _Dispose()
 		{

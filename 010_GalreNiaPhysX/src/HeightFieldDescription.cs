@@ -10,6 +10,11 @@ namespace GalreNia.PhysX
 		private unsafe NxHeightFieldDesc* _heightFieldDesc;
 		private HeightFieldSample[] _samples;
 
+		public unsafe HeightFieldDescription()
+		{
+			_heightFieldDesc = NativeMethods.NxHeightFieldDesc_New();
+		}
+
 
 		private unsafe void _Dispose()
 		{

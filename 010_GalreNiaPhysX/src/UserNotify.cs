@@ -40,6 +40,16 @@ namespace GalreNia.PhysX
 
         #region IDisposable
 
+        private unsafe void FreeUnmanaged()
+        {
+            if (_userNotify != null)
+            {
+                InternalUserNotify* userNotify = _userNotify;
+                _userNotify = null;
+                NativeMethods.delete(userNotify);
+            }
+        }
+
         private void OnDispose()
         {
             FreeUnmanaged();

@@ -1,0 +1,234 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace GalreNia.PhysX
+{
+	[Flags]
+	public enum ConvexFlag
+	{
+		FlipNormals = 1,
+		ComputeConvex = 4
+	}
+
+	/// <summary>
+	/// A block of unmanaged memory that a description points to; values are written and read as they lie in memory.
+	/// </summary>
+	public class PhysXStream : IDisposable
+	{
+		private IntPtr _memory;
+		private readonly int _size;
+		private int _position;
+
+		internal PhysXStream(int size)
+		{
+			_size = size;
+			_memory = Marshal.AllocHGlobal(Math.Max(size, 1));
+		}
+
+		internal unsafe void* Pointer
+		{
+			get { return (void*)_memory; }
+		}
+
+		/// <summary>
+		/// Writes value at the current position and moves past it.
+		/// </summary>
+		public void Write<T>(T value) where T : struct
+		{
+			int size = Marshal.SizeOf(typeof(T));
+			if (_position + size > _size)
+				throw new ArgumentOutOfRangeException("value", "The stream is full.");
+			Marshal.StructureToPtr(value, _memory + _position, false);
+			_position += size;
+		}
+
+		/// <summary>
+		/// Writes data from the start of the stream.
+		/// </summary>
+		public void SetData<T>(T[] data) where T : struct
+		{
+			_position = 0;
+			foreach (T value in data)
+				Write(value);
+		}
+
+		public T[] GetData<T>() where T : struct
+		{
+			int size = Marshal.SizeOf(typeof(T));
+			T[] data = new T[_size / size];
+			for (int i = 0; i < data.Length; i++)
+				data[i] = (T)Marshal.PtrToStructure(_memory + i * size, typeof(T));
+			return data;
+		}
+
+		public void Dispose()
+		{
+			if (_memory != IntPtr.Zero)
+			{
+				Marshal.FreeHGlobal(_memory);
+				_memory = IntPtr.Zero;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The points and triangles of a triangle mesh to cook.
+	/// </summary>
+	public class TriangleMeshDescription : IDisposable
+	{
+		private unsafe NxTriangleMeshDesc* _desc;
+
+		public unsafe TriangleMeshDescription()
+		{
+			_desc = NativeMethods.NxTriangleMeshDesc_New();
+		}
+
+		public unsafe int VertexCount
+		{
+			get { return _desc->mesh.numVertices; }
+			set { _desc->mesh.numVertices = value; }
+		}
+
+		public unsafe int TriangleCount
+		{
+			get { return _desc->mesh.numTriangles; }
+			set { _desc->mesh.numTriangles = value; }
+		}
+
+		public PhysXStream VerticesStream { get; private set; }
+		public PhysXStream TriangleStream { get; private set; }
+
+		public unsafe PhysXStream AllocateVertices<T>(int count) where T : struct
+		{
+			VerticesStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_desc->mesh.points = VerticesStream.Pointer;
+			return VerticesStream;
+		}
+
+		/// <summary>
+		/// Allocates room for count values of T, three of which make a triangle.
+		/// </summary>
+		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
+		{
+			TriangleStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_desc->mesh.triangles = TriangleStream.Pointer;
+			return TriangleStream;
+		}
+
+		internal unsafe NxTriangleMeshDesc* UnmanagedPointer
+		{
+			get { return _desc; }
+		}
+
+		public unsafe void Dispose()
+		{
+			if (_desc != null)
+			{
+				NxTriangleMeshDesc* desc = _desc;
+				_desc = null;
+				NativeMethods.delete(desc);
+				if (VerticesStream != null) VerticesStream.Dispose();
+				if (TriangleStream != null) TriangleStream.Dispose();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The points, and optionally triangles, of a convex mesh to cook.
+	/// </summary>
+	public class ConvexMeshDescription : IDisposable
+	{
+		private unsafe NxConvexMeshDesc* _desc;
+
+		public unsafe ConvexMeshDescription()
+		{
+			_desc = NativeMethods.NxConvexMeshDesc_New();
+		}
+
+		public unsafe int PointCount
+		{
+			get { return _desc->mesh.numVertices; }
+			set { _desc->mesh.numVertices = value; }
+		}
+
+		public unsafe int TriangleCount
+		{
+			get { return _desc->mesh.numTriangles; }
+			set { _desc->mesh.numTriangles = value; }
+		}
+
+		public unsafe ConvexFlag Flags
+		{
+			get { return (ConvexFlag)_desc->mesh.flags; }
+			set { _desc->mesh.flags = (uint)value; }
+		}
+
+		public PhysXStream PointsStream { get; private set; }
+		public PhysXStream TriangleStream { get; private set; }
+
+		public unsafe PhysXStream AllocatePoints<T>(int count) where T : struct
+		{
+			PointsStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_desc->mesh.points = PointsStream.Pointer;
+			return PointsStream;
+		}
+
+		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
+		{
+			TriangleStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_desc->mesh.triangles = TriangleStream.Pointer;
+			return TriangleStream;
+		}
+
+		internal unsafe NxConvexMeshDesc* UnmanagedPointer
+		{
+			get { return _desc; }
+		}
+
+		public unsafe void Dispose()
+		{
+			if (_desc != null)
+			{
+				NxConvexMeshDesc* desc = _desc;
+				_desc = null;
+				NativeMethods.delete(desc);
+				if (PointsStream != null) PointsStream.Dispose();
+				if (TriangleStream != null) TriangleStream.Dispose();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Turns mesh descriptions into the streams that Core creates meshes from.
+	/// </summary>
+	public static class Cooking
+	{
+		public static unsafe bool InitializeCooking()
+		{
+			return NativeMethods.NxInitCooking(null);
+		}
+
+		/// <summary>
+		/// Starts cooking; its errors go to outputStream.
+		/// </summary>
+		public static unsafe bool InitializeCooking(UserOutputStream outputStream)
+		{
+			return NativeMethods.NxInitCooking(outputStream.UnmanagedPointer);
+		}
+
+		public static unsafe bool CookTriangleMesh(TriangleMeshDescription description, System.IO.Stream stream)
+		{
+			return NativeMethods.NxCookTriangleMesh(description.UnmanagedPointer, stream);
+		}
+
+		public static unsafe bool CookConvexMesh(ConvexMeshDescription description, System.IO.Stream stream)
+		{
+			return NativeMethods.NxCookConvexMesh(description.UnmanagedPointer, stream);
+		}
+
+		public static void CloseCooking()
+		{
+			NativeMethods.NxCloseCooking();
+		}
+	}
+}

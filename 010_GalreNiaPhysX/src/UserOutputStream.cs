@@ -1,0 +1,58 @@
+using System;
+
+namespace GalreNia.PhysX
+{
+	public enum AssertResponse
+	{
+		Continue = 0,
+		Ignore = 1,
+		Breakpoint = 2
+	}
+
+	public enum ErrorCode
+	{
+		NoError = 0,
+		InvalidParameter = 1,
+		InvalidOperation = 2,
+		OutOfMemory = 3,
+		InternalError = 4
+	}
+
+	/// <summary>
+	/// Receives the SDK's errors, assertion violations and printed messages.
+	/// </summary>
+	public abstract class UserOutputStream
+	{
+		private unsafe NxUserOutputStream* _outputStream;
+		// Kept so that the callbacks the native stream holds stay alive as long as this object.
+		private readonly NxReportErrorCallback _reportError;
+		private readonly NxReportAssertionViolationCallback _reportAssertionViolation;
+		private readonly NxPrintCallback _print;
+
+		protected unsafe UserOutputStream()
+		{
+			_reportError = (code, message, file, line) => ReportError((ErrorCode)code, message, file, line);
+			_reportAssertionViolation = (message, file, line) => (int)ReportAssertionViolation(message, file, line);
+			_print = Print;
+			_outputStream = NativeMethods.NxUserOutputStream_New(_reportError, _reportAssertionViolation, _print);
+		}
+
+		public abstract void Print(string message);
+
+		public abstract AssertResponse ReportAssertionViolation(string message, string file, int lineNumber);
+
+		public abstract void ReportError(ErrorCode errorCode, string message, string file, int lineNumber);
+
+		internal unsafe NxUserOutputStream* UnmanagedPointer
+		{
+			get { return _outputStream; }
+		}
+	}
+
+	public class PhysXException : Exception
+	{
+		public PhysXException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,254 @@
+// Stand-in for the native PhysX SDK 2.8 and its cooking library: the flat calls GalreNia.PhysX makes, each doing
+// its work on the state the stand-in keeps behind the pointers.
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+public static unsafe class NativeMethods
+{
+    public static void delete(void* p) { Heap.Delete(p); }
+
+    // Descriptions ---------------------------------------------------------------------------------------------
+
+    public static NxPhysicsSDKDesc* NxPhysicsSDKDesc_New() { return Heap.New<NxPhysicsSDKDesc>(null); }
+    public static void NxPhysicsSDKDesc_Delete(NxPhysicsSDKDesc* desc) { Heap.Delete(desc); }
+    public static void NxPhysicsSDKDesc_SetToDefault(NxPhysicsSDKDesc* desc) { desc->HardwarePageSize = 0; }
+
+    /// <summary>
+    /// The page size is zero or a power of two.
+    /// </summary>
+    public static bool NxPhysicsSDKDesc_IsValid(NxPhysicsSDKDesc* desc)
+    {
+        return desc->HardwarePageSize >= 0 && (desc->HardwarePageSize & (desc->HardwarePageSize - 1)) == 0;
+    }
+
+    public static NxHeightFieldDesc* NxHeightFieldDesc_New() { return Heap.New<NxHeightFieldDesc>(null); }
+    public static void NxHeightFieldDesc_Delete(NxHeightFieldDesc* desc) { Heap.Delete(desc); }
+    public static void NxHeightFieldDesc_SetToDefault(NxHeightFieldDesc* desc) { *desc = new NxHeightFieldDesc(); }
+    public static bool NxHeightFieldDesc_IsValid(NxHeightFieldDesc* desc) { return desc->NumberOfRows >= 2; }
+
+    public static void NxuPhysicsCollection_NxuNxMaterialDescNxMaterialDesc(NxMaterialDesc* desc) { *desc = new NxMaterialDesc(); }
+
+    public static bool NxuPhysicsCollection_NxuNxMaterialDescisValid(NxMaterialDesc* desc)
+    {
+        return desc->dynamicFriction >= 0 && desc->staticFriction >= 0 && desc->restitution >= 0 && desc->restitution <= 1;
+    }
+
+    public static void NxuPhysicsCollection_NxuNxMotorDescAssign(NxMotorDesc* desc, float velTarget, float maxForce, int freeSpin)
+    {
+        desc->velTarget = velTarget;
+        desc->maxForce = maxForce;
+        desc->freeSpin = freeSpin;
+    }
+
+    public static NxSceneDesc* NxSceneDesc_New() { return Heap.New<NxSceneDesc>(null); }
+    public static NxBodyDesc* NxBodyDesc_New() { return Heap.New<NxBodyDesc>(null); }
+    public static NxTriangleMeshDesc* NxTriangleMeshDesc_New() { return Heap.New<NxTriangleMeshDesc>(null); }
+    public static NxConvexMeshDesc* NxConvexMeshDesc_New() { return Heap.New<NxConvexMeshDesc>(null); }
+
+    public static NxActorDesc* NxActorDesc_New()
+    {
+        NxActorDesc* desc = Heap.New<NxActorDesc>(new System.Collections.Generic.List<IntPtr>());
+        desc->globalPose.m11 = desc->globalPose.m22 = desc->globalPose.m33 = 1;
+        return desc;
+    }
+
+    public static void NxActorDesc_pushShape(NxActorDesc* desc, NxShapeDesc* shape)
+    {
+        Heap.State<System.Collections.Generic.List<IntPtr>>(desc).Add((IntPtr)shape);
+    }
+
+    public static NxTriangleMeshShapeDesc* NxTriangleMeshShapeDesc_New() { return (NxTriangleMeshShapeDesc*)NewShapeDesc<NxTriangleMeshShapeDesc>(NxShapeType.TriangleMesh); }
+    public static NxConvexShapeDesc* NxConvexShapeDesc_New() { return (NxConvexShapeDesc*)NewShapeDesc<NxConvexShapeDesc>(NxShapeType.Convex); }
+
+    private static NxShapeDesc* NewShapeDesc<T>(NxShapeType type) where T : unmanaged
+    {
+        NxShapeDesc* desc = (NxShapeDesc*)Heap.New<T>(null);
+        desc->type = type;
+        desc->localPose.m11 = desc->localPose.m22 = desc->localPose.m33 = 1;
+        return desc;
+    }
+
+    public static bool NxJointDesc_isValid(NxJointDesc* desc) { Heap.State<object>(desc); return true; }
+
+    // SDK -------------------------------------------------------------------------------------------------------
+
+    public static NxUserOutputStream* NxUserOutputStream_New(NxReportErrorCallback reportError,
+        NxReportAssertionViolationCallback reportAssertionViolation, NxPrintCallback print)
+    {
+        return Heap.New<NxUserOutputStream>(new OutputState
+        {
+            ReportError = reportError, ReportAssertionViolation = reportAssertionViolation, Print = print
+        });
+    }
+
+    public static NxPhysicsSDK* NxCreatePhysicsSDK(NxPhysicsSDKDesc* desc, NxUserOutputStream* outputStream)
+    {
+        SdkState sdk = new SdkState();
+        if (outputStream != null)
+            sdk.Output = Heap.State<OutputState>(outputStream);
+        if (!NxPhysicsSDKDesc_IsValid(desc))
+        {
+            sdk.Error("NxCreatePhysicsSDK: the SDK description is not valid");
+            return null;
+        }
+        sdk.Foundation = Heap.New<NxFoundationSDK>(sdk);
+        sdk.RemoteDebugger = Heap.New<NxRemoteDebugger>(new RemoteDebuggerState());
+        return Heap.New<NxPhysicsSDK>(sdk);
+    }
+
+    public static void NxReleasePhysicsSDK(NxPhysicsSDK* physicsSDK)
+    {
+        SdkState sdk = Heap.State<SdkState>(physicsSDK);
+        Heap.Delete(sdk.RemoteDebugger);
+        Heap.Delete(sdk.Foundation);
+        Heap.Delete(physicsSDK);
+    }
+
+    public static NxFoundationSDK* NxPhysicsSDK_getFoundationSDK(NxPhysicsSDK* physicsSDK)
+    {
+        return Heap.State<SdkState>(physicsSDK).Foundation;
+    }
+
+    public static NxRemoteDebugger* NxFoundationSDK_getRemoteDebugger(NxFoundationSDK* foundation)
+    {
+        return Heap.State<SdkState>(foundation).RemoteDebugger;
+    }
+
+    /// <summary>
+    /// Keeps the host and port asked for; no visual debugger is contacted.
+    /// </summary>
+    public static void NxRemoteDebugger_connect(NxRemoteDebugger* debugger, string host, int port)
+    {
+        RemoteDebuggerState state = Heap.State<RemoteDebuggerState>(debugger);
+        state.Host = host;
+        state.Port = port;
+    }
+
+    public static NxScene* NxPhysicsSDK_createScene(NxPhysicsSDK* physicsSDK, NxSceneDesc* desc)
+    {
+        return Heap.New<NxScene>(new SceneState
+        {
+            Sdk = Heap.State<SdkState>(physicsSDK), Gravity = desc->gravity, GroundPlane = desc->groundPlane != 0
+        });
+    }
+
+    public static void NxPhysicsSDK_releaseScene(NxPhysicsSDK* physicsSDK, NxScene* scene) { Heap.Delete(scene); }
+
+    public static NxTriangleMesh* NxPhysicsSDK_createTriangleMesh(NxPhysicsSDK* physicsSDK, Stream stream)
+    {
+        MeshState mesh = ReadMesh(Heap.State<SdkState>(physicsSDK), stream, NxShapeType.TriangleMesh);
+        return mesh == null ? null : Heap.New<NxTriangleMesh>(mesh);
+    }
+
+    public static NxConvexMesh* NxPhysicsSDK_createConvexMesh(NxPhysicsSDK* physicsSDK, Stream stream)
+    {
+        MeshState mesh = ReadMesh(Heap.State<SdkState>(physicsSDK), stream, NxShapeType.Convex);
+        return mesh == null ? null : Heap.New<NxConvexMesh>(mesh);
+    }
+
+    public static void NxPhysicsSDK_releaseMesh(NxPhysicsSDK* physicsSDK, void* mesh) { Heap.Delete(mesh); }
+
+    // Scene and actors -------------------------------------------------------------------------------------------
+
+    public static void NxScene_setGravity(NxScene* scene, NxVec3 gravity) { Heap.State<SceneState>(scene).Gravity = gravity; }
+    public static void NxScene_simulate(NxScene* scene, float elapsedTime) { Heap.State<SceneState>(scene).Simulate(elapsedTime); }
+    public static bool NxScene_fetchResults(NxScene* scene, uint status, bool block) { Heap.State<SceneState>(scene); return true; }
+
+    /// <summary>
+    /// A dynamic actor needs a mass or a density and at least one shape; a static one needs a shape. An invalid
+    /// description is reported to the output stream and gives null.
+    /// </summary>
+    public static NxActor* NxScene_createActor(NxScene* scene, NxActorDesc* desc)
+    {
+        SceneState state = Heap.State<SceneState>(scene);
+        System.Collections.Generic.List<IntPtr> shapes = Heap.State<System.Collections.Generic.List<IntPtr>>(desc);
+        if (shapes.Count == 0 || (desc->body != null && desc->body->mass <= 0 && desc->density <= 0))
+        {
+            state.Sdk.Error("NxScene::createActor: the actor description is not valid");
+            return null;
+        }
+        ActorState actor = new ActorState { Pose = desc->globalPose, Dynamic = desc->body != null };
+        if (actor.Dynamic)
+        {
+            actor.Mass = desc->body->mass > 0 ? desc->body->mass : desc->density;
+            actor.Velocity = desc->body->linearVelocity;
+        }
+        foreach (IntPtr p in shapes)
+        {
+            NxShapeDesc* shape = (NxShapeDesc*)p;
+            actor.Shapes.Add(new ShapeState { LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) });
+        }
+        state.Actors.Add(actor);
+        return Heap.New<NxActor>(actor);
+    }
+
+    public static void NxScene_releaseActor(NxScene* scene, NxActor* actor)
+    {
+        Heap.State<SceneState>(scene).Actors.Remove(Heap.State<ActorState>(actor));
+        Heap.Delete(actor);
+    }
+
+    public static NxMat34 NxActor_getGlobalPose(NxActor* actor) { return Heap.State<ActorState>(actor).Pose; }
+    public static void NxActor_setGlobalPose(NxActor* actor, NxMat34 pose) { Heap.State<ActorState>(actor).Pose = pose; }
+
+    // Cooking ------------------------------------------------------------------------------------------------------
+
+    private static OutputState cookingOutput;
+
+    public static bool NxInitCooking(NxUserOutputStream* outputStream)
+    {
+        cookingOutput = outputStream == null ? null : Heap.State<OutputState>(outputStream);
+        return true;
+    }
+
+    public static void NxCloseCooking() { cookingOutput = null; }
+
+    public static bool NxCookTriangleMesh(NxTriangleMeshDesc* desc, Stream stream) { return Cook(&desc->mesh, stream, NxShapeType.TriangleMesh); }
+    public static bool NxCookConvexMesh(NxConvexMeshDesc* desc, Stream stream) { return Cook(&desc->mesh, stream, NxShapeType.Convex); }
+
+    /// <summary>
+    /// Writes the mesh type, the points and the triangles; a mesh without points, or whose triangles point past
+    /// them, is not cooked.
+    /// </summary>
+    private static bool Cook(NxSimpleTriangleMesh* mesh, Stream stream, NxShapeType type)
+    {
+        bool valid = mesh->numVertices > 0 && mesh->points != null && (mesh->numTriangles == 0 || mesh->triangles != null);
+        for (int i = 0; valid && i < mesh->numTriangles * 3; i++)
+            valid = ((int*)mesh->triangles)[i] >= 0 && ((int*)mesh->triangles)[i] < mesh->numVertices;
+        if (!valid)
+        {
+            if (cookingOutput != null)
+                cookingOutput.ReportError(1, "Cooking: the mesh description is not valid", "PhysX", 0);
+            return false;
+        }
+        BinaryWriter writer = new BinaryWriter(stream);
+        writer.Write((int)type);
+        writer.Write(mesh->numVertices);
+        for (int i = 0; i < mesh->numVertices * 3; i++)
+            writer.Write(((float*)mesh->points)[i]);
+        writer.Write(mesh->numTriangles);
+        for (int i = 0; i < mesh->numTriangles * 3; i++)
+            writer.Write(((int*)mesh->triangles)[i]);
+        writer.Flush();
+        return true;
+    }
+
+    private static MeshState ReadMesh(SdkState sdk, Stream stream, NxShapeType type)
+    {
+        BinaryReader reader = new BinaryReader(stream);
+        if (stream.Length - stream.Position < 12 || reader.ReadInt32() != (int)type)
+        {
+            sdk.Error("createMesh: the stream holds no cooked mesh of this kind");
+            return null;
+        }
+        MeshState mesh = new MeshState();
+        mesh.Points = new float[reader.ReadInt32() * 3];
+        for (int i = 0; i < mesh.Points.Length; i++)
+            mesh.Points[i] = reader.ReadSingle();
+        mesh.Triangles = new int[reader.ReadInt32() * 3];
+        for (int i = 0; i < mesh.Triangles.Length; i++)
+            mesh.Triangles[i] = reader.ReadInt32();
+        return mesh;
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the native PhysX SDK 2.8: the Nx* types as GalreNia.PhysX sees them through pointers. Descriptions
+// are plain structs in unmanaged memory whose fields the wrapper reads and writes in place; the SDK objects are
+// opaque handles whose state the stand-in keeps (see Heap).
+using System.Runtime.InteropServices;
+
+public struct NxVec3 { public float x, y, z; }
+
+/// <summary>
+/// Rotation rows (a point p goes to p * M + t) and translation.
+/// </summary>
+public struct NxMat34
+{
+    public float m11, m12, m13, m21, m22, m23, m31, m32, m33;
+    public NxVec3 t;
+}
+
+public struct NxPhysicsSDKDesc { public int HardwarePageSize; }
+public struct NxHeightFieldDesc { public int NumberOfRows; public int NumberOfColumns; }
+public struct NxMaterialDesc { public float dynamicFriction; public float staticFriction; public float restitution; }
+public struct NxMotorDesc { public float velTarget; public float maxForce; public int freeSpin; }
+public struct NxSceneDesc { public NxVec3 gravity; public int groundPlane; }
+public struct NxBodyDesc { public float mass; public uint flags; public NxVec3 linearVelocity; }
+public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; public uint flags; }
+
+public enum NxShapeType { Convex = 1, TriangleMesh = 2 }
+
+public unsafe struct NxShapeDesc { public NxShapeType type; public NxMat34 localPose; public void* meshData; }
+public struct NxTriangleMeshShapeDesc { public NxShapeDesc shape; }
+public struct NxConvexShapeDesc { public NxShapeDesc shape; }
+
+/// <summary>
+/// Points (three floats each) and triangles (three ints each) of a mesh to cook; a convex mesh may leave the
+/// triangles out when it asks for the hull to be computed.
+/// </summary>
+public unsafe struct NxSimpleTriangleMesh
+{
+    public int numVertices;
+    public int numTriangles;
+    public void* points;
+    public void* triangles;
+    public uint flags;
+}
+public struct NxTriangleMeshDesc { public NxSimpleTriangleMesh mesh; }
+public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
+
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPhysicsSDK { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxFoundationSDK { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxRemoteDebugger { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserOutputStream { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxScene { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxActor { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxShape { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxTriangleMesh { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxConvexMesh { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJoint { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxRevoluteJoint { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxRevoluteJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPrismaticJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPointInPlaneJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPointOnLineJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPulleyJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxSphericalJointDesc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct InternalUserNotify { }
+
+public delegate void NxReportErrorCallback(int code, string message, string file, int line);
+public delegate int NxReportAssertionViolationCallback(string message, string file, int line);
+public delegate void NxPrintCallback(string message);

@@ -1,0 +1,300 @@
+// Stand-in for the XNA Framework 3.1 game loop: Game.Run opens a WinForms window, calls Initialize (which loads
+// content) once, then Update and Draw at a fixed step until Exit or the window closes. Keys and the mouse of that
+// window feed Keyboard.GetState and Mouse.GetState. The graphics device is a plain stand-in that draws nothing.
+using System;
+using System.Windows.Forms;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Keys = Microsoft.Xna.Framework.Input.Keys;
+using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
+
+namespace Microsoft.Xna.Framework
+{
+    public class GameTime
+    {
+        public GameTime() { }
+
+        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        {
+            TotalRealTime = totalRealTime;
+            ElapsedRealTime = elapsedRealTime;
+            TotalGameTime = totalGameTime;
+            ElapsedGameTime = elapsedGameTime;
+        }
+
+        public TimeSpan TotalRealTime { get; private set; }
+        public TimeSpan ElapsedRealTime { get; private set; }
+        public TimeSpan TotalGameTime { get; private set; }
+        public TimeSpan ElapsedGameTime { get; private set; }
+    }
+
+    public class GameWindow
+    {
+        internal readonly Form Form = new Form();
+
+        internal GameWindow()
+        {
+            Form.ClientSize = new System.Drawing.Size(800, 600);
+            Form.KeyPreview = true;
+            Form.KeyDown += delegate(object s, KeyEventArgs e) { Keyboard.Press((Keys)e.KeyCode, true); };
+            Form.KeyUp += delegate(object s, KeyEventArgs e) { Keyboard.Press((Keys)e.KeyCode, false); };
+            Form.MouseMove += delegate(object s, MouseEventArgs e) { Mouse.Move(e.X, e.Y); };
+            Form.MouseDown += delegate(object s, MouseEventArgs e) { Mouse.Button(e.Button, ButtonState.Pressed); };
+            Form.MouseUp += delegate(object s, MouseEventArgs e) { Mouse.Button(e.Button, ButtonState.Released); };
+        }
+
+        public IntPtr Handle { get { return Form.Handle; } }
+
+        public string Title
+        {
+            get { return Form.Text; }
+            set { Form.Text = value; }
+        }
+
+        public Rectangle ClientBounds
+        {
+            get
+            {
+                System.Drawing.Rectangle r = Form.RectangleToScreen(Form.ClientRectangle);
+                return new Rectangle(r.X, r.Y, r.Width, r.Height);
+            }
+        }
+    }
+
+    public class GraphicsDeviceManager : IDisposable
+    {
+        private readonly Game game;
+
+        public GraphicsDeviceManager(Game game)
+        {
+            this.game = game;
+            game.graphicsDeviceManager = this;
+        }
+
+        public GraphicsDevice GraphicsDevice { get; private set; }
+
+        internal void CreateDevice()
+        {
+            GraphicsDevice = new GraphicsDevice(game.Window.Form.ClientSize.Width, game.Window.Form.ClientSize.Height);
+        }
+
+        public void Dispose() { }
+    }
+
+    public class Game : IDisposable
+    {
+        internal GraphicsDeviceManager graphicsDeviceManager;
+        private GameWindow window;
+        private Timer timer;
+        private DateTime start, last;
+        private TimeSpan totalGameTime;
+
+        public Game()
+        {
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+        }
+
+        public TimeSpan TargetElapsedTime { get; set; }
+
+        public GameWindow Window
+        {
+            get
+            {
+                if (window == null)
+                    window = new GameWindow();
+                return window;
+            }
+        }
+
+        public GraphicsDevice GraphicsDevice
+        {
+            get { return graphicsDeviceManager == null ? null : graphicsDeviceManager.GraphicsDevice; }
+        }
+
+        /// <summary>
+        /// True while this game runs and its window has the focus.
+        /// </summary>
+        public bool IsActive
+        {
+            get { return timer != null && window.Form.ContainsFocus; }
+        }
+
+        public void Run()
+        {
+            Form form = Window.Form;
+            Keyboard.window = Mouse.window = form;
+            if (graphicsDeviceManager != null)
+                graphicsDeviceManager.CreateDevice();
+            form.Show();
+            Initialize();
+            start = last = DateTime.Now;
+            timer = new Timer();
+            timer.Interval = Math.Max(1, (int)TargetElapsedTime.TotalMilliseconds);
+            timer.Tick += delegate { Tick(); };
+            timer.Start();
+            Application.Run(form);
+            timer.Dispose();
+            timer = null;
+            UnloadContent();
+        }
+
+        private void Tick()
+        {
+            DateTime now = DateTime.Now;
+            totalGameTime += TargetElapsedTime;
+            GameTime gameTime = new GameTime(now - start, now - last, totalGameTime, TargetElapsedTime);
+            last = now;
+            Update(gameTime);
+            if (timer != null && !window.Form.IsDisposed)
+                Draw(gameTime);
+        }
+
+        public void Exit()
+        {
+            if (window != null)
+                window.Form.Close();
+        }
+
+        protected virtual void Initialize() { LoadContent(); }
+        protected virtual void LoadContent() { }
+        protected virtual void UnloadContent() { }
+        protected virtual void Update(GameTime gameTime) { }
+        protected virtual void Draw(GameTime gameTime) { }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing && window != null)
+                window.Form.Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public struct Color
+    {
+        public byte R, G, B, A;
+
+        public Color(byte r, byte g, byte b) { R = r; G = g; B = b; A = 255; }
+
+        public static Color CornflowerBlue { get { return new Color(100, 149, 237); } }
+    }
+
+    public struct Viewport
+    {
+        public int X, Y, Width, Height;
+
+        public float AspectRatio { get { return Height == 0 ? 0 : (float)Width / Height; } }
+    }
+
+    public class GraphicsDevice
+    {
+        internal GraphicsDevice(int width, int height)
+        {
+            Viewport = new Viewport { Width = width, Height = height };
+        }
+
+        public Viewport Viewport { get; set; }
+
+        public void Clear(Color color) { }
+    }
+}
+
+namespace Microsoft.Xna.Framework.Input
+{
+    public enum ButtonState { Released, Pressed }
+
+    /// <summary>
+    /// XNA key codes; they are the Windows virtual-key codes, as WinForms' Keys are.
+    /// </summary>
+    public enum Keys
+    {
+        None = 0, Back = 8, Tab = 9, Enter = 13, Escape = 27, Space = 32,
+        Left = 37, Up = 38, Right = 39, Down = 40,
+        A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        LeftShift = 160, RightShift, LeftControl, RightControl, LeftAlt, RightAlt
+    }
+
+    public struct KeyboardState
+    {
+        private readonly Keys[] pressed;
+
+        public KeyboardState(params Keys[] keys) { pressed = (Keys[])keys.Clone(); }
+
+        public Keys[] GetPressedKeys() { return pressed == null ? new Keys[0] : (Keys[])pressed.Clone(); }
+
+        public bool IsKeyDown(Keys key) { return pressed != null && Array.IndexOf(pressed, key) >= 0; }
+
+        public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
+    }
+
+    public static class Keyboard
+    {
+        internal static Form window;
+        private static readonly System.Collections.Generic.List<Keys> down = new System.Collections.Generic.List<Keys>();
+
+        internal static void Press(Keys key, bool isDown)
+        {
+            down.Remove(key);
+            if (isDown)
+                down.Add(key);
+        }
+
+        public static KeyboardState GetState() { return new KeyboardState(down.ToArray()); }
+    }
+
+    public struct MouseState
+    {
+        public MouseState(int x, int y, ButtonState leftButton, ButtonState rightButton) : this()
+        {
+            X = x;
+            Y = y;
+            LeftButton = leftButton;
+            RightButton = rightButton;
+        }
+
+        public int X { get; private set; }
+        public int Y { get; private set; }
+        public ButtonState LeftButton { get; private set; }
+        public ButtonState RightButton { get; private set; }
+    }
+
+    public static class Mouse
+    {
+        internal static Form window;
+        private static MouseState state;
+
+        internal static void Move(int x, int y) { state = new MouseState(x, y, state.LeftButton, state.RightButton); }
+
+        internal static void Button(MouseButtons button, ButtonState s)
+        {
+            state = new MouseState(state.X, state.Y, button == MouseButtons.Left ? s : state.LeftButton,
+                button == MouseButtons.Right ? s : state.RightButton);
+        }
+
+        public static MouseState GetState() { return state; }
+
+        public static void SetPosition(int x, int y)
+        {
+            if (window != null)
+                Cursor.Position = window.PointToScreen(new System.Drawing.Point(x, y));
+            Move(x, y);
+        }
+    }
+}
+
+namespace Microsoft.Xna.Framework.Content
+{
+    /// <summary>
+    /// Loads game content; no content is loaded by the callers so far.
+    /// </summary>
+    public class ContentManager
+    {
+    }
+}
