@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Examples
@@ -26,8 +27,11 @@ namespace Examples
                 case "physx":
                     PhysXExample.Run();
                     return 0;
+                case "pixeljs":
+                    PixelJSExample.Run(args.Skip(1).ToArray());
+                    return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|pixeljs");
                     return 1;
             }
         }

@@ -98,7 +98,7 @@ namespace PixelJS
         public PixelJS(IPluginHost2 pluginHost, [Output("Script", IsSingle = true)] Pin<string> scriptOutPin)
         {
             asmDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            asmDir = asmDir.Substring(0, asmDir.LastIndexOf('\\'));
+            asmDir = Path.GetDirectoryName(asmDir);
 
             jsDir = asmDir + "\\js\\";
             jsMisc = LoadJS(jsDir + "misc.js");
@@ -114,7 +114,7 @@ namespace PixelJS
             jsCont.Run(jsPins);
 
             this.host.GetHostPath(out curFileName);
-            curFileName = curFileName.Substring(curFileName.LastIndexOf('\\') + 1);
+            curFileName = curFileName.Substring(curFileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             curFileName = curFileName.Substring(0, curFileName.LastIndexOf('.'));
             curFileName = curFileName + "_JS_" + this.host.GetID().ToString() + ".xml";
 
@@ -189,7 +189,7 @@ namespace PixelJS
                 codeForm.Activate();
 
                 codeForm.msgLabel.Text = text;
-                codeForm.scriptEdit.SetErrorLine(errorLine + 1, text);
+                codeForm.scriptEdit.SetErrorLine(errorLine - 1, text);
             }
             else
             {
@@ -199,9 +199,6 @@ namespace PixelJS
 
                 codeForm.scriptEdit.Text = script;
 
-                codeForm.msgLabel.Text = text;
-                codeForm.scriptEdit.SetErrorLine(errorLine + 1, text);
-
                 foreach (JSPinOut pin in outputPins)
                 {
                     codeForm.scriptEdit.AddObjectName(pin.VariableName);
@@ -210,6 +207,9 @@ namespace PixelJS
                 {
                     codeForm.scriptEdit.AddObjectName(pin.VariableName);
                 }
+
+                codeForm.msgLabel.Text = text;
+                codeForm.scriptEdit.SetErrorLine(errorLine - 1, text);
 
                 codeForm.Show(NativeWindow.FromHandle(hWndMainWindow));
             }
@@ -528,9 +528,9 @@ namespace PixelJS
             {
                 if (m.Groups.Count == 3)
                 {
-                    if (m.Groups[1].Value.Length > 0)
+                    if (m.Groups[0].Value.Length > 0)
                     {
-                        string tmpParam = m.Groups[1].Value;
+                        string tmpParam = m.Groups[0].Value;
                         // Strips the surrounding quotes, then trims.
                         tmpParam = tmpParam.Substring(1, tmpParam.Length - 2).Trim();
                         res.Add(tmpParam);

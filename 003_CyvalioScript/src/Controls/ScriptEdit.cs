@@ -45,6 +45,7 @@ namespace Cyvalio.Script.Controls
 		private string pLastErrMsg = "";
 		private int pErrorLine = -1;
 		private string pErrorText = "";
+		private ToolTip errorToolTip = new ToolTip();
 		private bool pShowSizeGrip = true;
         private IList<ObjNameStruct> pObjectNames = new List<ObjNameStruct>();
         private struct ObjNameStruct
@@ -346,7 +347,8 @@ namespace Cyvalio.Script.Controls
         }
         public void SetErrorLine(int lind, string text)
         {
-            // Nothing checks lind, so a line past the end makes Lines[lind] throw.
+            // A line that the text does not hold is not marked.
+            if (lind < 0 || lind >= rtb.Lines.Length) return;
             pErrorText = text;
             int firstCharIndex = rtb.GetFirstCharIndexFromLine(lind);
             string l = rtb.Lines[lind];
@@ -552,7 +554,7 @@ namespace Cyvalio.Script.Controls
             // pErrorLine is -1 when unset, so no real line matches it.
             if (line == pErrorLine)
             {
-                MessageBox.Show(pErrorText, "Error");
+                errorToolTip.Show(pErrorText, this, e.Location, 3000);
             }
         }
 
