@@ -85,7 +85,7 @@ namespace Tests.PixelJS
         public void ScriptErrorOpensTheEditorAtItsLine()
         {
             NodeHost host = Node("var output = new PinOut('Output', 'number');\nvar a = 1;\nnotDefined();");
-            Assert.StartsWith("Error: ", host.Pin<Pin<string>>("Script") == null ? "" : RunState(host));
+            Assert.StartsWith("Error: notDefined", RunState(host));
             CodeEditForm form = Application.OpenForms.OfType<CodeEditForm>().Single(f => !f.IsDisposed);
             Assert.Equal("notDefined is not defined", form.Controls.OfType<Label>().Single().Text);
             RichTextBox box = (RichTextBox)form.Controls.OfType<ScriptEdit>().Single().Controls[0].Controls[1];
