@@ -48,12 +48,16 @@ namespace Tests.PhysXTanks
             using (Game1 game = new Game1())
             {
                 Timer timer = new Timer { Interval = 20 };
+                int pressedAt = 0;
                 timer.Tick += delegate
                 {
                     heights.Add(Game1.TankPosition.Y);
-                    if (heights.Count == 150)
+                    if (pressedAt == 0 && (Math.Abs(Game1.TankPosition.Y - 1) < 0.001 || heights.Count > 500))
+                    {
                         Raise(game.Window, "OnKeyDown", new KeyEventArgs(System.Windows.Forms.Keys.W));
-                    if (heights.Count == 160)
+                        pressedAt = heights.Count;
+                    }
+                    if (pressedAt > 0 && heights.Count == pressedAt + 10)
                     {
                         Raise(game.Window, "OnKeyUp", new KeyEventArgs(System.Windows.Forms.Keys.W));
                         view = game.camera.View;
