@@ -52,15 +52,6 @@ namespace GalreNia.PhysX
 				Write(value);
 		}
 
-		public T[] GetData<T>() where T : struct
-		{
-			int size = Marshal.SizeOf(typeof(T));
-			T[] data = new T[_size / size];
-			for (int i = 0; i < data.Length; i++)
-				data[i] = (T)Marshal.PtrToStructure(_memory + i * size, typeof(T));
-			return data;
-		}
-
 		public void Dispose()
 		{
 			if (_memory != IntPtr.Zero)
@@ -203,11 +194,6 @@ namespace GalreNia.PhysX
 	/// </summary>
 	public static class Cooking
 	{
-		public static unsafe bool InitializeCooking()
-		{
-			return NativeMethods.NxInitCooking(null);
-		}
-
 		/// <summary>
 		/// Starts cooking; its errors go to outputStream.
 		/// </summary>

@@ -151,7 +151,6 @@ public static unsafe class NativeMethods
 
     // Scene and actors -------------------------------------------------------------------------------------------
 
-    public static void NxScene_setGravity(NxScene* scene, NxVec3 gravity) { Heap.State<SceneState>(scene).Gravity = gravity; }
     public static void NxScene_simulate(NxScene* scene, float elapsedTime) { Heap.State<SceneState>(scene).Simulate(elapsedTime); }
     public static bool NxScene_fetchResults(NxScene* scene, uint status, bool block) { Heap.State<SceneState>(scene); return true; }
 

@@ -122,7 +122,7 @@ namespace Microsoft.Xna.Framework
         public void Run()
         {
             Form form = Window.Form;
-            Keyboard.window = Mouse.window = form;
+            Mouse.window = form;
             if (graphicsDeviceManager != null)
                 graphicsDeviceManager.CreateDevice();
             form.Show();
@@ -236,7 +236,6 @@ namespace Microsoft.Xna.Framework.Input
 
     public static class Keyboard
     {
-        internal static Form window;
         private static readonly System.Collections.Generic.List<Keys> down = new System.Collections.Generic.List<Keys>();
 
         internal static void Press(Keys key, bool isDown)

@@ -60,8 +60,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator *(Vector3 v, float s) { return new Vector3(v.X * s, v.Y * s, v.Z * s); }
-
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
     }
 
     public struct Quaternion
@@ -159,16 +157,6 @@ namespace Microsoft.Xna.Framework
             float cr = (float)Math.Cos(roll / 2), sr = (float)Math.Sin(roll / 2);
             return CreateFromQuaternion(new Quaternion(cy * sp * cr + sy * cp * sr, sy * cp * cr - cy * sp * sr,
                                                        cy * cp * sr - sy * sp * cr, cy * cp * cr + sy * sp * sr));
-        }
-
-        public static Matrix operator *(Matrix a, Matrix b)
-        {
-            float[] x = a.ToArray(), y = b.ToArray(), r = new float[16];
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++)
-                    for (int k = 0; k < 4; k++)
-                        r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
-            return FromArray(r);
         }
 
         public static Matrix Invert(Matrix matrix)
