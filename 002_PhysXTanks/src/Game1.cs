@@ -27,7 +27,6 @@ namespace PhysXTanks
         public Game1()
         {
             graphics = new GraphicsDeviceManager(this);
-            Window.Title = "PhysXTanks";
         }
 
         protected override void LoadContent()

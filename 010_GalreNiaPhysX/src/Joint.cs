@@ -46,6 +46,5 @@ namespace GalreNia.PhysX
 	/// </summary>
 	public struct HeightFieldSample
 	{
-		public short Height { get; set; }
 	}
 }

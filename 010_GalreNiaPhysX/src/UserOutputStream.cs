@@ -24,17 +24,13 @@ namespace GalreNia.PhysX
 	public abstract class UserOutputStream
 	{
 		private unsafe NxUserOutputStream* _outputStream;
-		// Kept so that the callbacks the native stream holds stay alive as long as this object.
+		// Kept so that the callback the native stream holds stays alive as long as this object.
 		private readonly NxReportErrorCallback _reportError;
-		private readonly NxReportAssertionViolationCallback _reportAssertionViolation;
-		private readonly NxPrintCallback _print;
 
 		protected unsafe UserOutputStream()
 		{
 			_reportError = (code, message, file, line) => ReportError((ErrorCode)code, message, file, line);
-			_reportAssertionViolation = (message, file, line) => (int)ReportAssertionViolation(message, file, line);
-			_print = Print;
-			_outputStream = NativeMethods.NxUserOutputStream_New(_reportError, _reportAssertionViolation, _print);
+			_outputStream = NativeMethods.NxUserOutputStream_New(_reportError);
 		}
 
 		public abstract void Print(string message);

@@ -93,7 +93,6 @@ namespace DevExpress.XtraTreeList.Nodes
         private readonly TreeNodeCollection nodes;
         internal TreeListNodes(TreeNodeCollection nodes) { this.nodes = nodes; }
         public TreeListNode this[int index] { get { return (TreeListNode)nodes[index]; } }
-        public int Count { get { return nodes.Count; } }
         public void Clear() { nodes.Clear(); }
     }
 

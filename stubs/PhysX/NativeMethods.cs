@@ -73,13 +73,9 @@ public static unsafe class NativeMethods
 
     // SDK -------------------------------------------------------------------------------------------------------
 
-    public static NxUserOutputStream* NxUserOutputStream_New(NxReportErrorCallback reportError,
-        NxReportAssertionViolationCallback reportAssertionViolation, NxPrintCallback print)
+    public static NxUserOutputStream* NxUserOutputStream_New(NxReportErrorCallback reportError)
     {
-        return Heap.New<NxUserOutputStream>(new OutputState
-        {
-            ReportError = reportError, ReportAssertionViolation = reportAssertionViolation, Print = print
-        });
+        return Heap.New<NxUserOutputStream>(new OutputState { ReportError = reportError });
     }
 
     public static NxPhysicsSDK* NxCreatePhysicsSDK(NxPhysicsSDKDesc* desc, NxUserOutputStream* outputStream)
@@ -169,10 +165,7 @@ public static unsafe class NativeMethods
         }
         ActorState actor = new ActorState { Pose = desc->globalPose, Dynamic = desc->body != null };
         if (actor.Dynamic)
-        {
             actor.Mass = desc->body->mass > 0 ? desc->body->mass : desc->density;
-            actor.Velocity = desc->body->linearVelocity;
-        }
         foreach (IntPtr p in shapes)
         {
             NxShapeDesc* shape = (NxShapeDesc*)p;

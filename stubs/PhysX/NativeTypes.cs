@@ -19,8 +19,8 @@ public struct NxHeightFieldDesc { public int NumberOfRows; public int NumberOfCo
 public struct NxMaterialDesc { public float dynamicFriction; public float staticFriction; public float restitution; }
 public struct NxMotorDesc { public float velTarget; public float maxForce; public int freeSpin; }
 public struct NxSceneDesc { public NxVec3 gravity; public int groundPlane; }
-public struct NxBodyDesc { public float mass; public uint flags; public NxVec3 linearVelocity; }
-public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; public uint flags; }
+public struct NxBodyDesc { public float mass; }
+public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; }
 
 public enum NxShapeType { Convex = 1, TriangleMesh = 2 }
 
@@ -49,7 +49,6 @@ public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserOutputStream { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxScene { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxActor { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxShape { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxTriangleMesh { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxConvexMesh { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJoint { }
@@ -64,5 +63,3 @@ public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct InternalUserNotify { }
 
 public delegate void NxReportErrorCallback(int code, string message, string file, int line);
-public delegate int NxReportAssertionViolationCallback(string message, string file, int line);
-public delegate void NxPrintCallback(string message);

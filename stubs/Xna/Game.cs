@@ -12,19 +12,8 @@ namespace Microsoft.Xna.Framework
 {
     public class GameTime
     {
-        public GameTime() { }
+        internal GameTime(TimeSpan elapsedGameTime) { ElapsedGameTime = elapsedGameTime; }
 
-        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
-        {
-            TotalRealTime = totalRealTime;
-            ElapsedRealTime = elapsedRealTime;
-            TotalGameTime = totalGameTime;
-            ElapsedGameTime = elapsedGameTime;
-        }
-
-        public TimeSpan TotalRealTime { get; private set; }
-        public TimeSpan ElapsedRealTime { get; private set; }
-        public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
     }
 
@@ -45,12 +34,6 @@ namespace Microsoft.Xna.Framework
 
         public IntPtr Handle { get { return Form.Handle; } }
 
-        public string Title
-        {
-            get { return Form.Text; }
-            set { Form.Text = value; }
-        }
-
         public Rectangle ClientBounds
         {
             get
@@ -61,7 +44,7 @@ namespace Microsoft.Xna.Framework
         }
     }
 
-    public class GraphicsDeviceManager : IDisposable
+    public class GraphicsDeviceManager
     {
         private readonly Game game;
 
@@ -77,8 +60,6 @@ namespace Microsoft.Xna.Framework
         {
             GraphicsDevice = new GraphicsDevice(game.Window.Form.ClientSize.Width, game.Window.Form.ClientSize.Height);
         }
-
-        public void Dispose() { }
     }
 
     public class Game : IDisposable
@@ -86,15 +67,13 @@ namespace Microsoft.Xna.Framework
         internal GraphicsDeviceManager graphicsDeviceManager;
         private GameWindow window;
         private Timer timer;
-        private DateTime start, last;
-        private TimeSpan totalGameTime;
 
         public Game()
         {
             TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
         }
 
-        public TimeSpan TargetElapsedTime { get; set; }
+        public TimeSpan TargetElapsedTime { get; private set; }
 
         public GameWindow Window
         {
@@ -127,7 +106,6 @@ namespace Microsoft.Xna.Framework
                 graphicsDeviceManager.CreateDevice();
             form.Show();
             Initialize();
-            start = last = DateTime.Now;
             timer = new Timer();
             timer.Interval = Math.Max(1, (int)TargetElapsedTime.TotalMilliseconds);
             timer.Tick += delegate { Tick(); };
@@ -140,10 +118,7 @@ namespace Microsoft.Xna.Framework
 
         private void Tick()
         {
-            DateTime now = DateTime.Now;
-            totalGameTime += TargetElapsedTime;
-            GameTime gameTime = new GameTime(now - start, now - last, totalGameTime, TargetElapsedTime);
-            last = now;
+            GameTime gameTime = new GameTime(TargetElapsedTime);
             Update(gameTime);
             if (timer != null && !window.Form.IsDisposed)
                 Draw(gameTime);
@@ -188,7 +163,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct Viewport
     {
-        public int X, Y, Width, Height;
+        public int Width, Height;
 
         public float AspectRatio { get { return Height == 0 ? 0 : (float)Width / Height; } }
     }
@@ -200,7 +175,7 @@ namespace Microsoft.Xna.Framework.Graphics
             Viewport = new Viewport { Width = width, Height = height };
         }
 
-        public Viewport Viewport { get; set; }
+        public Viewport Viewport { get; private set; }
 
         public void Clear(Color color) { }
     }

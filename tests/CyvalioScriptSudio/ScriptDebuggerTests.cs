@@ -35,7 +35,7 @@ namespace Tests.CyvalioScriptSudio
             Assert.Equal(new[] { "Compile succeded!" }, ModalDialogs.CloseWhile(debugger.Compile));
             Assert.Equal(new[] { "a", "b", "c" }, Enumerable.Range(0, 3).Select(i => Variables.Nodes[i].Text));
             TreeListNode functions = tree.Nodes[0].Nodes[0];
-            Assert.Equal(new[] { "msgbox", "print" }, Enumerable.Range(0, functions.Nodes.Count).Select(i => functions.Nodes[i].Text));
+            Assert.Equal(new[] { "msgbox", "print" }, Enumerable.Range(0, ((TreeNode)functions).Nodes.Count).Select(i => functions.Nodes[i].Text));
 
             tabs.SelectedTabPage = (XtraTabPage)tabs.TabPages[2];
             Application.DoEvents();
@@ -57,7 +57,7 @@ namespace Tests.CyvalioScriptSudio
             string message = ModalDialogs.CloseWhile(debugger.Compile).Single();
             Assert.StartsWith("Script compile failed!\nScript compilation failed!", message);
             Assert.Contains("Variable [x] not declared!", message);
-            Assert.Equal(0, Variables.Nodes.Count);
+            Assert.Empty(((TreeNode)Variables).Nodes);
             host.Dispose();
         }
     }

@@ -7,11 +7,6 @@ PxEvent.prototype.Add = function (handler) {
     this.handlers.push(handler);
 };
 
-PxEvent.prototype.Remove = function (handler) {
-    var i = this.handlers.indexOf(handler);
-    if (i >= 0) this.handlers.splice(i, 1);
-};
-
 PxEvent.prototype.Invoke = function () {
     for (var i = 0; i < this.handlers.length; i++) {
         this.handlers[i].apply(this, arguments);

@@ -12,11 +12,6 @@ PinOut.prototype.SetValues = function (values) {
     this.isModified = true;
 };
 
-PinOut.prototype.SetValue = function (index, value) {
-    this.values[index] = value;
-    this.isModified = true;
-};
-
 function PinIn(name, type) {
     this.name = name;
     this.type = type;
