@@ -27,11 +27,14 @@ namespace Examples
                 case "physx":
                     PhysXExample.Run();
                     return 0;
+                case "vvvvphysx":
+                    VVVVPhysXExample.Run();
+                    return 0;
                 case "pixeljs":
                     PixelJSExample.Run(args.Skip(1).ToArray());
                     return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|pixeljs");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|vvvvphysx|pixeljs");
                     return 1;
             }
         }

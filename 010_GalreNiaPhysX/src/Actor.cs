@@ -4,6 +4,26 @@ using GalreNia.PhysX.MathPrimitives;
 
 namespace GalreNia.PhysX
 {
+	[Flags]
+	public enum ActorFlag
+	{
+		DisableCollision = 1
+	}
+
+	[Flags]
+	public enum BodyFlag
+	{
+		Frozen = 126
+	}
+
+	public enum ForceMode
+	{
+		Force = 0,
+		Impulse = 1,
+		VelocityChange = 2,
+		Acceleration = 5
+	}
+
 	/// <summary>
 	/// A rigid body in a scene: static, or dynamic when it was described with a body.
 	/// </summary>
@@ -12,16 +32,76 @@ namespace GalreNia.PhysX
 		private readonly Scene _scene;
 		private unsafe NxActor* _actor;
 
+		private static readonly Dictionary<IntPtr, Actor> _table = new Dictionary<IntPtr, Actor>();
+
 		internal unsafe Actor(Scene scene, NxActor* actor)
 		{
 			_scene = scene;
 			_actor = actor;
+			_table[(IntPtr)actor] = this;
+			List<Shape> shapes = new List<Shape>();
+			for (int i = 0; i < NativeMethods.NxActor_getNbShapes(actor); i++)
+				shapes.Add(new Shape(this, NativeMethods.NxActor_getShape(actor, i)));
+			Shapes = shapes.AsReadOnly();
+		}
+
+		internal static unsafe Actor FromUnmanagedPointer(NxActor* actor)
+		{
+			Actor found;
+			return _table.TryGetValue((IntPtr)actor, out found) ? found : null;
 		}
 
 		public unsafe Matrix GlobalPose
 		{
 			get { return Matrix.FromNative(NativeMethods.NxActor_getGlobalPose(_actor)); }
 			set { NativeMethods.NxActor_setGlobalPose(_actor, value.ToNative()); }
+		}
+
+		public unsafe Vector3 LinearVelocity
+		{
+			get { return Vector3.FromNative(NativeMethods.NxActor_getLinearVelocity(_actor)); }
+			set { NativeMethods.NxActor_setLinearVelocity(_actor, value.ToNative()); }
+		}
+
+		public unsafe Vector3 LinearMomentum
+		{
+			set { NativeMethods.NxActor_setLinearMomentum(_actor, value.ToNative()); }
+		}
+
+		public unsafe Vector3 AngularVelocity
+		{
+			set { NativeMethods.NxActor_setAngularVelocity(_actor, value.ToNative()); }
+		}
+
+		public unsafe Vector3 AngularMomentum
+		{
+			set { NativeMethods.NxActor_setAngularMomentum(_actor, value.ToNative()); }
+		}
+
+		public unsafe void AddForce(Vector3 force, ForceMode mode)
+		{
+			NativeMethods.NxActor_addForce(_actor, force.ToNative(), (int)mode);
+		}
+
+		/// <summary>
+		/// Whatever the application ties to this actor.
+		/// </summary>
+		public object UserData { get; set; }
+
+		public System.Collections.ObjectModel.ReadOnlyCollection<Shape> Shapes { get; private set; }
+
+		public unsafe bool IsDisposed
+		{
+			get { return _actor == null; }
+		}
+
+		/// <summary>
+		/// The scene was released, and the native actor with it.
+		/// </summary>
+		internal unsafe void Released()
+		{
+			_table.Remove((IntPtr)_actor);
+			_actor = null;
 		}
 
 		internal unsafe NxActor* UnmanagedPointer
@@ -36,7 +116,8 @@ namespace GalreNia.PhysX
 			if (_actor != null)
 			{
 				NxActor* actor = _actor;
-				_actor = null;
+				Released();
+				_scene.RemoveActor(this);
 				NativeMethods.NxScene_releaseActor(_scene.UnmanagedPointer, actor);
 			}
 		}
@@ -75,6 +156,12 @@ namespace GalreNia.PhysX
 		}
 
 		public ShapeDescriptionCollection Shapes { get; private set; }
+
+		public unsafe ActorFlag Flags
+		{
+			get { return (ActorFlag)_desc->flags; }
+			set { _desc->flags = (uint)value; }
+		}
 
 		internal unsafe NxActorDesc* UnmanagedPointer
 		{
@@ -140,6 +227,12 @@ namespace GalreNia.PhysX
 		{
 			get { return _desc->mass; }
 			set { _desc->mass = value; }
+		}
+
+		public unsafe BodyFlag BodyFlags
+		{
+			get { return (BodyFlag)_desc->flags; }
+			set { _desc->flags = (uint)value; }
 		}
 
 		internal unsafe NxBodyDesc* UnmanagedPointer

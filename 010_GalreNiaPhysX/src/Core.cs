@@ -3,6 +3,25 @@ using System.IO;
 
 namespace GalreNia.PhysX
 {
+	public enum HardwareVersion
+	{
+		None = 0,
+		Athena = 0x00010000
+	}
+
+	public enum SimulationType
+	{
+		Software = 0,
+		Hardware = 1
+	}
+
+	public enum PhysicsParameter
+	{
+		PenaltyForce = 0,
+		SkinWidth = 1,
+		ContinuousCollisionDetection = 64
+	}
+
 	/// <summary>
 	/// The physics SDK: creates scenes and meshes.
 	/// </summary>
@@ -30,6 +49,21 @@ namespace GalreNia.PhysX
 			get { return _foundation; }
 		}
 
+		public unsafe HardwareVersion HardwareVersion
+		{
+			get { return (HardwareVersion)NativeMethods.NxPhysicsSDK_getHWVersion(_physicsSDK); }
+		}
+
+		public unsafe void SetParameter(PhysicsParameter parameter, float value)
+		{
+			NativeMethods.NxPhysicsSDK_setParameter(_physicsSDK, (int)parameter, value);
+		}
+
+		public void SetParameter(PhysicsParameter parameter, bool value)
+		{
+			SetParameter(parameter, value ? 1f : 0f);
+		}
+
 		public unsafe Scene CreateScene(SceneDescription description)
 		{
 			NxScene* scene = NativeMethods.NxPhysicsSDK_createScene(_physicsSDK, description.UnmanagedPointer);
@@ -52,6 +86,15 @@ namespace GalreNia.PhysX
 		{
 			NxConvexMesh* mesh = NativeMethods.NxPhysicsSDK_createConvexMesh(_physicsSDK, stream);
 			return mesh == null ? null : new ConvexMesh(this, mesh);
+		}
+
+		/// <summary>
+		/// Creates a cloth mesh from a stream that Cooking wrote; null when the stream holds none.
+		/// </summary>
+		public unsafe ClothMesh CreateClothMesh(Stream stream)
+		{
+			NxClothMesh* mesh = NativeMethods.NxPhysicsSDK_createClothMesh(_physicsSDK, stream);
+			return mesh == null ? null : new ClothMesh(this, mesh);
 		}
 
 		internal unsafe NxPhysicsSDK* UnmanagedPointer

@@ -16,6 +16,14 @@ namespace GalreNia.PhysX.MathPrimitives
 		public float Y { get; set; }
 		public float Z { get; set; }
 
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
+
+		public float Length()
+		{
+			return (float)System.Math.Sqrt(X * X + Y * Y + Z * Z);
+		}
+
 		public static implicit operator Microsoft.Xna.Framework.Vector3(Vector3 v) { return new Microsoft.Xna.Framework.Vector3(v.X, v.Y, v.Z); }
 		public static implicit operator Vector3(Microsoft.Xna.Framework.Vector3 v) { return new Vector3(v.X, v.Y, v.Z); }
 

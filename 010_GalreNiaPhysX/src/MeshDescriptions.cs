@@ -4,6 +4,18 @@ using System.Runtime.InteropServices;
 namespace GalreNia.PhysX
 {
 	[Flags]
+	public enum MeshFlag
+	{
+		FlipNormals = 1,
+		Indices16Bit = 2
+	}
+
+	public enum ClothMeshFlag
+	{
+		Tearable = 0x100
+	}
+
+	[Flags]
 	public enum ConvexFlag
 	{
 		FlipNormals = 1,
@@ -43,13 +55,26 @@ namespace GalreNia.PhysX
 		}
 
 		/// <summary>
-		/// Writes data from the start of the stream.
+		/// Writes data from the start of the stream, as much of it as the stream holds.
 		/// </summary>
 		public void SetData<T>(T[] data) where T : struct
 		{
 			_position = 0;
 			foreach (T value in data)
-				Write(value);
+				if (_position + Marshal.SizeOf(typeof(T)) <= _size)
+					Write(value);
+		}
+
+		/// <summary>
+		/// The stream's whole content as values of T.
+		/// </summary>
+		public T[] GetData<T>() where T : struct
+		{
+			int size = Marshal.SizeOf(typeof(T));
+			T[] data = new T[_size / size];
+			for (int i = 0; i < data.Length; i++)
+				data[i] = (T)Marshal.PtrToStructure(_memory + i * size, typeof(T));
+			return data;
 		}
 
 		public void Dispose()
@@ -86,6 +111,12 @@ namespace GalreNia.PhysX
 			set { _desc->mesh.numTriangles = value; }
 		}
 
+		public unsafe MeshFlag Flags
+		{
+			get { return (MeshFlag)_desc->mesh.flags; }
+			set { _desc->mesh.flags = (uint)value; }
+		}
+
 		public PhysXStream VerticesStream { get; private set; }
 		public PhysXStream TriangleStream { get; private set; }
 
@@ -97,11 +128,11 @@ namespace GalreNia.PhysX
 		}
 
 		/// <summary>
-		/// Allocates room for count values of T, three of which make a triangle.
+		/// Allocates room for count triangles of three values of T each.
 		/// </summary>
 		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
 		{
-			TriangleStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			TriangleStream = new PhysXStream(3 * count * Marshal.SizeOf(typeof(T)));
 			_desc->mesh.triangles = TriangleStream.Pointer;
 			return TriangleStream;
 		}
@@ -166,7 +197,7 @@ namespace GalreNia.PhysX
 
 		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
 		{
-			TriangleStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			TriangleStream = new PhysXStream(3 * count * Marshal.SizeOf(typeof(T)));
 			_desc->mesh.triangles = TriangleStream.Pointer;
 			return TriangleStream;
 		}
@@ -200,6 +231,19 @@ namespace GalreNia.PhysX
 		public static unsafe bool InitializeCooking(UserOutputStream outputStream)
 		{
 			return NativeMethods.NxInitCooking(outputStream.UnmanagedPointer);
+		}
+
+		/// <summary>
+		/// Starts cooking without an output stream of its own.
+		/// </summary>
+		public static unsafe bool InitializeCooking()
+		{
+			return NativeMethods.NxInitCooking(null);
+		}
+
+		public static unsafe bool CookClothMesh(ClothMeshDescription description, System.IO.Stream stream)
+		{
+			return NativeMethods.NxCookClothMesh(description.UnmanagedPointer, stream);
 		}
 
 		public static unsafe bool CookTriangleMesh(TriangleMeshDescription description, System.IO.Stream stream)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using GalreNia.PhysX.MathPrimitives;
 
 namespace GalreNia.PhysX
@@ -16,6 +17,9 @@ namespace GalreNia.PhysX
 	{
 		private readonly Core _core;
 		private unsafe NxScene* _scene;
+		private readonly List<Actor> _actors = new List<Actor>();
+		private UserContactReport _contactReport;
+		private UserTriggerReport _triggerReport;
 
 		internal unsafe Scene(Core core, NxScene* scene)
 		{
@@ -42,7 +46,59 @@ namespace GalreNia.PhysX
 		public unsafe Actor CreateActor(ActorDescription description)
 		{
 			NxActor* actor = NativeMethods.NxScene_createActor(_scene, description.UnmanagedPointer);
-			return actor == null ? null : new Actor(this, actor);
+			if (actor == null)
+				return null;
+			Actor created = new Actor(this, actor);
+			_actors.Add(created);
+			return created;
+		}
+
+		internal void RemoveActor(Actor actor)
+		{
+			_actors.Remove(actor);
+		}
+
+		/// <summary>
+		/// Receives, during the step, the contacts of actor pairs that SetActorPairFlags asked to be told of.
+		/// </summary>
+		public unsafe UserContactReport UserContactReport
+		{
+			get { return _contactReport; }
+			set
+			{
+				_contactReport = value;
+				NativeMethods.NxScene_setUserContactReport(_scene, value == null ? null : value.UnmanagedPointer);
+			}
+		}
+
+		/// <summary>
+		/// Receives, during the step, the shapes that enter and leave trigger shapes.
+		/// </summary>
+		public unsafe UserTriggerReport UserTriggerReport
+		{
+			get { return _triggerReport; }
+			set
+			{
+				_triggerReport = value;
+				NativeMethods.NxScene_setUserTriggerReport(_scene, value == null ? null : value.UnmanagedPointer);
+			}
+		}
+
+		public unsafe void SetActorPairFlags(Actor actorA, Actor actorB, ContactPairFlag flags)
+		{
+			NativeMethods.NxScene_setActorPairFlags(_scene, actorA.UnmanagedPointer, actorB.UnmanagedPointer, (uint)flags);
+		}
+
+		public unsafe Cloth CreateCloth(ClothDescription description)
+		{
+			NxCloth* cloth = NativeMethods.NxScene_createCloth(_scene, description.UnmanagedPointer);
+			return cloth == null ? null : new Cloth(this, cloth);
+		}
+
+		public unsafe Fluid CreateFluid(FluidDescription description)
+		{
+			NxFluid* fluid = NativeMethods.NxScene_createFluid(_scene, description.UnmanagedPointer);
+			return fluid == null ? null : new Fluid(this, fluid, description.ParticleWriteData);
 		}
 
 		internal unsafe NxScene* UnmanagedPointer
@@ -58,6 +114,10 @@ namespace GalreNia.PhysX
 			{
 				NxScene* scene = _scene;
 				_scene = null;
+				// The scene's actors go with it.
+				foreach (Actor actor in _actors)
+					actor.Released();
+				_actors.Clear();
 				NativeMethods.NxPhysicsSDK_releaseScene(_core.UnmanagedPointer, scene);
 			}
 		}

@@ -2,6 +2,50 @@ using System;
 
 namespace GalreNia.PhysX
 {
+	[Flags]
+	public enum ShapeFlag
+	{
+		TriggerOnEnter = 1,
+		TriggerOnLeave = 2,
+		Visualization = 8,
+		ClothTwoWay = 0x20000,
+		SoftBodyTwoWay = 0x80000
+	}
+
+	/// <summary>
+	/// One shape of an actor; an actor gives the same Shape for a native shape each time.
+	/// </summary>
+	public class Shape
+	{
+		private static readonly System.Collections.Generic.Dictionary<IntPtr, Shape> _table = new System.Collections.Generic.Dictionary<IntPtr, Shape>();
+		private readonly Actor _actor;
+		private unsafe NxShape* _shape;
+
+		internal unsafe Shape(Actor actor, NxShape* shape)
+		{
+			_actor = actor;
+			_shape = shape;
+			_table[(IntPtr)shape] = this;
+		}
+
+		internal static unsafe Shape FromUnmanagedPointer(NxShape* shape)
+		{
+			Shape found;
+			return _table.TryGetValue((IntPtr)shape, out found) ? found : null;
+		}
+
+		public unsafe ShapeFlag Flags
+		{
+			get { return (ShapeFlag)NativeMethods.NxShape_getFlags(_shape); }
+			set { NativeMethods.NxShape_setFlags(_shape, (uint)value); }
+		}
+
+		internal unsafe NxShape* UnmanagedPointer
+		{
+			get { return _shape; }
+		}
+	}
+
 	/// <summary>
 	/// Describes one shape of an actor.
 	/// </summary>

@@ -45,6 +45,28 @@ namespace GalreNia.PhysX
 		}
 	}
 
+	/// <summary>
+	/// Writes the SDK's messages to the console.
+	/// </summary>
+	public class ConsoleOutputStream : UserOutputStream
+	{
+		public override void Print(string message)
+		{
+			Console.WriteLine(message);
+		}
+
+		public override AssertResponse ReportAssertionViolation(string message, string file, int lineNumber)
+		{
+			Console.WriteLine(message);
+			return AssertResponse.Continue;
+		}
+
+		public override void ReportError(ErrorCode errorCode, string message, string file, int lineNumber)
+		{
+			Console.WriteLine(errorCode + ": " + message);
+		}
+	}
+
 	public class PhysXException : Exception
 	{
 		public PhysXException(string message) : base(message)

@@ -45,6 +45,9 @@ public static unsafe class NativeMethods
     public static NxBodyDesc* NxBodyDesc_New() { return Heap.New<NxBodyDesc>(null); }
     public static NxTriangleMeshDesc* NxTriangleMeshDesc_New() { return Heap.New<NxTriangleMeshDesc>(null); }
     public static NxConvexMeshDesc* NxConvexMeshDesc_New() { return Heap.New<NxConvexMeshDesc>(null); }
+    public static NxClothMeshDesc* NxClothMeshDesc_New() { return Heap.New<NxClothMeshDesc>(null); }
+    public static NxClothDesc* NxClothDesc_New() { return Heap.New<NxClothDesc>(null); }
+    public static NxFluidDesc* NxFluidDesc_New() { return Heap.New<NxFluidDesc>(null); }
 
     public static NxActorDesc* NxActorDesc_New()
     {
@@ -121,6 +124,16 @@ public static unsafe class NativeMethods
         state.Port = port;
     }
 
+    /// <summary>
+    /// No PhysX hardware is present.
+    /// </summary>
+    public static int NxPhysicsSDK_getHWVersion(NxPhysicsSDK* physicsSDK) { Heap.State<SdkState>(physicsSDK); return 0; }
+
+    public static void NxPhysicsSDK_setParameter(NxPhysicsSDK* physicsSDK, int parameter, float value)
+    {
+        Heap.State<SdkState>(physicsSDK).Parameters[parameter] = value;
+    }
+
     public static NxScene* NxPhysicsSDK_createScene(NxPhysicsSDK* physicsSDK, NxSceneDesc* desc)
     {
         return Heap.New<NxScene>(new SceneState
@@ -129,7 +142,20 @@ public static unsafe class NativeMethods
         });
     }
 
-    public static void NxPhysicsSDK_releaseScene(NxPhysicsSDK* physicsSDK, NxScene* scene) { Heap.Delete(scene); }
+    /// <summary>
+    /// Releases the scene with its actors, cloths and fluids.
+    /// </summary>
+    public static void NxPhysicsSDK_releaseScene(NxPhysicsSDK* physicsSDK, NxScene* scene)
+    {
+        SceneState state = Heap.State<SceneState>(scene);
+        foreach (ActorState actor in state.Actors)
+            ReleaseActor(actor);
+        foreach (ClothState cloth in state.Cloths)
+            Heap.Delete((void*)cloth.Native);
+        foreach (FluidState fluid in state.Fluids)
+            Heap.Delete((void*)fluid.Native);
+        Heap.Delete(scene);
+    }
 
     public static NxTriangleMesh* NxPhysicsSDK_createTriangleMesh(NxPhysicsSDK* physicsSDK, Stream stream)
     {
@@ -141,6 +167,12 @@ public static unsafe class NativeMethods
     {
         MeshState mesh = ReadMesh(Heap.State<SdkState>(physicsSDK), stream, NxShapeType.Convex);
         return mesh == null ? null : Heap.New<NxConvexMesh>(mesh);
+    }
+
+    public static NxClothMesh* NxPhysicsSDK_createClothMesh(NxPhysicsSDK* physicsSDK, Stream stream)
+    {
+        MeshState mesh = ReadMesh(Heap.State<SdkState>(physicsSDK), stream, NxShapeType.Cloth);
+        return mesh == null ? null : Heap.New<NxClothMesh>(mesh);
     }
 
     public static void NxPhysicsSDK_releaseMesh(NxPhysicsSDK* physicsSDK, void* mesh) { Heap.Delete(mesh); }
@@ -163,26 +195,139 @@ public static unsafe class NativeMethods
             state.Sdk.Error("NxScene::createActor: the actor description is not valid");
             return null;
         }
-        ActorState actor = new ActorState { Pose = desc->globalPose, Dynamic = desc->body != null };
+        ActorState actor = new ActorState { Pose = desc->globalPose, Dynamic = desc->body != null, Flags = desc->flags };
         if (actor.Dynamic)
+        {
             actor.Mass = desc->body->mass > 0 ? desc->body->mass : desc->density;
+            actor.BodyFlags = desc->body->flags;
+        }
         foreach (IntPtr p in shapes)
         {
             NxShapeDesc* shape = (NxShapeDesc*)p;
-            actor.Shapes.Add(new ShapeState { LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) });
+            ShapeState s = new ShapeState { Actor = actor, LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) };
+            s.Native = (IntPtr)Heap.New<NxShape>(s);
+            actor.Shapes.Add(s);
         }
         state.Actors.Add(actor);
-        return Heap.New<NxActor>(actor);
+        actor.Native = (IntPtr)Heap.New<NxActor>(actor);
+        return (NxActor*)actor.Native;
     }
 
     public static void NxScene_releaseActor(NxScene* scene, NxActor* actor)
     {
-        Heap.State<SceneState>(scene).Actors.Remove(Heap.State<ActorState>(actor));
-        Heap.Delete(actor);
+        ActorState state = Heap.State<ActorState>(actor);
+        Heap.State<SceneState>(scene).Actors.Remove(state);
+        ReleaseActor(state);
+    }
+
+    private static void ReleaseActor(ActorState actor)
+    {
+        foreach (ShapeState shape in actor.Shapes)
+            Heap.Delete((void*)shape.Native);
+        Heap.Delete((void*)actor.Native);
+    }
+
+    /// <summary>
+    /// Reports of contacts between the two actors, with these flags; NX_IGNORE_PAIR (1) reports none.
+    /// </summary>
+    public static void NxScene_setActorPairFlags(NxScene* scene, NxActor* actorA, NxActor* actorB, uint flags)
+    {
+        SceneState state = Heap.State<SceneState>(scene);
+        state.PairFlags[Tuple.Create(Heap.State<ActorState>(actorA), Heap.State<ActorState>(actorB))] = flags;
+    }
+
+    public static NxUserContactReport* NxUserContactReport_New(NxContactNotifyCallback onContactNotify) { return Heap.New<NxUserContactReport>(onContactNotify); }
+    public static NxUserTriggerReport* NxUserTriggerReport_New(NxTriggerCallback onTrigger) { return Heap.New<NxUserTriggerReport>(onTrigger); }
+
+    public static void NxScene_setUserContactReport(NxScene* scene, NxUserContactReport* report)
+    {
+        Heap.State<SceneState>(scene).ContactReport = report == null ? null : Heap.State<NxContactNotifyCallback>(report);
+    }
+
+    public static void NxScene_setUserTriggerReport(NxScene* scene, NxUserTriggerReport* report)
+    {
+        Heap.State<SceneState>(scene).TriggerReport = report == null ? null : Heap.State<NxTriggerCallback>(report);
     }
 
     public static NxMat34 NxActor_getGlobalPose(NxActor* actor) { return Heap.State<ActorState>(actor).Pose; }
     public static void NxActor_setGlobalPose(NxActor* actor, NxMat34 pose) { Heap.State<ActorState>(actor).Pose = pose; }
+    public static NxVec3 NxActor_getLinearVelocity(NxActor* actor) { return Heap.State<ActorState>(actor).Velocity; }
+    public static void NxActor_setLinearVelocity(NxActor* actor, NxVec3 velocity) { Heap.State<ActorState>(actor).Velocity = velocity; }
+    public static void NxActor_setLinearMomentum(NxActor* actor, NxVec3 momentum) { Heap.State<ActorState>(actor).AddVelocity(momentum, 1 / Heap.State<ActorState>(actor).Mass, true); }
+    public static void NxActor_setAngularVelocity(NxActor* actor, NxVec3 velocity) { Heap.State<ActorState>(actor).AngularVelocity = velocity; }
+    public static void NxActor_setAngularMomentum(NxActor* actor, NxVec3 momentum) { Heap.State<ActorState>(actor).AngularVelocity = momentum; }
+
+    /// <summary>
+    /// NX_FORCE (0) and NX_ACCELERATION (5) act over the next step; NX_IMPULSE (1) and NX_VELOCITY_CHANGE (2)
+    /// change the velocity at once. Force and impulse are divided by the mass.
+    /// </summary>
+    public static void NxActor_addForce(NxActor* actor, NxVec3 force, int mode)
+    {
+        ActorState state = Heap.State<ActorState>(actor);
+        float scale = mode == 0 || mode == 1 ? 1 / state.Mass : 1;
+        if (mode == 0 || mode == 5)
+            state.Acceleration = ActorState.Add(state.Acceleration, force, scale);
+        else
+            state.AddVelocity(force, scale, false);
+    }
+
+    public static int NxActor_getNbShapes(NxActor* actor) { return Heap.State<ActorState>(actor).Shapes.Count; }
+    public static NxShape* NxActor_getShape(NxActor* actor, int index) { return (NxShape*)Heap.State<ActorState>(actor).Shapes[index].Native; }
+    public static uint NxShape_getFlags(NxShape* shape) { return Heap.State<ShapeState>(shape).Flags; }
+    public static void NxShape_setFlags(NxShape* shape, uint flags) { Heap.State<ShapeState>(shape).Flags = flags; }
+
+    // Cloth and fluid ----------------------------------------------------------------------------------------------
+
+    public static NxCloth* NxScene_createCloth(NxScene* scene, NxClothDesc* desc)
+    {
+        SceneState state = Heap.State<SceneState>(scene);
+        if (desc->clothMesh == null)
+        {
+            state.Sdk.Error("NxScene::createCloth: the cloth description has no cloth mesh");
+            return null;
+        }
+        MeshState mesh = Heap.State<MeshState>(desc->clothMesh);
+        ClothState cloth = new ClothState { Flags = desc->flags, Points = (float[])mesh.Points.Clone(), Velocities = new float[mesh.Points.Length] };
+        state.Cloths.Add(cloth);
+        cloth.Native = (IntPtr)Heap.New<NxCloth>(cloth);
+        return (NxCloth*)cloth.Native;
+    }
+
+    public static void NxScene_releaseCloth(NxScene* scene, NxCloth* cloth)
+    {
+        Heap.State<SceneState>(scene).Cloths.Remove(Heap.State<ClothState>(cloth));
+        Heap.Delete(cloth);
+    }
+
+    public static void NxCloth_attachToShape(NxCloth* cloth, NxShape* shape, uint flags) { Heap.State<ClothState>(cloth).Attach(Heap.State<ShapeState>(shape)); }
+    public static void NxCloth_detachFromShape(NxCloth* cloth, NxShape* shape) { Heap.State<ClothState>(cloth).Detach(Heap.State<ShapeState>(shape)); }
+
+    public static NxVec3 NxCloth_getPosition(NxCloth* cloth, int vertex)
+    {
+        float[] p = Heap.State<ClothState>(cloth).Points;
+        return new NxVec3 { x = p[vertex * 3], y = p[vertex * 3 + 1], z = p[vertex * 3 + 2] };
+    }
+
+    /// <summary>
+    /// Creates a fluid of the initial particles; their positions are written to the write buffer after each step.
+    /// </summary>
+    public static NxFluid* NxScene_createFluid(NxScene* scene, NxFluidDesc* desc)
+    {
+        SceneState state = Heap.State<SceneState>(scene);
+        FluidState fluid = new FluidState { Flags = desc->flags, Points = new float[desc->initialParticleData.numParticles * 3], Write = desc->particlesWriteData };
+        fluid.Velocities = new float[fluid.Points.Length];
+        for (int i = 0; i < fluid.Points.Length; i++)
+            fluid.Points[i] = ((float*)desc->initialParticleData.bufferPos)[i];
+        state.Fluids.Add(fluid);
+        fluid.Native = (IntPtr)Heap.New<NxFluid>(fluid);
+        return (NxFluid*)fluid.Native;
+    }
+
+    public static void NxScene_releaseFluid(NxScene* scene, NxFluid* fluid)
+    {
+        Heap.State<SceneState>(scene).Fluids.Remove(Heap.State<FluidState>(fluid));
+        Heap.Delete(fluid);
+    }
 
     // Cooking ------------------------------------------------------------------------------------------------------
 
@@ -198,6 +343,7 @@ public static unsafe class NativeMethods
 
     public static bool NxCookTriangleMesh(NxTriangleMeshDesc* desc, Stream stream) { return Cook(&desc->mesh, stream, NxShapeType.TriangleMesh); }
     public static bool NxCookConvexMesh(NxConvexMeshDesc* desc, Stream stream) { return Cook(&desc->mesh, stream, NxShapeType.Convex); }
+    public static bool NxCookClothMesh(NxClothMeshDesc* desc, Stream stream) { return Cook(&desc->mesh, stream, NxShapeType.Cloth); }
 
     /// <summary>
     /// Writes the mesh type, the points and the triangles; a mesh without points, or whose triangles point past

@@ -19,10 +19,10 @@ public struct NxHeightFieldDesc { public int NumberOfRows; public int NumberOfCo
 public struct NxMaterialDesc { public float dynamicFriction; public float staticFriction; public float restitution; }
 public struct NxMotorDesc { public float velTarget; public float maxForce; public int freeSpin; }
 public struct NxSceneDesc { public NxVec3 gravity; public int groundPlane; }
-public struct NxBodyDesc { public float mass; }
-public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; }
+public struct NxBodyDesc { public float mass; public uint flags; }
+public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; public uint flags; }
 
-public enum NxShapeType { Convex = 1, TriangleMesh = 2 }
+public enum NxShapeType { Convex = 1, TriangleMesh = 2, Cloth = 3 }
 
 public unsafe struct NxShapeDesc { public NxShapeType type; public NxMat34 localPose; public void* meshData; }
 public struct NxTriangleMeshShapeDesc { public NxShapeDesc shape; }
@@ -42,6 +42,23 @@ public unsafe struct NxSimpleTriangleMesh
 }
 public struct NxTriangleMeshDesc { public NxSimpleTriangleMesh mesh; }
 public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
+public struct NxClothMeshDesc { public NxSimpleTriangleMesh mesh; }
+
+/// <summary>
+/// A buffer of particle positions (three floats each) that the SDK reads from or writes to.
+/// </summary>
+public unsafe struct NxParticleData { public int numParticles; public void* bufferPos; }
+public struct NxFluidDesc { public uint flags; public NxParticleData initialParticleData; public NxParticleData particlesWriteData; }
+
+/// <summary>
+/// The buffers a cloth's simulated mesh is written to, with their sizes.
+/// </summary>
+public unsafe struct NxMeshData
+{
+    public void* verticesPosBegin, verticesNormalBegin, indicesBegin;
+    public int maxVertices, maxIndices, numVertices, numIndices;
+}
+public unsafe struct NxClothDesc { public NxClothMesh* clothMesh; public uint flags; public float bendingStiffness, tearFactor; public NxMeshData meshData; }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxPhysicsSDK { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxFoundationSDK { }
@@ -51,6 +68,12 @@ public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxActor { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxTriangleMesh { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxConvexMesh { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxClothMesh { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxShape { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxCloth { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxFluid { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserContactReport { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserTriggerReport { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJoint { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxRevoluteJoint { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJointDesc { }
@@ -63,3 +86,5 @@ public struct NxConvexMeshDesc { public NxSimpleTriangleMesh mesh; }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct InternalUserNotify { }
 
 public delegate void NxReportErrorCallback(int code, string message, string file, int line);
+public unsafe delegate void NxContactNotifyCallback(NxActor* actorA, NxActor* actorB, uint events);
+public unsafe delegate void NxTriggerCallback(NxShape* triggerShape, NxShape* otherShape, uint status);

@@ -106,7 +106,7 @@ namespace VVVV.PhysX.Nodes
     {
         IPluginHost2 host;
 
-        internal Core phCore;
+        internal GalreNia.PhysX.Core phCore;
         internal GalreNia.PhysX.Scene phScene;
         internal ContactReport contactReport;
         internal TriggerReport triggerReport;
@@ -263,7 +263,7 @@ namespace VVVV.PhysX.Nodes
             UserOutputStream outStream = new LogOutput(this);
             // The core is created once and kept across scene rebuilds.
             if (phCore == null)
-                phCore = new Core(coreDesc, outStream);
+                phCore = new GalreNia.PhysX.Core(coreDesc, outStream);
 
             GalreNia.PhysX.MathPrimitives.Vector3 v = Conv.SlimDxToPhysXVector3(inGravity[0]);
 

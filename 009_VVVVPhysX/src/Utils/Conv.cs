@@ -7,7 +7,7 @@ namespace VVVV.PhysX.Utils
     /// Static conversions between PhysX, SlimDX and vvvv vector, colour and matrix types, copied
     /// element by element.
     /// </summary>
-    public sealed class Conv
+    public static class Conv
     {
         /// <summary>
         /// The result has the same length and order as the input; an empty array gives an empty
@@ -64,7 +64,7 @@ namespace VVVV.PhysX.Utils
             return new GalreNia.PhysX.MathPrimitives.Vector3(vec.X, vec.Y, vec.Z);
         }
 
-        public static GalreNia.PhysX.MathPrimitives.Matrix SlimDxToPhysXMatrix4x4(SlimDX.Matrix mar)
+        public static GalreNia.PhysX.MathPrimitives.Matrix SlimDxToPhysXMatrix4x4(this SlimDX.Matrix mar)
         {
             return new GalreNia.PhysX.MathPrimitives.Matrix(mar.M11, mar.M12, mar.M13, mar.M14, mar.M21, mar.M22, mar.M23, mar.M24, mar.M31, mar.M32, mar.M33, mar.M34, mar.M41, mar.M42, mar.M43, mar.M44);
         }
