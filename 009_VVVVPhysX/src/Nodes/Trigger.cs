@@ -183,11 +183,11 @@ namespace VVVV.PhysX.Nodes
 		{
 			if (trReportPair != null)
 			{
-				// Restores plain shape flags, then rebuilds Actor 2's actors from its convex mesh
-				// before the pair is dropped.
+				// Restores plain shape flags, then rebuilds Actor 2's actors from its convex mesh,
+				// where it has one, before the pair is dropped.
 				actor2.pActor.Shapes[0].Flags = ShapeFlag.Visualization | ShapeFlag.ClothTwoWay | ShapeFlag.SoftBodyTwoWay;
 				scene.phScene.SetActorPairFlags(actor1.pActor, actor2.pActor, ContactPairFlag.Ignore);
-				actor2.convexMesh.CreateActors();
+				actor2.convexMesh?.CreateActors();
 
 				if (scene.triggerReport.TriggerReportPairs.Contains(trReportPair))
 				{
