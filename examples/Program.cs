@@ -27,6 +27,9 @@ namespace Examples
                 case "physx":
                     PhysXExample.Run();
                     return 0;
+                case "collection":
+                    CollectionExample.Run(args.Length > 1 ? args[1] : "collection.xml");
+                    return 0;
                 case "vvvvphysx":
                     VVVVPhysXExample.Run();
                     return 0;
@@ -34,7 +37,7 @@ namespace Examples
                     PixelJSExample.Run(args.Skip(1).ToArray());
                     return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|vvvvphysx|pixeljs");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|collection|vvvvphysx|pixeljs");
                     return 1;
             }
         }

@@ -258,6 +258,11 @@ namespace GalreNia.PhysX
 			NativeMethods.NxCloth_detachFromShape(_cloth, shape.UnmanagedPointer);
 		}
 
+		internal unsafe NxCloth* UnmanagedPointer
+		{
+			get { return _cloth; }
+		}
+
 		public unsafe Vector3 GetVertexPosition(int vertexIndex)
 		{
 			return Vector3.FromNative(NativeMethods.NxCloth_getPosition(_cloth, vertexIndex));

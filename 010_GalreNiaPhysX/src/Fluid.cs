@@ -94,6 +94,11 @@ namespace GalreNia.PhysX
 
 		public ParticleData ParticleWriteData { get; private set; }
 
+		internal unsafe NxFluid* UnmanagedPointer
+		{
+			get { return _fluid; }
+		}
+
 		public unsafe void Dispose()
 		{
 			if (_fluid != null)

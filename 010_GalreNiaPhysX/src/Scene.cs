@@ -53,6 +53,26 @@ namespace GalreNia.PhysX
 			return created;
 		}
 
+		/// <summary>
+		/// Every actor in the scene, whether created here or by instantiating a collection.
+		/// </summary>
+		public unsafe System.Collections.ObjectModel.ReadOnlyCollection<Actor> Actors
+		{
+			get
+			{
+				List<Actor> actors = new List<Actor>();
+				for (int i = 0; i < NativeMethods.NxScene_getNbActors(_scene); i++)
+				{
+					NxActor* actor = NativeMethods.NxScene_getActor(_scene, i);
+					Actor found = Actor.FromUnmanagedPointer(actor);
+					if (found == null)
+						_actors.Add(found = new Actor(this, actor));
+					actors.Add(found);
+				}
+				return actors.AsReadOnly();
+			}
+		}
+
 		internal void RemoveActor(Actor actor)
 		{
 			_actors.Remove(actor);

@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 
-public static unsafe class NativeMethods
+public static unsafe partial class NativeMethods
 {
     public static void delete(void* p) { Heap.Delete(p); }
 
@@ -136,10 +136,15 @@ public static unsafe class NativeMethods
 
     public static NxScene* NxPhysicsSDK_createScene(NxPhysicsSDK* physicsSDK, NxSceneDesc* desc)
     {
-        return Heap.New<NxScene>(new SceneState
-        {
-            Sdk = Heap.State<SdkState>(physicsSDK), Gravity = desc->gravity, GroundPlane = desc->groundPlane != 0
-        });
+        return CreateScene(Heap.State<SdkState>(physicsSDK), desc->gravity, desc->groundPlane != 0);
+    }
+
+    internal static NxScene* CreateScene(SdkState sdk, NxVec3 gravity, bool groundPlane)
+    {
+        SceneState scene = new SceneState { Sdk = sdk, Gravity = gravity, GroundPlane = groundPlane };
+        scene.Native = (IntPtr)Heap.New<NxScene>(scene);
+        sdk.Scenes.Add(scene);
+        return (NxScene*)scene.Native;
     }
 
     /// <summary>
@@ -154,6 +159,7 @@ public static unsafe class NativeMethods
             Heap.Delete((void*)cloth.Native);
         foreach (FluidState fluid in state.Fluids)
             Heap.Delete((void*)fluid.Native);
+        state.Sdk.Scenes.Remove(state);
         Heap.Delete(scene);
     }
 
@@ -204,14 +210,28 @@ public static unsafe class NativeMethods
         foreach (IntPtr p in shapes)
         {
             NxShapeDesc* shape = (NxShapeDesc*)p;
-            ShapeState s = new ShapeState { Actor = actor, LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) };
-            s.Native = (IntPtr)Heap.New<NxShape>(s);
-            actor.Shapes.Add(s);
+            actor.Shapes.Add(new ShapeState { Type = shape->type, LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) });
         }
-        state.Actors.Add(actor);
+        return AddActor(state, actor);
+    }
+
+    /// <summary>
+    /// Puts the actor and its shapes into the scene, each with its native pointer.
+    /// </summary>
+    internal static NxActor* AddActor(SceneState scene, ActorState actor)
+    {
+        foreach (ShapeState s in actor.Shapes)
+        {
+            s.Actor = actor;
+            s.Native = (IntPtr)Heap.New<NxShape>(s);
+        }
+        scene.Actors.Add(actor);
         actor.Native = (IntPtr)Heap.New<NxActor>(actor);
         return (NxActor*)actor.Native;
     }
+
+    public static int NxScene_getNbActors(NxScene* scene) { return Heap.State<SceneState>(scene).Actors.Count; }
+    public static NxActor* NxScene_getActor(NxScene* scene, int index) { return (NxActor*)Heap.State<SceneState>(scene).Actors[index].Native; }
 
     public static void NxScene_releaseActor(NxScene* scene, NxActor* actor)
     {

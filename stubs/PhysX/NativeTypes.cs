@@ -74,6 +74,21 @@ public unsafe struct NxClothDesc { public NxClothMesh* clothMesh; public uint fl
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxFluid { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserContactReport { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxUserTriggerReport { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxSoftBody { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxSoftBodyMesh { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxMaterial { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxHeightField { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxCCDSkeleton { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxForceField { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxCompartment { }
+
+namespace NXU
+{
+    public enum NXU_FileType { FT_BINARY = 0, FT_XML = 1, FT_COLLADA = 2 }
+
+    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxuPhysicsCollection { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxuErrorReport { }
+}
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJoint { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxRevoluteJoint { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] public struct NxJointDesc { }
@@ -88,3 +103,4 @@ public unsafe struct NxClothDesc { public NxClothMesh* clothMesh; public uint fl
 public delegate void NxReportErrorCallback(int code, string message, string file, int line);
 public unsafe delegate void NxContactNotifyCallback(NxActor* actorA, NxActor* actorB, uint events);
 public unsafe delegate void NxTriggerCallback(NxShape* triggerShape, NxShape* otherShape, uint status);
+public delegate void NxuErrorCallback(bool isError, string message);

@@ -62,7 +62,7 @@ namespace GalreNia.PhysX.Utilities
 
         public unsafe bool AddCore(Core core)
         {
-            return NativeMethods.NxuNxuPhysicsCollectionaddCore(_physicsCollection, Core.UnmanagedPointer);
+            return NativeMethods.NxuNxuPhysicsCollectionaddCore(_physicsCollection, core.UnmanagedPointer);
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace GalreNia.PhysX.Utilities
         {
             unsafe
             {
-                return NxuStream.NxuStream_CoreDump(Core.UnmanagedPointer, Functions.ManagedToUnmanagedString(file), (NXU.NXU_FileType)fileType);
+                return NxuStream.NxuStream_CoreDump(core.UnmanagedPointer, Functions.ManagedToUnmanagedString(file), (NXU.NXU_FileType)fileType);
             }
         }
 
