@@ -24,6 +24,9 @@ namespace Examples
                 case "shader":
                     new TurboEngine.Editor.Forms.ShaderEditorForm().ShowDialog();
                     return 0;
+                case "engine":
+                    Application.Run(new EngineExample());
+                    return 0;
                 case "physx":
                     PhysXExample.Run();
                     return 0;
@@ -37,7 +40,7 @@ namespace Examples
                     PixelJSExample.Run(args.Skip(1).ToArray());
                     return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe script|debugger|shader|physx|collection|vvvvphysx|pixeljs");
+                    Console.WriteLine("usage: Examples.exe script|debugger|shader|engine|physx|collection|vvvvphysx|pixeljs");
                     return 1;
             }
         }

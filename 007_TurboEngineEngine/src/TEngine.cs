@@ -189,7 +189,7 @@ namespace TurboEngine.Engine
         {
             // Every change to the materials collection rewrites materials.xml in the executable
             // directory.
-            string fileName = pRootPath + "\\materials.xml";
+            string fileName = System.IO.Path.Combine(pRootPath, "materials.xml");
             SaveMaterials(fileName);
         }
 		/// <summary>
@@ -514,19 +514,19 @@ namespace TurboEngine.Engine
 		private void UpdateMeshFiltNames()
 		{
 			// These paths are relative to the current directory, not to pRootPath.
-			string[] files = System.IO.Directory.GetFiles(@"Content\Meshes");
+			string[] files = System.IO.Directory.GetFiles(System.IO.Path.Combine("Content", "Meshes"));
 			pMeshNames = new string[files.Length];
 			for(int i = 0; i < pMeshNames.Length; i++)
 			{
 				pMeshNames[i] = Misc.FileNameRemovePathAndExtension(files[i]);
 			} // for
-            files = System.IO.Directory.GetFiles(@"Content\Effects");
+            files = System.IO.Directory.GetFiles(System.IO.Path.Combine("Content", "Effects"));
             pEffectNames = new string[files.Length];
             for (int i = 0; i < pEffectNames.Length; i++)
             {
                 pEffectNames[i] = Misc.FileNameRemovePathAndExtension(files[i]);
             } // for
-            files = System.IO.Directory.GetFiles(@"Content\Textures");
+            files = System.IO.Directory.GetFiles(System.IO.Path.Combine("Content", "Textures"));
             pTexNames = new string[files.Length];
             for (int i = 0; i < pTexNames.Length; i++)
             {
@@ -548,7 +548,7 @@ namespace TurboEngine.Engine
             pMaterials = new EngineMaterialCollection(this);
             // The Changed handler is attached only after this load, so filling the collection here
             // does not write materials.xml straight back.
-            LoadMaterials(pRootPath + "\\materials.xml");            
+            LoadMaterials(System.IO.Path.Combine(pRootPath, "materials.xml"));            
             pMaterials.Changed += new EventHandler(pMaterials_Changed);
             UpdateMeshFiltNames();
             // The camera and the effects collection must exist before ApplyChanges below, because

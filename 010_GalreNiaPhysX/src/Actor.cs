@@ -13,6 +13,12 @@ namespace GalreNia.PhysX
 	[Flags]
 	public enum BodyFlag
 	{
+		FrozenPositionX = 2,
+		FrozenPositionY = 4,
+		FrozenPositionZ = 8,
+		FrozenRotationX = 16,
+		FrozenRotationY = 32,
+		FrozenRotationZ = 64,
 		Frozen = 126
 	}
 
@@ -39,10 +45,35 @@ namespace GalreNia.PhysX
 			_scene = scene;
 			_actor = actor;
 			_table[(IntPtr)actor] = this;
-			List<Shape> shapes = new List<Shape>();
 			for (int i = 0; i < NativeMethods.NxActor_getNbShapes(actor); i++)
-				shapes.Add(new Shape(this, NativeMethods.NxActor_getShape(actor, i)));
-			Shapes = shapes.AsReadOnly();
+				_shapes.Add(new Shape(this, NativeMethods.NxActor_getShape(actor, i)));
+			Shapes = _shapes.AsReadOnly();
+		}
+
+		private readonly List<Shape> _shapes = new List<Shape>();
+
+		/// <summary>
+		/// Adds a shape to the actor: a WheelShape for a wheel description.
+		/// </summary>
+		public unsafe Shape CreateShape(ShapeDescription description)
+		{
+			NxShape* shape = NativeMethods.NxActor_createShape(_actor, description.UnmanagedPointer);
+			Shape created = description is WheelShapeDescription ? new WheelShape(this, shape) : new Shape(this, shape);
+			_shapes.Add(created);
+			return created;
+		}
+
+		internal void RemoveShape(Shape shape)
+		{
+			_shapes.Remove(shape);
+		}
+
+		/// <summary>
+		/// Wakes a sleeping actor; the stand-in's actors never sleep.
+		/// </summary>
+		public unsafe void WakeUp()
+		{
+			NativeMethods.NxActor_wakeUp(_actor);
 		}
 
 		internal static unsafe Actor FromUnmanagedPointer(NxActor* actor)

@@ -78,6 +78,12 @@ namespace GalreNia.PhysX
 			_actors.Remove(actor);
 		}
 
+		public unsafe Vector3 Gravity
+		{
+			get { return Vector3.FromNative(NativeMethods.NxScene_getGravity(_scene)); }
+			set { NativeMethods.NxScene_setGravity(_scene, value.ToNative()); }
+		}
+
 		/// <summary>
 		/// Receives, during the step, the contacts of actor pairs that SetActorPairFlags asked to be told of.
 		/// </summary>

@@ -40,6 +40,25 @@ namespace GalreNia.PhysX
 			set { NativeMethods.NxShape_setFlags(_shape, (uint)value); }
 		}
 
+		/// <summary>
+		/// The shape's pose in the world: its local pose on its actor's.
+		/// </summary>
+		public unsafe MathPrimitives.Matrix GlobalPose
+		{
+			get { return MathPrimitives.Matrix.FromNative(NativeMethods.NxShape_getGlobalPose(_shape)); }
+		}
+
+		public unsafe void Dispose()
+		{
+			if (_shape != null)
+			{
+				NxShape* shape = _shape;
+				_shape = null;
+				_actor.RemoveShape(this);
+				NativeMethods.NxActor_releaseShape(_actor.UnmanagedPointer, shape);
+			}
+		}
+
 		internal unsafe NxShape* UnmanagedPointer
 		{
 			get { return _shape; }
@@ -63,6 +82,18 @@ namespace GalreNia.PhysX
 			get { return _desc; }
 		}
 
+		public unsafe MathPrimitives.Matrix LocalPose
+		{
+			get { return MathPrimitives.Matrix.FromNative(_desc->localPose); }
+			set { _desc->localPose = value.ToNative(); }
+		}
+
+		public unsafe MathPrimitives.Vector3 LocalPosition
+		{
+			get { return MathPrimitives.Vector3.FromNative(_desc->localPose.t); }
+			set { _desc->localPose.t = value.ToNative(); }
+		}
+
 		public unsafe void Dispose()
 		{
 			if (_desc != null)
@@ -71,6 +102,49 @@ namespace GalreNia.PhysX
 				_desc = null;
 				NativeMethods.delete(desc);
 			}
+		}
+	}
+
+	/// <summary>
+	/// A wheel: a ray along the actor's down axis with a suspension, driven by motor and brake torque.
+	/// </summary>
+	public class WheelShapeDescription : ShapeDescription
+	{
+		public unsafe WheelShapeDescription()
+			: base((NxShapeDesc*)NativeMethods.NxWheelShapeDesc_New())
+		{
+		}
+
+		public unsafe float Radius
+		{
+			get { return ((NxWheelShapeDesc*)UnmanagedPointer)->radius; }
+			set { ((NxWheelShapeDesc*)UnmanagedPointer)->radius = value; }
+		}
+
+		public unsafe float SuspensionTravel
+		{
+			get { return ((NxWheelShapeDesc*)UnmanagedPointer)->suspensionTravel; }
+			set { ((NxWheelShapeDesc*)UnmanagedPointer)->suspensionTravel = value; }
+		}
+	}
+
+	public class WheelShape : Shape
+	{
+		internal unsafe WheelShape(Actor actor, NxShape* shape)
+			: base(actor, shape)
+		{
+		}
+
+		public unsafe float MotorTorque
+		{
+			get { return NativeMethods.NxWheelShape_getMotorTorque(UnmanagedPointer); }
+			set { NativeMethods.NxWheelShape_setMotorTorque(UnmanagedPointer, value); }
+		}
+
+		public unsafe float BrakeTorque
+		{
+			get { return NativeMethods.NxWheelShape_getBrakeTorque(UnmanagedPointer); }
+			set { NativeMethods.NxWheelShape_setBrakeTorque(UnmanagedPointer, value); }
 		}
 	}
 

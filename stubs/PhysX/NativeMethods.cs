@@ -63,6 +63,7 @@ public static unsafe partial class NativeMethods
 
     public static NxTriangleMeshShapeDesc* NxTriangleMeshShapeDesc_New() { return (NxTriangleMeshShapeDesc*)NewShapeDesc<NxTriangleMeshShapeDesc>(NxShapeType.TriangleMesh); }
     public static NxConvexShapeDesc* NxConvexShapeDesc_New() { return (NxConvexShapeDesc*)NewShapeDesc<NxConvexShapeDesc>(NxShapeType.Convex); }
+    public static NxWheelShapeDesc* NxWheelShapeDesc_New() { return (NxWheelShapeDesc*)NewShapeDesc<NxWheelShapeDesc>(NxShapeType.Wheel); }
 
     private static NxShapeDesc* NewShapeDesc<T>(NxShapeType type) where T : unmanaged
     {
@@ -210,7 +211,7 @@ public static unsafe partial class NativeMethods
         foreach (IntPtr p in shapes)
         {
             NxShapeDesc* shape = (NxShapeDesc*)p;
-            actor.Shapes.Add(new ShapeState { Type = shape->type, LocalPose = shape->localPose, Mesh = Heap.State<MeshState>(shape->meshData) });
+            actor.Shapes.Add(new ShapeState { Type = shape->type, LocalPose = shape->localPose, Mesh = shape->meshData == null ? new MeshState() : Heap.State<MeshState>(shape->meshData) });
         }
         return AddActor(state, actor);
     }
@@ -290,6 +291,48 @@ public static unsafe partial class NativeMethods
         else
             state.AddVelocity(force, scale, false);
     }
+
+    /// <summary>
+    /// Adds a shape to the actor; a wheel keeps its radius, suspension travel and torques.
+    /// </summary>
+    public static NxShape* NxActor_createShape(NxActor* actor, NxShapeDesc* desc)
+    {
+        ActorState state = Heap.State<ActorState>(actor);
+        ShapeState shape = new ShapeState { Actor = state, Type = desc->type, LocalPose = desc->localPose,
+            Mesh = desc->meshData == null ? new MeshState() : Heap.State<MeshState>(desc->meshData) };
+        if (desc->type == NxShapeType.Wheel)
+        {
+            shape.Radius = ((NxWheelShapeDesc*)desc)->radius;
+            shape.SuspensionTravel = ((NxWheelShapeDesc*)desc)->suspensionTravel;
+        }
+        shape.Native = (IntPtr)Heap.New<NxShape>(shape);
+        state.Shapes.Add(shape);
+        return (NxShape*)shape.Native;
+    }
+
+    public static void NxActor_releaseShape(NxActor* actor, NxShape* shape)
+    {
+        Heap.State<ActorState>(actor).Shapes.Remove(Heap.State<ShapeState>(shape));
+        Heap.Delete(shape);
+    }
+
+    public static void NxActor_wakeUp(NxActor* actor) { Heap.State<ActorState>(actor); }
+
+    public static NxMat34 NxShape_getGlobalPose(NxShape* shape)
+    {
+        ShapeState s = Heap.State<ShapeState>(shape);
+        NxMat34 pose = Multiply(s.LocalPose, s.Actor.Pose);
+        pose.t = ActorState.Apply(s.Actor.Pose, s.LocalPose.t.x, s.LocalPose.t.y, s.LocalPose.t.z);
+        return pose;
+    }
+
+    public static float NxWheelShape_getMotorTorque(NxShape* shape) { return Heap.State<ShapeState>(shape).MotorTorque; }
+    public static void NxWheelShape_setMotorTorque(NxShape* shape, float torque) { Heap.State<ShapeState>(shape).MotorTorque = torque; }
+    public static float NxWheelShape_getBrakeTorque(NxShape* shape) { return Heap.State<ShapeState>(shape).BrakeTorque; }
+    public static void NxWheelShape_setBrakeTorque(NxShape* shape, float torque) { Heap.State<ShapeState>(shape).BrakeTorque = torque; }
+
+    public static NxVec3 NxScene_getGravity(NxScene* scene) { return Heap.State<SceneState>(scene).Gravity; }
+    public static void NxScene_setGravity(NxScene* scene, NxVec3 gravity) { Heap.State<SceneState>(scene).Gravity = gravity; }
 
     public static int NxActor_getNbShapes(NxActor* actor) { return Heap.State<ActorState>(actor).Shapes.Count; }
     public static NxShape* NxActor_getShape(NxActor* actor, int index) { return (NxShape*)Heap.State<ActorState>(actor).Shapes[index].Native; }

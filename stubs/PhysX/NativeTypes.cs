@@ -22,11 +22,12 @@ public struct NxSceneDesc { public NxVec3 gravity; public int groundPlane; }
 public struct NxBodyDesc { public float mass; public uint flags; }
 public unsafe struct NxActorDesc { public NxMat34 globalPose; public NxBodyDesc* body; public float density; public uint flags; }
 
-public enum NxShapeType { Convex = 1, TriangleMesh = 2, Cloth = 3 }
+public enum NxShapeType { Convex = 1, TriangleMesh = 2, Cloth = 3, Wheel = 4 }
 
 public unsafe struct NxShapeDesc { public NxShapeType type; public NxMat34 localPose; public void* meshData; }
 public struct NxTriangleMeshShapeDesc { public NxShapeDesc shape; }
 public struct NxConvexShapeDesc { public NxShapeDesc shape; }
+public struct NxWheelShapeDesc { public NxShapeDesc shape; public float radius, suspensionTravel; }
 
 /// <summary>
 /// Points (three floats each) and triangles (three ints each) of a mesh to cook; a convex mesh may leave the

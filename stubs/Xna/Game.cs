@@ -12,9 +12,16 @@ namespace Microsoft.Xna.Framework
 {
     public class GameTime
     {
-        internal GameTime(TimeSpan elapsedGameTime) { ElapsedGameTime = elapsedGameTime; }
+        internal GameTime(TimeSpan elapsedGameTime) { ElapsedGameTime = ElapsedRealTime = elapsedGameTime; }
+
+        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        {
+            ElapsedRealTime = elapsedRealTime;
+            ElapsedGameTime = elapsedGameTime;
+        }
 
         public TimeSpan ElapsedGameTime { get; private set; }
+        public TimeSpan ElapsedRealTime { get; private set; }
     }
 
     public class GameWindow
@@ -44,6 +51,19 @@ namespace Microsoft.Xna.Framework
         }
     }
 
+    public class GraphicsDeviceInformation
+    {
+        public PresentationParameters PresentationParameters = new PresentationParameters();
+        public DeviceType DeviceType { get; set; }
+    }
+
+    public class PreparingDeviceSettingsEventArgs : EventArgs
+    {
+        internal PreparingDeviceSettingsEventArgs(GraphicsDeviceInformation information) { GraphicsDeviceInformation = information; }
+
+        public GraphicsDeviceInformation GraphicsDeviceInformation { get; private set; }
+    }
+
     public class GraphicsDeviceManager
     {
         private readonly Game game;
@@ -54,12 +74,47 @@ namespace Microsoft.Xna.Framework
             game.graphicsDeviceManager = this;
         }
 
+        public event EventHandler<PreparingDeviceSettingsEventArgs> PreparingDeviceSettings;
+        public event EventHandler DeviceCreated;
+        public event EventHandler DeviceReset;
+
         public GraphicsDevice GraphicsDevice { get; private set; }
 
         internal void CreateDevice()
         {
             GraphicsDevice = new GraphicsDevice(game.Window.Form.ClientSize.Width, game.Window.Form.ClientSize.Height);
         }
+
+        /// <summary>
+        /// Lets the game prepare the device settings, creates the device from them and tells of it.
+        /// </summary>
+        public void ApplyChanges()
+        {
+            GraphicsDeviceInformation information = new GraphicsDeviceInformation();
+            if (PreparingDeviceSettings != null)
+                PreparingDeviceSettings(this, new PreparingDeviceSettingsEventArgs(information));
+            PresentationParameters p = information.PresentationParameters;
+            GraphicsDevice = new GraphicsDevice(p.BackBufferWidth, p.BackBufferHeight);
+            GraphicsDevice.presentation = p.Clone();
+            GraphicsDevice.reset = delegate { if (DeviceReset != null) DeviceReset(this, EventArgs.Empty); };
+            if (DeviceCreated != null)
+                DeviceCreated(this, EventArgs.Empty);
+        }
+    }
+
+    public class GameComponentCollection : System.Collections.ObjectModel.Collection<object> { }
+    public class GameServiceContainer { }
+
+    /// <summary>
+    /// A component that the game draws; the stand-in game keeps no components, so nothing calls it.
+    /// </summary>
+    public class DrawableGameComponent
+    {
+        public DrawableGameComponent(Game game) { Game = game; }
+
+        public Game Game { get; private set; }
+        public virtual void Initialize() { }
+        public virtual void Draw(GameTime gameTime) { }
     }
 
     public class Game : IDisposable
@@ -71,9 +126,18 @@ namespace Microsoft.Xna.Framework
         public Game()
         {
             TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+            Content = new Content.ContentManager();
+            Components = new GameComponentCollection();
+            Services = new GameServiceContainer();
         }
 
-        public TimeSpan TargetElapsedTime { get; private set; }
+        public TimeSpan TargetElapsedTime { get; set; }
+        public TimeSpan InactiveSleepTime { get; set; }
+        public bool IsMouseVisible { get; set; }
+        public bool IsFixedTimeStep { get; set; }
+        public Content.ContentManager Content { get; set; }
+        public GameComponentCollection Components { get; private set; }
+        public GameServiceContainer Services { get; private set; }
 
         public GameWindow Window
         {
@@ -152,14 +216,6 @@ namespace Microsoft.Xna.Framework
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public struct Color
-    {
-        public byte R, G, B, A;
-
-        public Color(byte r, byte g, byte b) { R = r; G = g; B = b; A = 255; }
-
-        public static Color CornflowerBlue { get { return new Color(100, 149, 237); } }
-    }
 
     public struct Viewport
     {
@@ -168,22 +224,13 @@ namespace Microsoft.Xna.Framework.Graphics
         public float AspectRatio { get { return Height == 0 ? 0 : (float)Width / Height; } }
     }
 
-    public class GraphicsDevice
-    {
-        internal GraphicsDevice(int width, int height)
-        {
-            Viewport = new Viewport { Width = width, Height = height };
-        }
 
-        public Viewport Viewport { get; private set; }
-
-        public void Clear(Color color) { }
-    }
 }
 
 namespace Microsoft.Xna.Framework.Input
 {
     public enum ButtonState { Released, Pressed }
+    public enum Buttons { A = 4096, B = 8192 }
 
     /// <summary>
     /// XNA key codes; they are the Windows virtual-key codes, as WinForms' Keys are.
@@ -209,9 +256,30 @@ namespace Microsoft.Xna.Framework.Input
         public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
     }
 
+    /// <summary>
+    /// The state of the keys as the application's key messages tell it, whichever control has the focus; Ctrl, Shift
+    /// and Alt count as their left keys.
+    /// </summary>
     public static class Keyboard
     {
         private static readonly System.Collections.Generic.List<Keys> down = new System.Collections.Generic.List<Keys>();
+
+        private class KeyMessages : IMessageFilter
+        {
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg == 0x100 || m.Msg == 0x104 || m.Msg == 0x101 || m.Msg == 0x105)
+                {
+                    System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)((int)m.WParam.ToInt64() & 0xffff);
+                    Keys k = key == System.Windows.Forms.Keys.ControlKey ? Keys.LeftControl : key == System.Windows.Forms.Keys.ShiftKey ? Keys.LeftShift
+                        : key == System.Windows.Forms.Keys.Menu ? Keys.LeftAlt : (Keys)key;
+                    Press(k, m.Msg == 0x100 || m.Msg == 0x104);
+                }
+                return false;
+            }
+        }
+
+        static Keyboard() { Application.AddMessageFilter(new KeyMessages()); }
 
         internal static void Press(Keys key, bool isDown)
         {
@@ -263,12 +331,4 @@ namespace Microsoft.Xna.Framework.Input
     }
 }
 
-namespace Microsoft.Xna.Framework.Content
-{
-    /// <summary>
-    /// Loads game content; no content is loaded by the callers so far.
-    /// </summary>
-    public class ContentManager
-    {
-    }
-}
+

@@ -9,6 +9,7 @@ namespace Microsoft.Xna.Framework
         public static float ToRadians(float degrees) { return degrees * (float)(Math.PI / 180.0); }
     }
 
+    [System.ComponentModel.TypeConverter(typeof(FieldsConverter))]
     public struct Vector2
     {
         public float X, Y;
@@ -19,6 +20,7 @@ namespace Microsoft.Xna.Framework
         public static Vector2 operator *(Vector2 v, float s) { return new Vector2(v.X * s, v.Y * s); }
     }
 
+    [System.ComponentModel.TypeConverter(typeof(FieldsConverter))]
     public struct Vector3
     {
         public float X, Y, Z;
@@ -60,6 +62,15 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator *(Vector3 v, float s) { return new Vector3(v.X * s, v.Y * s, v.Z * s); }
+
+        public static Vector3 Multiply(Vector3 v, float s) { return v * s; }
+    }
+
+    public struct Vector4
+    {
+        public float X, Y, Z, W;
+
+        public Vector4(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
     }
 
     public struct Quaternion
@@ -111,6 +122,39 @@ namespace Microsoft.Xna.Framework
             get { return new Vector3(M41, M42, M43); }
             set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
         }
+
+        public static Matrix CreateScale(float x, float y, float z) { return new Matrix(x, 0, 0, 0, 0, y, 0, 0, 0, 0, z, 0, 0, 0, 0, 1); }
+        public static Matrix CreateScale(Vector3 scale) { return CreateScale(scale.X, scale.Y, scale.Z); }
+
+        public static Matrix CreateRotationX(float radians)
+        {
+            float c = (float)Math.Cos(radians), s = (float)Math.Sin(radians);
+            return new Matrix(1, 0, 0, 0, 0, c, s, 0, 0, -s, c, 0, 0, 0, 0, 1);
+        }
+
+        public static Matrix CreateRotationY(float radians)
+        {
+            float c = (float)Math.Cos(radians), s = (float)Math.Sin(radians);
+            return new Matrix(c, 0, -s, 0, 0, 1, 0, 0, s, 0, c, 0, 0, 0, 0, 1);
+        }
+
+        public static Matrix CreateOrthographicOffCenter(float left, float right, float bottom, float top, float near, float far)
+        {
+            return new Matrix(2 / (right - left), 0, 0, 0, 0, 2 / (top - bottom), 0, 0, 0, 0, 1 / (near - far), 0,
+                (left + right) / (left - right), (top + bottom) / (bottom - top), near / (near - far), 1);
+        }
+
+        public static Matrix Multiply(Matrix a, Matrix b)
+        {
+            float[] x = a.ToArray(), y = b.ToArray(), r = new float[16];
+            for (int i = 0; i < 4; i++)
+                for (int j = 0; j < 4; j++)
+                    for (int k = 0; k < 4; k++)
+                        r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
+            return FromArray(r);
+        }
+
+        public static Matrix operator *(Matrix a, Matrix b) { return Multiply(a, b); }
 
         public static Matrix CreateTranslation(Vector3 p)
         {

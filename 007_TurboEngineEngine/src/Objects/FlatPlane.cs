@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 
-using TEngine = TurboEngine.Engine.Engine;
 
 using Matrix = Microsoft.Xna.Framework.Matrix;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
@@ -21,12 +20,10 @@ using VertexElementUsage = Microsoft.Xna.Framework.Graphics.VertexElementUsage;
 
 using TurboEngine.Engine.Effects;
 using TurboEngine.Engine.Materials;
-using TurboEngine.Engine.Lights;
 using TurboEngine.Engine.PhysX;
 using TurboEngine.Engine.Utils;
 using TurboEngine.Engine.Utils.PropertyEditors;
 using TurboEngine.Engine.Objects.Transform;
-using TurboEngine.Engine.Objects.Cameras;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace TurboEngine.Engine.Objects

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Cyvalio.JS.Script;
+using ConvexMesh = TurboEngine.Engine.PhysX.ConvexMesh;
 using System.Xml;
 using TurboEngine.Engine.Utils;
 using GalreNia.PhysX;
@@ -324,7 +324,7 @@ namespace TurboEngine.Engine.Objects
             // The compiled .xnb is checked under the content root first. A missing file returns
             // false with mesh still null, and base.Initialize is not called. The material has
             // already been registered at that point.
-            string fullname = pEngine.Content.RootDirectory + @"\Meshes\" + pMeshName + ".xnb";
+            string fullname = Path.Combine(pEngine.Content.RootDirectory, "Meshes", pMeshName + ".xnb");
             if (!File.Exists(fullname))
             {
                 return false;

@@ -16,7 +16,6 @@ using VertexElement = Microsoft.Xna.Framework.Graphics.VertexElement;
 using VertexElementFormat = Microsoft.Xna.Framework.Graphics.VertexElementFormat;
 using VertexElementUsage = Microsoft.Xna.Framework.Graphics.VertexElementUsage;
 
-using TEngine = TurboEngine.Engine.Engine;
 
 using TurboEngine.Engine.PhysX;
 using TurboEngine.Engine.Utils;

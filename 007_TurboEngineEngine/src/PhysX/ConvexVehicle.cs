@@ -265,7 +265,7 @@ namespace TurboEngine.Engine.PhysX
             // Set the position of the stream
             MS.Position = 0;
 
-            ConvexMesh cMesh = mesh.pEngine.phCore.CreateConvexMesh(MS);
+            GalreNia.PhysX.ConvexMesh cMesh = mesh.pEngine.phCore.CreateConvexMesh(MS);
             this.convexShapeDesc = new ConvexShapeDescription(cMesh);
 
             ResetActor();

@@ -6,15 +6,13 @@ namespace TurboEngine.Engine.Utils
 {
     /// <summary>
     /// Class for stop time intervals with high performance.
-    /// Works with QueryPerformanceCounter from kernel32.dll
+    /// Works with the high-resolution counter of System.Diagnostics.Stopwatch
     /// </summary>
     class HiPerfTimer
     {
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+        private static bool QueryPerformanceCounter(out long lpPerformanceCount) { lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp(); return true; }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(out long lpFrequency);
+        private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = System.Diagnostics.Stopwatch.Frequency; return System.Diagnostics.Stopwatch.IsHighResolution; }
 
         private long startTime;
         private long stopTime;

@@ -18,8 +18,8 @@ namespace TurboEngine.Engine.Utils
         public static string FileNameRemovePath(string fname)
         {
             String s = fname;
-            // Only backslash separators are recognised, e.g. "dir\b.x" gives "b.x".
-            int i = s.LastIndexOf('\\');
+            // The system's separator is recognised, e.g. "dir\b.x" gives "b.x" on Windows.
+            int i = s.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             if (i >= 0)
             {
                 s = fname.Substring(i + 1);
@@ -42,8 +42,8 @@ namespace TurboEngine.Engine.Utils
         public static string FileNameLeavePath(string fname)
         {
             String s = fname;
-            int i = s.LastIndexOf('\\');
-            // Without a backslash the whole string is returned.
+            int i = s.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+            // Without a separator the whole string is returned.
             if (i >= 0)
                 s = fname.Substring(0, i);
             return s;

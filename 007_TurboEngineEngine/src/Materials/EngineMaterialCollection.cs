@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Xml;
+
+namespace TurboEngine.Engine.Materials
+{
+    /// <summary>
+    /// The engine's materials, saved inside &lt;materials&gt; as one &lt;material&gt; each; Changed tells of every
+    /// addition, removal and edit.
+    /// </summary>
+    public class EngineMaterialCollection : CollectionBase
+    {
+        private readonly TEngine eng;
+
+        public EngineMaterialCollection(TEngine engine)
+        {
+            eng = engine;
+        }
+
+        public event EventHandler Changed;
+
+        internal void OnChanged()
+        {
+            if (Changed != null) Changed(this, EventArgs.Empty);
+        }
+
+        public EngineMaterial this[int index]
+        {
+            get { return (EngineMaterial)List[index]; }
+        }
+
+        public int Add(EngineMaterial material)
+        {
+            return List.Add(material);
+        }
+
+        public void Remove(EngineMaterial material)
+        {
+            List.Remove(material);
+        }
+
+        protected override void OnInsertComplete(int index, object value)
+        {
+            OnChanged();
+        }
+
+        protected override void OnRemoveComplete(int index, object value)
+        {
+            OnChanged();
+        }
+
+        /// <summary>
+        /// The material of that name; null when there is none.
+        /// </summary>
+        public EngineMaterial FindByName(string name)
+        {
+            return InnerList.Cast<EngineMaterial>().FirstOrDefault(m => m.Name == name);
+        }
+
+        public string[] GetSortedNames()
+        {
+            return InnerList.Cast<EngineMaterial>().Select(m => m.Name).OrderBy(n => n).ToArray();
+        }
+
+        public void Save(XmlDocument doc, XmlNode materialsNode)
+        {
+            foreach (EngineMaterial material in InnerList)
+                material.Save(doc, materialsNode);
+        }
+
+        public void Load(XmlNode materialsNode)
+        {
+            foreach (XmlNode node in materialsNode.ChildNodes)
+            {
+                EngineMaterial material = new EngineMaterial(eng);
+                material.Load(node);
+                InnerList.Add(material);
+            }
+        }
+    }
+}
