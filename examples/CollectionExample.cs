@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using GalreNia.PhysX;
 using GalreNia.PhysX.MathPrimitives;
 using GalreNia.PhysX.Utilities;
@@ -20,16 +19,7 @@ namespace Examples
             {
                 using (Scene scene = core.CreateScene(new SceneDescription { Gravity = new Vector3(0, -9.81f, 0), GroundPlaneEnabled = true }))
                 {
-                    Cooking.InitializeCooking(output);
-                    ConvexMeshDescription box = new ConvexMeshDescription { PointCount = 8, Flags = ConvexFlag.ComputeConvex };
-                    PhysXStream points = box.AllocatePoints<Vector3>(8);
-                    for (int i = 0; i < 8; i++)
-                        points.Write(new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f));
-                    MemoryStream cooked = new MemoryStream();
-                    Cooking.CookConvexMesh(box, cooked);
-                    Cooking.CloseCooking();
-                    cooked.Position = 0;
-                    ConvexMesh mesh = core.CreateConvexMesh(cooked);
+                    ConvexMesh mesh = PhysXExample.Box(core, output);
                     for (int i = 0; i < 2; i++)
                     {
                         ActorDescription description = new ActorDescription { BodyDescription = new BodyDescription(1) };

@@ -17,18 +17,8 @@ namespace Examples
             using (Core core = new Core(new CoreDescription(), output))
             using (Scene scene = core.CreateScene(new SceneDescription { Gravity = new Vector3(0, -9.81f, 0), GroundPlaneEnabled = true }))
             {
-                Cooking.InitializeCooking(output);
-                ConvexMeshDescription box = new ConvexMeshDescription { PointCount = 8, Flags = ConvexFlag.ComputeConvex };
-                PhysXStream points = box.AllocatePoints<Vector3>(8);
-                for (int i = 0; i < 8; i++)
-                    points.Write(new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f));
-                MemoryStream cooked = new MemoryStream();
-                Cooking.CookConvexMesh(box, cooked);
-                Cooking.CloseCooking();
-                cooked.Position = 0;
-
                 ActorDescription description = new ActorDescription { BodyDescription = new BodyDescription(1) };
-                description.Shapes.Add(new ConvexShapeDescription(core.CreateConvexMesh(cooked)));
+                description.Shapes.Add(new ConvexShapeDescription(Box(core, output)));
                 Actor body = scene.CreateActor(description);
                 body.GlobalPose = new Matrix(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 5, 0, 1);
 
@@ -39,6 +29,23 @@ namespace Examples
                     Console.WriteLine("step " + step + ": height " + body.GlobalPose.M42.ToString("0.000"));
                 }
             }
+        }
+
+        /// <summary>
+        /// A unit box cooked into a convex mesh of the core.
+        /// </summary>
+        internal static ConvexMesh Box(Core core, UserOutputStream output)
+        {
+            Cooking.InitializeCooking(output);
+            ConvexMeshDescription box = new ConvexMeshDescription { PointCount = 8, Flags = ConvexFlag.ComputeConvex };
+            PhysXStream points = box.AllocatePoints<Vector3>(8);
+            for (int i = 0; i < 8; i++)
+                points.Write(new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f));
+            MemoryStream cooked = new MemoryStream();
+            Cooking.CookConvexMesh(box, cooked);
+            Cooking.CloseCooking();
+            cooked.Position = 0;
+            return core.CreateConvexMesh(cooked);
         }
 
         public override void Print(string message) { Console.WriteLine("PhysX: " + message); }

@@ -32,68 +32,19 @@ namespace GalreNia.PhysX
 	/// <summary>
 	/// The points and triangles of a cloth mesh to cook.
 	/// </summary>
-	public class ClothMeshDescription : IDisposable
+	public class ClothMeshDescription : SimpleTriangleMeshDescription
 	{
-		private unsafe NxClothMeshDesc* _desc;
-
-		public unsafe ClothMeshDescription()
+		public unsafe ClothMeshDescription() : this(NativeMethods.NxClothMeshDesc_New())
 		{
-			_desc = NativeMethods.NxClothMeshDesc_New();
 		}
 
-		public unsafe int VertexCount
+		private unsafe ClothMeshDescription(NxClothMeshDesc* desc) : base(desc, &desc->mesh)
 		{
-			get { return _desc->mesh.numVertices; }
-			set { _desc->mesh.numVertices = value; }
-		}
-
-		public unsafe int TriangleCount
-		{
-			get { return _desc->mesh.numTriangles; }
-			set { _desc->mesh.numTriangles = value; }
-		}
-
-		public unsafe MeshFlag Flags
-		{
-			get { return (MeshFlag)_desc->mesh.flags; }
-			set { _desc->mesh.flags = (uint)value; }
-		}
-
-		public PhysXStream VerticesStream { get; private set; }
-		public PhysXStream TriangleStream { get; private set; }
-
-		public unsafe PhysXStream AllocateVertices<T>(int count) where T : struct
-		{
-			VerticesStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
-			_desc->mesh.points = VerticesStream.Pointer;
-			return VerticesStream;
-		}
-
-		/// <summary>
-		/// Allocates room for count triangles of three values of T each.
-		/// </summary>
-		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
-		{
-			TriangleStream = new PhysXStream(3 * count * Marshal.SizeOf(typeof(T)));
-			_desc->mesh.triangles = TriangleStream.Pointer;
-			return TriangleStream;
 		}
 
 		internal unsafe NxClothMeshDesc* UnmanagedPointer
 		{
-			get { return _desc; }
-		}
-
-		public unsafe void Dispose()
-		{
-			if (_desc != null)
-			{
-				NxClothMeshDesc* desc = _desc;
-				_desc = null;
-				NativeMethods.delete(desc);
-				if (VerticesStream != null) VerticesStream.Dispose();
-				if (TriangleStream != null) TriangleStream.Dispose();
-			}
+			get { return (NxClothMeshDesc*)Description; }
 		}
 	}
 

@@ -88,33 +88,35 @@ namespace GalreNia.PhysX
 	}
 
 	/// <summary>
-	/// The points and triangles of a triangle mesh to cook.
+	/// The vertices and triangles of a mesh to cook, as triangle and cloth mesh descriptions hold them.
 	/// </summary>
-	public class TriangleMeshDescription : IDisposable
+	public abstract class SimpleTriangleMeshDescription : IDisposable
 	{
-		private unsafe NxTriangleMeshDesc* _desc;
+		private unsafe void* _desc;
+		private readonly unsafe NxSimpleTriangleMesh* _mesh;
 
-		public unsafe TriangleMeshDescription()
+		internal unsafe SimpleTriangleMeshDescription(void* desc, NxSimpleTriangleMesh* mesh)
 		{
-			_desc = NativeMethods.NxTriangleMeshDesc_New();
+			_desc = desc;
+			_mesh = mesh;
 		}
 
 		public unsafe int VertexCount
 		{
-			get { return _desc->mesh.numVertices; }
-			set { _desc->mesh.numVertices = value; }
+			get { return _mesh->numVertices; }
+			set { _mesh->numVertices = value; }
 		}
 
 		public unsafe int TriangleCount
 		{
-			get { return _desc->mesh.numTriangles; }
-			set { _desc->mesh.numTriangles = value; }
+			get { return _mesh->numTriangles; }
+			set { _mesh->numTriangles = value; }
 		}
 
 		public unsafe MeshFlag Flags
 		{
-			get { return (MeshFlag)_desc->mesh.flags; }
-			set { _desc->mesh.flags = (uint)value; }
+			get { return (MeshFlag)_mesh->flags; }
+			set { _mesh->flags = (uint)value; }
 		}
 
 		public PhysXStream VerticesStream { get; private set; }
@@ -123,7 +125,7 @@ namespace GalreNia.PhysX
 		public unsafe PhysXStream AllocateVertices<T>(int count) where T : struct
 		{
 			VerticesStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
-			_desc->mesh.points = VerticesStream.Pointer;
+			_mesh->points = VerticesStream.Pointer;
 			return VerticesStream;
 		}
 
@@ -133,11 +135,11 @@ namespace GalreNia.PhysX
 		public unsafe PhysXStream AllocateTriangles<T>(int count) where T : struct
 		{
 			TriangleStream = new PhysXStream(3 * count * Marshal.SizeOf(typeof(T)));
-			_desc->mesh.triangles = TriangleStream.Pointer;
+			_mesh->triangles = TriangleStream.Pointer;
 			return TriangleStream;
 		}
 
-		internal unsafe NxTriangleMeshDesc* UnmanagedPointer
+		internal unsafe void* Description
 		{
 			get { return _desc; }
 		}
@@ -146,12 +148,31 @@ namespace GalreNia.PhysX
 		{
 			if (_desc != null)
 			{
-				NxTriangleMeshDesc* desc = _desc;
+				void* desc = _desc;
 				_desc = null;
 				NativeMethods.delete(desc);
 				if (VerticesStream != null) VerticesStream.Dispose();
 				if (TriangleStream != null) TriangleStream.Dispose();
 			}
+		}
+	}
+
+	/// <summary>
+	/// The points and triangles of a triangle mesh to cook.
+	/// </summary>
+	public class TriangleMeshDescription : SimpleTriangleMeshDescription
+	{
+		public unsafe TriangleMeshDescription() : this(NativeMethods.NxTriangleMeshDesc_New())
+		{
+		}
+
+		private unsafe TriangleMeshDescription(NxTriangleMeshDesc* desc) : base(desc, &desc->mesh)
+		{
+		}
+
+		internal unsafe NxTriangleMeshDesc* UnmanagedPointer
+		{
+			get { return (NxTriangleMeshDesc*)Description; }
 		}
 	}
 
