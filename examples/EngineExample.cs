@@ -12,7 +12,7 @@ namespace Examples
     class EngineExample : Form
     {
         readonly TurboEngineControl engineControl = new TurboEngineControl { Dock = DockStyle.Fill };
-        readonly TurboEngineExplorerControl explorer = new TurboEngineExplorerControl { Dock = DockStyle.Left, Width = 280 };
+        readonly TurboEngineExplorerControl explorer = new TurboEngineExplorerControl { Dock = DockStyle.Left, Width = 340 };
 
         public EngineExample()
         {

@@ -7,11 +7,12 @@ using System.Windows.Forms;
 namespace Tests
 {
     /// <summary>
-    /// Runs an action that opens modal dialogs (message boxes) and closes each as it appears, keeping its text.
+    /// Runs an action that opens modal dialogs (message boxes) and closes each as it appears, keeping its text; given
+    /// an answer, each dialog is closed with it as a click on that button would.
     /// </summary>
     static class ModalDialogs
     {
-        public static List<string> CloseWhile(Action action)
+        public static List<string> CloseWhile(Action action, DialogResult answer = DialogResult.None)
         {
             List<string> texts = new List<string>();
             Timer timer = new Timer();
@@ -22,7 +23,8 @@ namespace Tests
                 {
                     FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     texts.Add(text != null ? (string)text.GetValue(form) : form.Text);
-                    form.Close();
+                    if (answer == DialogResult.None) form.Close();
+                    else form.DialogResult = answer;
                 }
             };
             timer.Start();

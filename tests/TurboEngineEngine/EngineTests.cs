@@ -15,17 +15,17 @@ namespace Tests.TurboEngineEngine
     /// <summary>
     /// The engine in its control, as a host form starts it, from the folder that holds its materials and content.
     /// </summary>
-    public class EngineTests : IDisposable
+    public abstract class EngineHost : IDisposable
     {
         readonly string previousDirectory = Environment.CurrentDirectory;
         readonly string directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        readonly Form form = new Form();
-        readonly TurboEngineControl control = new TurboEngineControl { Dock = DockStyle.Fill };
-        readonly TEngine engine;
+        protected readonly Form form = new Form();
+        protected readonly TurboEngineControl control = new TurboEngineControl { Dock = DockStyle.Fill };
+        protected readonly TEngine engine;
 
-        public EngineTests()
+        protected EngineHost()
         {
-            string output = Path.GetDirectoryName(typeof(EngineTests).Assembly.Location);
+            string output = Path.GetDirectoryName(typeof(EngineHost).Assembly.Location);
             Directory.CreateDirectory(directory);
             System.IO.File.Copy(Path.Combine(output, "materials.xml"), Path.Combine(directory, "materials.xml"));
             Environment.CurrentDirectory = output;
@@ -43,8 +43,11 @@ namespace Tests.TurboEngineEngine
             Directory.Delete(directory, true);
         }
 
-        string File(string name) { return Path.Combine(directory, name); }
+        protected string File(string name) { return Path.Combine(directory, name); }
+    }
 
+    public class EngineTests : EngineHost
+    {
         [Fact]
         public void NewCompositionIsEmpty()
         {

@@ -363,8 +363,9 @@ namespace TurboEngine.Engine.Controls
             ObjectBase obj = (ObjectBase)selNode.Tag;
             obj.Name = e.Label;
             ignoreObjPropChange = false;
-            // The grid is reassigned so it shows the new name.
+            // The grid is reassigned and refreshed so it shows the new name.
             objPropertyGrid.SelectedObject = obj;
+            objPropertyGrid.Refresh();
         }
 
         private void createContainerToolStripMenuItem_Click(object sender, EventArgs e)
@@ -425,6 +426,9 @@ namespace TurboEngine.Engine.Controls
             {
                 TreeNode node = FindTreeNode(child);
                 child.Parent.SwapChildren(child.Parent.Children[index - 1], child);
+                TreeNode parentNode = node.Parent;
+                node.Remove();
+                parentNode.Nodes.Insert(index - 1, node);
                 objectsTreeView.SelectedNode = node;
             }
         }
@@ -487,6 +491,9 @@ namespace TurboEngine.Engine.Controls
             {
                 TreeNode node = FindTreeNode(child);
                 child.Parent.SwapChildren(child, child.Parent.Children[index + 1]);
+                TreeNode parentNode = node.Parent;
+                node.Remove();
+                parentNode.Nodes.Insert(index + 1, node);
                 objectsTreeView.SelectedNode = node;
             }
         }

@@ -146,6 +146,8 @@ namespace TurboEngine.Engine.Objects
 
             if ((index1 >= 0) && (index2 >= 0))
             {
+                // A swap is no removal: nobody is told of the children leaving.
+                pChildren.eventsEnabled = false;
                 pChildren.Remove(ch1);
                 pChildren.Remove(ch2);
                 // The lower index is filled first, so the list is long enough again for the higher
@@ -161,6 +163,7 @@ namespace TurboEngine.Engine.Objects
                     pChildren.Insert(index2, ch1);
                     pChildren.Insert(index1, ch2);
                 }
+                pChildren.eventsEnabled = true;
             }
 
         }
