@@ -432,8 +432,8 @@ namespace TurboEngine.Engine
         /// <param name="gameTime">Game time.</param>
         private void UpdateControlVehicle(GameTime gameTime)
         {
-            // With no control vehicle set, keyboard input does not drive a vehicle.
-            if (controlVehicle == null) return;
+            // With no control vehicle set, or outside Vehicle mode, keyboard input does not drive a vehicle.
+            if (controlVehicle == null || pEngKeybCont != EngineKeyboardControl.Vehicle) return;
             // The elapsed time since the last render is passed on in milliseconds, e.g. 0.016 s
             // becomes 16 ms.
             float ms = (float)gameTime.ElapsedRealTime.TotalMilliseconds;
@@ -446,6 +446,7 @@ namespace TurboEngine.Engine
             }
             else
             {                
+                controlVehicle.Accelerate(-ms);
             } // else
             if (keyDown.pPressed)
             {                                
@@ -453,7 +454,10 @@ namespace TurboEngine.Engine
             }
             else
             {                
+                controlVehicle.Break(-ms);
             } // else           
+            float steer = keyLeft.pPressed ? 1 : keyRight.pPressed ? -1 : 0;
+            if (controlVehicle.Steer != steer) controlVehicle.Steer = steer;
         }
 		/// <summary>
 		/// Renders the scene.

@@ -21,7 +21,15 @@ namespace TurboEngine_PhysX
         {
             // Starts as an empty string so callers get a non-null message before any error.
             LastErrorMessage = "";
+            phModels = new PhysXModelCollection();
+            // The SDK is made once; its errors become the last error message.
+            reportError = (code, message, file, line) => LastErrorMessage = message;
+            if (gPhysicsSDK == null)
+                gPhysicsSDK = NativeMethods.NxCreatePhysicsSDK(NativeMethods.NxPhysicsSDKDesc_New(), NativeMethods.NxUserOutputStream_New(reportError));
         }
+
+        // Kept so that the callback the SDK's output stream holds stays alive as long as this object.
+        private readonly NxReportErrorCallback reportError;
 
         private void ResetPhysics()
         {

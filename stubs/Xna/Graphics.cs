@@ -97,8 +97,20 @@ namespace Microsoft.Xna.Framework.Graphics
         public VertexStream[] Vertices { get; private set; }
         public PresentationParameters PresentationParameters { get { return presentation; } }
 
+        private readonly System.Diagnostics.Stopwatch sinceLastPresent = System.Diagnostics.Stopwatch.StartNew();
+
         public void Clear(Color color) { }
-        public void Present() { }
+
+        /// <summary>
+        /// Waits for the next vertical retrace at 60 Hz, as presenting with the default interval does.
+        /// </summary>
+        public void Present()
+        {
+            int wait = 1000 / 60 - (int)sinceLastPresent.ElapsedMilliseconds;
+            if (wait > 0)
+                System.Threading.Thread.Sleep(wait);
+            sinceLastPresent.Restart();
+        }
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) { }
 

@@ -107,6 +107,15 @@ namespace TurboEngine.Engine.Controls
             if (e.Key.pKey == Microsoft.Xna.Framework.Input.Keys.LeftShift) leftShiftDown = e.Key.pPressed;
    
         }
+
+        /// <summary>
+        /// The arrow keys move the camera, so they come to the control rather than moving the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return true;
+        }
+
         /// <summary>
         /// Initializes the TEngine object of the control.
         /// </summary>
@@ -146,7 +155,6 @@ namespace TurboEngine.Engine.Controls
             if (eng.pKeyb.AllUnpressed())
             {
                 pKeybTimer.Enabled = false;
-                pKeybTimer.Start();
             }
         }
         

@@ -112,10 +112,10 @@ namespace TurboEngine.Engine.Objects
         private void UpdateProjMatrix()
         {
             pProjMatrix = Matrix.CreatePerspectiveFieldOfView(
-                MathHelper.ToRadians(45),
+                MathHelper.ToRadians(pFOV),
                 1,
-                1,
-                100);
+                pNearPlane,
+                pFatPlane);
         }
 
         private void UpdateViewMatrix()

@@ -82,7 +82,7 @@ namespace TurboEngine.Engine.Objects
             {
                 this.pFixed = value;
                 // The stored value is also applied whenever UpdatePhysX creates a new body.
-                if (pUsePhysX) { convMesh.Fixed = this.pFixed; }
+                if (convMesh != null) { convMesh.Fixed = this.pFixed; }
             }
         }
 
@@ -93,7 +93,7 @@ namespace TurboEngine.Engine.Objects
             set
             {
                 this.pMass = value;
-                if (pUsePhysX) { convMesh.Mass = this.pMass; }
+                if (convMesh != null) { convMesh.Mass = this.pMass; }
             }
         }
 
@@ -125,7 +125,7 @@ namespace TurboEngine.Engine.Objects
                 // ResetActor moves the physics actor to the edited transform. Without it the body
                 // keeps simulating from its old pose, and rendering, which reads the actor pose,
                 // would ignore the edit.
-                if (pUsePhysX) this.convMesh.ResetActor();
+                if (convMesh != null) this.convMesh.ResetActor();
             }
         }
 
@@ -136,7 +136,7 @@ namespace TurboEngine.Engine.Objects
             set
             {
                 this.pTransform.Rotation = value;
-                if (pUsePhysX) this.convMesh.ResetActor();
+                if (convMesh != null) this.convMesh.ResetActor();
             }
         }
 
@@ -147,7 +147,7 @@ namespace TurboEngine.Engine.Objects
             set
             {
                 this.pTransform.Scale = value;
-                if (pUsePhysX) this.convMesh.ResetActor();
+                if (convMesh != null) this.convMesh.ResetActor();
             }
         }
 
@@ -197,14 +197,14 @@ namespace TurboEngine.Engine.Objects
         }
 
         /// <summary>
-        /// Any existing body is always disposed first, so at most one convMesh exists. The new body
-        /// gets the current Fixed and Mass before Update, and ResetActor places it at the current
-        /// transform.
+        /// Any existing body is always disposed first, so at most one convMesh exists; a mesh
+        /// without a model gets none. The new body gets the current Fixed and Mass before Update,
+        /// and ResetActor places it at the current transform.
         /// </summary>
         private void UpdatePhysX()
         {
             if (this.convMesh != null) { this.convMesh.Dispose(); this.convMesh = null; }
-            if (this.pUsePhysX)
+            if (this.pUsePhysX && this.mesh != null)
             {
                 this.convMesh = new ConvexMesh(this);
                 this.convMesh.Fixed = this.pFixed;
@@ -268,7 +268,7 @@ namespace TurboEngine.Engine.Objects
             short[] indices = new short[mmPart.PrimitiveCount * 3];
 
             modMesh.IndexBuffer.GetData<short>(
-                mmPart.StartIndex + 2,
+                mmPart.StartIndex * 2,
                 indices, 0, indices.Length
             );
         }
@@ -340,7 +340,7 @@ namespace TurboEngine.Engine.Objects
 
         public override void AnimationReset()
         {
-            if (pUsePhysX)
+            if (convMesh != null)
             {
                 // An animation reset returns the physics body to the transform's pose.
                 this.convMesh.ResetActor();

@@ -46,8 +46,8 @@ namespace TurboEngine.Engine.Objects
 
         public int Add(ObjectBase child)
         {
-            SetUp(child);
             int index = List.Add(child);
+            SetUp(child);
             if (!child.pIsInit) child.Initialize();
             Raise(child, c => c.ChildAdded);
             return index;
@@ -58,8 +58,8 @@ namespace TurboEngine.Engine.Objects
         /// </summary>
         public void Insert(int index, ObjectBase child)
         {
-            SetUp(child);
             List.Insert(index, child);
+            SetUp(child);
         }
 
         public void Remove(ObjectBase child)

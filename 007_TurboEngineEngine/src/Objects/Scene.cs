@@ -115,12 +115,15 @@ namespace TurboEngine.Engine.Objects
 
         public override void Load(System.Xml.XmlDocument xdoc, System.Xml.XmlNode objNode)
         {
-            base.Load(xdoc, objNode);
             // Reads through objNode["object"], so Scene.Load expects the node that contains the
-            // scene's <object> element, not that element itself.
+            // scene's <object> element, not that element itself. The PhysX scene is made again with
+            // the loaded gravity and ground plane before the children put their actors in it.
             pBackColor = Utils.Conv.XmlColorElementToColor(objNode["object"]["properties"]["backcolor"]);
             pGravity = Utils.Conv.XmlVectorElementToVector(objNode["object"]["properties"]["physx_gravity"]);
             pGroundPlane = Utils.Conv.XmlBoolElementToVector(objNode["object"]["properties"]["physx_gp_enabled"]);
+            phScene.Dispose();
+            phScene = pEngine.phCore.CreateScene(new SceneDescription { Gravity = pGravity, GroundPlaneEnabled = pGroundPlane });
+            base.Load(xdoc, objNode);
         }
 
         /// <summary>

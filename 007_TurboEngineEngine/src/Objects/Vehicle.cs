@@ -172,7 +172,7 @@ namespace TurboEngine.Engine.Objects
                 }
 
                 cMesh = new ConvexVehicle(collObj, this);
-                cMesh.Update();
+                cMesh.Mass = pMass;
 
                 
             }
@@ -382,13 +382,13 @@ namespace TurboEngine.Engine.Objects
                 collObj.pTransform.pUseCustomTransform = true;
 
                 cMesh = new ConvexVehicle(collObj, this);
-                cMesh.Update();
+                cMesh.Mass = pMass;
             }
         }
 
         public void UpdatePhysX()
         {
-           
+            if (cMesh != null) cMesh.Mass = pMass;
         }
 
         #endregion

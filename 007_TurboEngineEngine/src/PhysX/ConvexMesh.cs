@@ -126,7 +126,7 @@ namespace TurboEngine.Engine.PhysX
 
 
                 short[] _indices = new short[meshPart.PrimitiveCount * 3];
-                mesh.mesh.Meshes[0].IndexBuffer.GetData<short>((meshPart.StartIndex) + 2, _indices, 0,_indices.Length);
+                mesh.mesh.Meshes[0].IndexBuffer.GetData<short>((meshPart.StartIndex) * 2, _indices, 0,_indices.Length);
 
                 for (int i = 0; i < _indices.Length; i++)
                 {

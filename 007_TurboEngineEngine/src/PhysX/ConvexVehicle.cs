@@ -53,12 +53,12 @@ namespace TurboEngine.Engine.PhysX
 
         /// <summary>
         /// Only the back wheels are driven. The limit is checked before adding, so one call can
-        /// overshoot it. For example, 490 plus 50 gives 540, and later calls are then skipped. A
-        /// negative amount lowers the torque, clamped at 0.
+        /// overshoot it. For example, 490 plus 50 gives 540, and later increases are then skipped. A
+        /// negative amount always lowers the torque, clamped at 0.
         /// </summary>
         public void Accelerate(float additionalMotorTorque)
         {
-            if (backLeft.MotorTorque < pMaxMotorTorque)
+            if (backLeft.MotorTorque < pMaxMotorTorque || additionalMotorTorque < 0)
             {
                 backLeft.MotorTorque += additionalMotorTorque;
                 backRight.MotorTorque += additionalMotorTorque;
@@ -82,7 +82,7 @@ namespace TurboEngine.Engine.PhysX
         /// </summary>
         public void Break(float breakTorque)
         {
-            if (frontLeft.BrakeTorque < pMaxBreakTorque)
+            if (frontLeft.BrakeTorque < pMaxBreakTorque || breakTorque < 0)
             {
                 frontLeft.BrakeTorque += breakTorque;
                 frontRight.BrakeTorque += breakTorque;
@@ -230,7 +230,7 @@ namespace TurboEngine.Engine.PhysX
 
                 //Copy indexbuffer
                 short[] ibVertex = new short[part.PrimitiveCount * 3];
-                mesh.mesh.Meshes[0].IndexBuffer.GetData(part.StartIndex + 2, ibVertex, 0, ibVertex.Length);
+                mesh.mesh.Meshes[0].IndexBuffer.GetData(part.StartIndex * 2, ibVertex, 0, ibVertex.Length);
 
                 for (int i = 0; i < ibVertex.Length; i++)
                 {

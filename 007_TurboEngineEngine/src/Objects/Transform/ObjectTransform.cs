@@ -30,7 +30,7 @@ namespace TurboEngine.Engine.Objects.Transform
         {
             // Children receive this object's parent matrix combined with its own, so this must
             // rerun whenever either one changes.
-            Matrix mat = pObj.pParentTransform * pTransformMatrix;
+            Matrix mat = pTransformMatrix * pObj.pParentTransform;
 
             foreach (ObjectBase obj in pObj.pChildren)
             {
