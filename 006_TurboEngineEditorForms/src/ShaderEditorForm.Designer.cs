@@ -75,9 +75,9 @@ namespace TurboEngine.Editor.Forms
                                                 this.hlslScriptEdit.Name = "hlslScriptEdit";
                                                 this.hlslScriptEdit.Padding = new System.Windows.Forms.Padding(1);
                                                 scriptPattern1.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(192)))), ((int)(((byte)(0)))));
-                                                scriptPattern1.Pattern = "\\/\\/[^\\r]*";
+                                                scriptPattern1.Pattern = "\\/\\/[^\\r\\n]*";
                                                 scriptPattern2.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(192)))), ((int)(((byte)(0)))));
-                                                scriptPattern2.Pattern = "\\/\\*.*\\*\\/";
+                                                scriptPattern2.Pattern = "\\/\\*.*?\\*\\/";
                                                 scriptPattern3.ForeColor = System.Drawing.Color.Blue;
                                                 scriptPattern3.Pattern = "[\\r|^|\\s|\\;](float)\\s";
                                                 scriptPattern4.ForeColor = System.Drawing.Color.Blue;

@@ -54,6 +54,35 @@ namespace Tests.CyvalioScript
             Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, edit.Text.Length - 5).ToArgb());
         }
 
+        // Each character comes to the text box as the key messages of a key press.
+        static void Type(Control box, string text)
+        {
+            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (char c in text)
+                foreach (int msg in new[] { 0x100, 0x102, 0x101 })
+                    wndProc.Invoke(box, new object[] { Message.Create(box.Handle, msg, new IntPtr(msg == 0x102 ? (c == '\n' ? '\r' : c) : (c == '\n' ? 13 : char.ToUpper(c))), IntPtr.Zero) });
+        }
+
+        [Fact]
+        public void TypedTextTakesTheForeColourButForPatternMatches()
+        {
+            using (Form form = new Form())
+            {
+                ScriptEdit edit = NewEdit("var a = 1;\n");
+                edit.ScriptPatterns.Add(new ScriptPattern("\\b(\\d+)\\b", Color.Red));
+                edit.Dock = DockStyle.Fill;
+                form.Controls.Add(edit);
+                form.Show();
+                RichTextBoxEx box = Box(edit);
+                box.Select(box.TextLength, 0);
+                Type(box, "m = 2;\nn = m;");
+                Assert.Equal("var a = 1;\nm = 2;\nn = m;", edit.Text.Replace("\r", ""));
+                Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 15).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 16).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 18).ToArgb());
+            }
+        }
+
         [Fact]
         public void ObjectNameIsColouredUntilRemoved()
         {
@@ -70,7 +99,8 @@ namespace Tests.CyvalioScript
             ScriptEdit edit = NewEdit("var a = 1;\nbad;\n");
             edit.SetErrorLine(1, "Error parsing syntax!");
             Assert.Equal(Color.Maroon.ToArgb(), ColorAt(edit, 12, true).ToArgb());
-            Assert.Equal(Color.White.ToArgb(), ColorAt(edit, 12).ToArgb());
+            // Mono draws no selection background, so the marked text is maroon there.
+            Assert.Equal(Color.Maroon.ToArgb(), ColorAt(edit, 12).ToArgb());
             edit.ResetErrorLine();
             Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 12).ToArgb());
             Assert.NotEqual(Color.Maroon.ToArgb(), ColorAt(edit, 12, true).ToArgb());
@@ -118,9 +148,12 @@ namespace Tests.CyvalioScript
             box.Select(0, 3);
             ToolStripItemCollection items = box.ContextMenuStrip.Items;
             items[1].PerformClick();
+            Assert.False(Clipboard.ContainsText(TextDataFormat.Rtf));
             box.Select(box.TextLength, 0);
             items[2].PerformClick();
             Assert.Equal("var a;var", edit.Text);
+            box.Select(7, 1);
+            Assert.Equal(edit.Font.Size, box.SelectionFont.Size);
             items[4].PerformClick();
             Assert.Equal(edit.Text.Length, box.SelectionLength);
         }

@@ -30,6 +30,16 @@ namespace Tests.CyvalioScriptSudio
         TreeListNode Variables { get { return tree.Nodes[0].Nodes[1]; } }
 
         [Fact]
+        public void ScaledLineNumbersLeaveTheCodeVisible()
+        {
+            ScriptEdit edit = (ScriptEdit)Controls(debugger).First(c => c is ScriptEdit);
+            Control strip = edit.Controls[0].Controls[0], box = edit.Controls[0].Controls[1];
+            Assert.True(box.Left >= strip.Right, box.Left + " < " + strip.Right);
+        }
+
+        static Control[] Controls(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x))).ToArray(); }
+
+        [Fact]
         public void CompileListsTheScriptObjectsAndRunPrintsToOutput()
         {
             Assert.Equal(new[] { "Compile succeded!" }, ModalDialogs.CloseWhile(debugger.Compile));

@@ -140,10 +140,14 @@ namespace Tests.GalreNiaPhysX
             HeightFieldDescription heightField = new HeightFieldDescription();
             Scene scene = core.CreateScene(new SceneDescription());
             Actor actor = CreateActor(scene, Box(1), 1, 0);
-            foreach (IDisposable wrapper in new IDisposable[] { description, heightField, actor, scene, actor, scene, description, heightField })
-                wrapper.Dispose();
-            core.Dispose();
-            core.Dispose();
+            // The native stand-in refuses a second free of the same pointer, as the native heap would crash on it.
+            Assert.Null(Record.Exception(() =>
+            {
+                foreach (IDisposable wrapper in new IDisposable[] { description, heightField, actor, scene, actor, scene, description, heightField })
+                    wrapper.Dispose();
+                core.Dispose();
+                core.Dispose();
+            }));
         }
     }
 }

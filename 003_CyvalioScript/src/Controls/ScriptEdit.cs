@@ -78,6 +78,8 @@ namespace Cyvalio.Script.Controls
 			rtbPanel.Controls.Add(lnCont);
 
 			lnCont.Width = lnContW;
+			// The text starts right of the strip, also when scaling widens it.
+			lnCont.SizeChanged += delegate { rtbPanel.Padding = new Padding(lnCont.Width + 2, 1, 1, 1); };
 			lnCont.Top = 1;
 			lnCont.Left = 1;
 			// Height is taken from the panel before it has been sized, and the bottom anchor keeps
@@ -186,17 +188,17 @@ namespace Cyvalio.Script.Controls
 
         private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            rtb.Paste();
+            Win32.SendMessage(rtb.Handle, (int)Win32.WindowsMessage.PASTE, 0, 0);
         }
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            rtb.Copy();
+            Win32.SendMessage(rtb.Handle, (int)Win32.WindowsMessage.COPY, 0, 0);
         }
 
         private void cutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            rtb.Cut();
+            Win32.SendMessage(rtb.Handle, (int)Win32.WindowsMessage.CUT, 0, 0);
         }
 
         private void contextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
@@ -360,7 +362,8 @@ namespace Cyvalio.Script.Controls
 
             rtb.SetSelection(firstCharIndex, l.Length);
             rtb.SetSelectionBackColor(Color.Maroon);
-            rtb.SetSelectionColor(Color.White);
+            // Mono draws no selection background, so there the line's text itself turns maroon.
+            rtb.SetSelectionColor(Win32.isWindows ? Color.White : Color.Maroon);
             rtb.SetSelection(bkSelectionStart, bkSelectionLength);
 
             rtb.EnableTextRedraw();

@@ -88,7 +88,7 @@ namespace Cyvalio.Script.Utils
 		/// </summary>
 		public struct COLOR_HSV { public float h; public float s; public float b; }
 
-		static readonly bool isWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+		internal static readonly bool isWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
 		[DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "SendMessage")]
 		static extern IntPtr NativeSendMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam);
@@ -128,6 +128,9 @@ namespace Cyvalio.Script.Utils
 				case (int)WindowsMessage.EXSETSEL:
 					CHARRANGE range = (CHARRANGE)Marshal.PtrToStructure(lParam, typeof(CHARRANGE));
 					rtb.Select(range.min, range.max - range.min);
+					// Mono types at the caret in the colour last set there; text typed comes in the fore colour.
+					if (range.max == range.min)
+						rtb.SelectionColor = rtb.ForeColor;
 					break;
 				case (int)WindowsMessage.GETSCROLLPOS:
 					Marshal.StructureToPtr(new POINTAPI(), lParam, false);
@@ -145,6 +148,15 @@ namespace Cyvalio.Script.Utils
 							(int)Marshal.OffsetOf(typeof(CHARFORMAT2), "crBackColor")));
 					if (wParam == (int)RtfCharSelectionFormat.ALL)
 						rtb.Select(start, len);
+					break;
+				case (int)WindowsMessage.CUT:
+				case (int)WindowsMessage.COPY:
+				case (int)WindowsMessage.PASTE:
+					// Sent to the control's own handling; Mono's text box leaves the paste itself to Paste.
+					object[] message = { Message.Create(hWnd, msg, new IntPtr(wParam), lParam) };
+					typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(rtb, message);
+					if (msg == (int)WindowsMessage.PASTE)
+						rtb.Paste();
 					break;
 			}
 			return IntPtr.Zero;
