@@ -90,15 +90,13 @@ namespace GalreNia.PhysX
 			_data = data;
 		}
 
-		public PhysXStream PositionsStream { get; private set; }
 		public PhysXStream NormalsStream { get; private set; }
-		public PhysXStream IndicesStream { get; private set; }
 
 		public unsafe PhysXStream AllocatePositions<T>(int count) where T : struct
 		{
-			PositionsStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
-			_data->verticesPosBegin = PositionsStream.Pointer;
-			return PositionsStream;
+			PhysXStream positions = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_data->verticesPosBegin = positions.Pointer;
+			return positions;
 		}
 
 		public unsafe PhysXStream AllocateNormals<T>(int count) where T : struct
@@ -110,9 +108,9 @@ namespace GalreNia.PhysX
 
 		public unsafe PhysXStream AllocateIndices<T>(int count) where T : struct
 		{
-			IndicesStream = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
-			_data->indicesBegin = IndicesStream.Pointer;
-			return IndicesStream;
+			PhysXStream indices = new PhysXStream(count * Marshal.SizeOf(typeof(T)));
+			_data->indicesBegin = indices.Pointer;
+			return indices;
 		}
 
 		public unsafe int MaximumVertices { get { return _data->maxVertices; } set { _data->maxVertices = value; } }

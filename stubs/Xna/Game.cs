@@ -95,7 +95,6 @@ namespace Microsoft.Xna.Framework
                 PreparingDeviceSettings(this, new PreparingDeviceSettingsEventArgs(information));
             PresentationParameters p = information.PresentationParameters;
             GraphicsDevice = new GraphicsDevice(p.BackBufferWidth, p.BackBufferHeight);
-            GraphicsDevice.presentation = p.Clone();
             GraphicsDevice.reset = delegate { if (DeviceReset != null) DeviceReset(this, EventArgs.Empty); };
             if (DeviceCreated != null)
                 DeviceCreated(this, EventArgs.Empty);

@@ -21,13 +21,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color(byte r, byte g, byte b) { R = r; G = g; B = b; A = 255; }
         public Color(byte r, byte g, byte b, byte a) { R = r; G = g; B = b; A = a; }
 
-        public Color(float r, float g, float b, float a)
-        {
-            R = ToByte(r); G = ToByte(g); B = ToByte(b); A = ToByte(a);
-        }
-
-        static byte ToByte(float v) { return (byte)Math.Round(Math.Max(0, Math.Min(1, v)) * 255); }
-
         public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
 
         public static Color CornflowerBlue { get { return new Color(100, 149, 237); } }
@@ -81,7 +74,6 @@ namespace Microsoft.Xna.Framework.Graphics
     /// </summary>
     public class GraphicsDevice
     {
-        internal PresentationParameters presentation = new PresentationParameters();
         internal Action reset;
 
         internal GraphicsDevice(int width, int height)
@@ -95,7 +87,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public RenderState RenderState { get; private set; }
         public VertexDeclaration VertexDeclaration { get; set; }
         public VertexStream[] Vertices { get; private set; }
-        public PresentationParameters PresentationParameters { get { return presentation; } }
 
         private readonly System.Diagnostics.Stopwatch sinceLastPresent = System.Diagnostics.Stopwatch.StartNew();
 
@@ -119,8 +110,7 @@ namespace Microsoft.Xna.Framework.Graphics
         /// </summary>
         public void Reset(PresentationParameters presentationParameters)
         {
-            presentation = presentationParameters.Clone();
-            Viewport = new Viewport { Width = presentation.BackBufferWidth, Height = presentation.BackBufferHeight };
+            Viewport = new Viewport { Width = presentationParameters.BackBufferWidth, Height = presentationParameters.BackBufferHeight };
             if (reset != null)
                 reset();
         }
@@ -128,8 +118,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public abstract class GraphicsResource : IDisposable
     {
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     public class Texture : GraphicsResource { }
@@ -163,9 +152,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexDeclaration : GraphicsResource
     {
-        public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { Elements = elements; }
-
-        public VertexElement[] Elements { get; private set; }
+        public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { }
     }
 
     public struct VertexPositionColorTexture
@@ -321,10 +308,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        public float Alpha { get { return (float)(Parameters["Alpha"].Value ?? 1f); } set { Parameters["Alpha"].SetValue(value); } }
-        public Vector3 DiffuseColor { get { return (Vector3)(Parameters["DiffuseColor"].Value ?? new Vector3()); } set { Parameters["DiffuseColor"].SetValue(value); } }
-        public Vector3 AmbientLightColor { get { return (Vector3)(Parameters["AmbientLightColor"].Value ?? new Vector3()); } set { Parameters["AmbientLightColor"].SetValue(value); } }
-        public bool LightingEnabled { get { return Parameters["LightingEnabled"].GetValueBoolean(); } set { Parameters["LightingEnabled"].SetValue(value); } }
+        public float Alpha { set { Parameters["Alpha"].SetValue(value); } }
+        public Vector3 DiffuseColor { set { Parameters["DiffuseColor"].SetValue(value); } }
+        public Vector3 AmbientLightColor { set { Parameters["AmbientLightColor"].SetValue(value); } }
+        public bool LightingEnabled { set { Parameters["LightingEnabled"].SetValue(value); } }
     }
 
     public struct BoundingSphere
