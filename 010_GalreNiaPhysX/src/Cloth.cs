@@ -51,30 +51,15 @@ namespace GalreNia.PhysX
 	/// <summary>
 	/// A cooked cloth mesh, made by Core.CreateClothMesh.
 	/// </summary>
-	public class ClothMesh : IDisposable
+	public class ClothMesh : CookedMesh
 	{
-		private readonly Core _core;
-		private unsafe NxClothMesh* _mesh;
-
-		internal unsafe ClothMesh(Core core, NxClothMesh* mesh)
+		internal unsafe ClothMesh(Core core, NxClothMesh* mesh) : base(core, mesh)
 		{
-			_core = core;
-			_mesh = mesh;
 		}
 
 		internal unsafe NxClothMesh* UnmanagedPointer
 		{
-			get { return _mesh; }
-		}
-
-		public unsafe void Dispose()
-		{
-			if (_mesh != null)
-			{
-				NxClothMesh* mesh = _mesh;
-				_mesh = null;
-				NativeMethods.NxPhysicsSDK_releaseMesh(_core.UnmanagedPointer, mesh);
-			}
+			get { return (NxClothMesh*)Mesh; }
 		}
 	}
 

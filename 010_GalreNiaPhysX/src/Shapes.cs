@@ -178,20 +178,20 @@ namespace GalreNia.PhysX
 	}
 
 	/// <summary>
-	/// A cooked triangle mesh, made by Core.CreateTriangleMesh.
+	/// A cooked mesh that its core made from a stream; disposing it releases it in the core.
 	/// </summary>
-	public class TriangleMesh : IDisposable
+	public abstract class CookedMesh : IDisposable
 	{
 		private readonly Core _core;
-		private unsafe NxTriangleMesh* _mesh;
+		private unsafe void* _mesh;
 
-		internal unsafe TriangleMesh(Core core, NxTriangleMesh* mesh)
+		internal unsafe CookedMesh(Core core, void* mesh)
 		{
 			_core = core;
 			_mesh = mesh;
 		}
 
-		internal unsafe NxTriangleMesh* UnmanagedPointer
+		internal unsafe void* Mesh
 		{
 			get { return _mesh; }
 		}
@@ -200,7 +200,7 @@ namespace GalreNia.PhysX
 		{
 			if (_mesh != null)
 			{
-				NxTriangleMesh* mesh = _mesh;
+				void* mesh = _mesh;
 				_mesh = null;
 				NativeMethods.NxPhysicsSDK_releaseMesh(_core.UnmanagedPointer, mesh);
 			}
@@ -208,32 +208,32 @@ namespace GalreNia.PhysX
 	}
 
 	/// <summary>
+	/// A cooked triangle mesh, made by Core.CreateTriangleMesh.
+	/// </summary>
+	public class TriangleMesh : CookedMesh
+	{
+		internal unsafe TriangleMesh(Core core, NxTriangleMesh* mesh) : base(core, mesh)
+		{
+		}
+
+		internal unsafe NxTriangleMesh* UnmanagedPointer
+		{
+			get { return (NxTriangleMesh*)Mesh; }
+		}
+	}
+
+	/// <summary>
 	/// A cooked convex mesh, made by Core.CreateConvexMesh.
 	/// </summary>
-	public class ConvexMesh : IDisposable
+	public class ConvexMesh : CookedMesh
 	{
-		private readonly Core _core;
-		private unsafe NxConvexMesh* _mesh;
-
-		internal unsafe ConvexMesh(Core core, NxConvexMesh* mesh)
+		internal unsafe ConvexMesh(Core core, NxConvexMesh* mesh) : base(core, mesh)
 		{
-			_core = core;
-			_mesh = mesh;
 		}
 
 		internal unsafe NxConvexMesh* UnmanagedPointer
 		{
-			get { return _mesh; }
-		}
-
-		public unsafe void Dispose()
-		{
-			if (_mesh != null)
-			{
-				NxConvexMesh* mesh = _mesh;
-				_mesh = null;
-				NativeMethods.NxPhysicsSDK_releaseMesh(_core.UnmanagedPointer, mesh);
-			}
+			get { return (NxConvexMesh*)Mesh; }
 		}
 	}
 }

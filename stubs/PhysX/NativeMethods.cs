@@ -276,7 +276,7 @@ public static unsafe partial class NativeMethods
     public static void NxActor_setLinearVelocity(NxActor* actor, NxVec3 velocity) { Heap.State<ActorState>(actor).Velocity = velocity; }
     public static void NxActor_setLinearMomentum(NxActor* actor, NxVec3 momentum) { Heap.State<ActorState>(actor).AddVelocity(momentum, 1 / Heap.State<ActorState>(actor).Mass, true); }
     public static void NxActor_setAngularVelocity(NxActor* actor, NxVec3 velocity) { Heap.State<ActorState>(actor).AngularVelocity = velocity; }
-    public static void NxActor_setAngularMomentum(NxActor* actor, NxVec3 momentum) { Heap.State<ActorState>(actor).AngularVelocity = momentum; }
+    public static void NxActor_setAngularMomentum(NxActor* actor, NxVec3 momentum) { ActorState a = Heap.State<ActorState>(actor); a.AngularVelocity = ActorState.Add(new NxVec3(), momentum, 1 / a.Mass); }
 
     /// <summary>
     /// NX_FORCE (0) and NX_ACCELERATION (5) act over the next step; NX_IMPULSE (1) and NX_VELOCITY_CHANGE (2)

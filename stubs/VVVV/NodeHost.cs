@@ -216,7 +216,7 @@ namespace VVVV.Hosting
         public Patch() { Device = new SlimDX.Direct3D9.Device(); }
 
         public double Time { get; private set; }
-        public double FrameTime = 1 / 60.0;
+        private const double FrameTime = 1 / 60.0;
         internal SlimDX.Direct3D9.Device Device { get; private set; }
 
         public NodeHost Add(Type nodeType)

@@ -120,10 +120,5 @@ namespace TurboEngine.Engine.Materials
             get { return pSpecular; }
             set { pSpecular = value; Changed(); }
         }
-
-        public override string ToString()
-        {
-            return pName;
-        }
     }
 }

@@ -7,7 +7,7 @@ namespace TurboEngine.Engine.Materials
 {
     /// <summary>
     /// The engine's materials, saved inside &lt;materials&gt; as one &lt;material&gt; each; Changed tells of every
-    /// addition, removal and edit.
+    /// edit of a material.
     /// </summary>
     public class EngineMaterialCollection : CollectionBase
     {
@@ -23,31 +23,6 @@ namespace TurboEngine.Engine.Materials
         internal void OnChanged()
         {
             if (Changed != null) Changed(this, EventArgs.Empty);
-        }
-
-        public EngineMaterial this[int index]
-        {
-            get { return (EngineMaterial)List[index]; }
-        }
-
-        public int Add(EngineMaterial material)
-        {
-            return List.Add(material);
-        }
-
-        public void Remove(EngineMaterial material)
-        {
-            List.Remove(material);
-        }
-
-        protected override void OnInsertComplete(int index, object value)
-        {
-            OnChanged();
-        }
-
-        protected override void OnRemoveComplete(int index, object value)
-        {
-            OnChanged();
         }
 
         /// <summary>
