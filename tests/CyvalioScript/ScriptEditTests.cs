@@ -143,7 +143,9 @@ namespace Tests.CyvalioScript
         [Fact]
         public void MenuCopiesAndPastesPlainText()
         {
-            ScriptEdit edit = NewEdit("var a;");
+            ScriptEdit edit = NewEdit("");
+            edit.ScriptPatterns.Add(new ScriptPattern("\\b(\\d+)\\b", Color.Red));
+            edit.Text = "var a = 6;\nvar b = 7;\nvar c;";
             RichTextBoxEx box = Box(edit);
             box.Select(0, 3);
             ToolStripItemCollection items = box.ContextMenuStrip.Items;
@@ -151,11 +153,29 @@ namespace Tests.CyvalioScript
             Assert.False(Clipboard.ContainsText(TextDataFormat.Rtf));
             box.Select(box.TextLength, 0);
             items[2].PerformClick();
-            Assert.Equal("var a;var", edit.Text);
-            box.Select(7, 1);
+            Assert.Equal("var a = 6;\nvar b = 7;\nvar c;var", edit.Text);
+            box.Select(28, 1);
             Assert.Equal(edit.Font.Size, box.SelectionFont.Size);
             items[4].PerformClick();
             Assert.Equal(edit.Text.Length, box.SelectionLength);
+            items[1].PerformClick();
+            Assert.Equal(edit.Text, Clipboard.GetText());
+
+            // A selection over two lines is copied and cut as it is, and pasted back in the editor's colours.
+            box.Select(11, 14);
+            items[1].PerformClick();
+            Assert.Equal("var b = 7;\nvar", Clipboard.GetText());
+            Clipboard.Clear();
+            items[0].PerformClick();
+            Assert.Equal("var b = 7;\nvar", Clipboard.GetText());
+            Assert.Equal("var a = 6;\n c;var", edit.Text);
+            Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 8).ToArgb());
+            box.Select(11, 0);
+            items[2].PerformClick();
+            Assert.Equal("var a = 6;\nvar b = 7;\nvar c;var", edit.Text);
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 11).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 19).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 20).ToArgb());
         }
 
         [Fact]

@@ -134,20 +134,26 @@ namespace Tests.GalreNiaPhysX
         }
 
         [Fact]
-        public void DisposedWrappersFreeTheirNativeObjectOnce()
+        public unsafe void DisposedWrappersFreeTheirNativeObjectOnce()
         {
             CoreDescription description = new CoreDescription();
             HeightFieldDescription heightField = new HeightFieldDescription();
             Scene scene = core.CreateScene(new SceneDescription());
             Actor actor = CreateActor(scene, Box(1), 1, 0);
-            // The native stand-in refuses a second free of the same pointer, as the native heap would crash on it.
-            Assert.Null(Record.Exception(() =>
+            IDisposable[] wrappers = { description, heightField, actor, scene, core };
+            IntPtr[] natives = { (IntPtr)description.UnmanagedPointer, (IntPtr)heightField.UnmanagedPointer,
+                (IntPtr)actor.UnmanagedPointer, (IntPtr)scene.UnmanagedPointer, (IntPtr)core.UnmanagedPointer };
+            // The native stand-in refuses a second free of the same pointer, as the native heap would crash on it:
+            // freeing the wrapper's pointer again fails only when the first Dispose freed it, and a second Dispose
+            // frees nothing.
+            for (int i = 0; i < wrappers.Length; i++)
             {
-                foreach (IDisposable wrapper in new IDisposable[] { description, heightField, actor, scene, actor, scene, description, heightField })
-                    wrapper.Dispose();
-                core.Dispose();
-                core.Dispose();
-            }));
+                wrappers[i].Dispose();
+                Assert.Throws<AccessViolationException>(() => Free(natives[i]));
+                wrappers[i].Dispose();
+            }
         }
+
+        static unsafe void Free(IntPtr native) { NativeMethods.delete((void*)native); }
     }
 }

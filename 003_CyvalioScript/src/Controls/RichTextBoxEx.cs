@@ -324,6 +324,16 @@ namespace Cyvalio.Script.Controls
         }
 
         /// <summary>
+        /// Selection length in characters of Text; Mono's own count takes each line break in the
+        /// selection as two.
+        /// </summary>
+        public override int SelectionLength
+        {
+            get { return Win32.isWindows ? base.SelectionLength : this.SelectedText.Length; }
+            set { base.SelectionLength = value; }
+        }
+
+        /// <summary>
         /// Event is raised when the Text property value changes.
         /// </summary>
         /// <param name="e">An EventArgs that contains the event data.</param>
@@ -370,6 +380,7 @@ namespace Cyvalio.Script.Controls
                             this.Text.Substring(
                             this.SelectionStart, this.SelectionLength),
                             TextDataFormat.Text);
+                    OnBeforeTextChange();
                     // Runs even with an empty selection; then it inserts nothing.
                     this.SelectedText = "";
                     return;
@@ -381,6 +392,7 @@ namespace Cyvalio.Script.Controls
                             TextDataFormat.Text);
                     return;
                 case (int)Win32.WindowsMessage.PASTE:
+                    OnBeforeTextChange();
                     // RTF on the clipboard is swapped for its plain text before the base paste
                     // runs, so pasted text carries no formatting.
                     if (Clipboard.ContainsText(TextDataFormat.Rtf))

@@ -569,9 +569,10 @@ namespace Cyvalio.Script.Controls
         }
         private void OnRtfSelectionChanged(object sender, EventArgs e)
         {
-            // Skipped while the text box changes the selection for colouring, so the saved user
-            // selection is not overwritten.
-            if (rtb.pDisableUpdate)
+            // Skipped while the text box changes the selection for colouring, or moves the caret
+            // in an edit whose text change is still to come, so the saved user selection is not
+            // overwritten.
+            if (rtb.pDisableUpdate || rtb.TextLength != scrTextRegs.ScriptText.Length)
             {
                 return;
             }

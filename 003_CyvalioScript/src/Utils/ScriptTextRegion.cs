@@ -70,8 +70,9 @@ namespace Cyvalio.Script.Utils
     
 		public void RemoveAt(int index) { RemoveAt(index, 0); }
 		/// <summary>
-		/// ndc is the change in text length from the edit; regions ending before the old caret grow
-		/// by it, the others move by it.
+		/// ndc is the change in text length from the edit, which replaced the selection saved
+		/// before it: positions before the selection stay, those after it move by ndc, those inside
+		/// it go to its start.
 		/// </summary>
 		public void RemoveAt(int index, int ndc)
 		{
@@ -79,22 +80,18 @@ namespace Cyvalio.Script.Utils
 			indsSortedList.Remove(str.pStartPos);
 
 			/* update start pos */
-			if (scrTextRegs.pScrEd.prevSelStart - ndc > str.pStartPos)
-			{
-				if (ndc > 0)
-					str.pLength += ndc;
-			}
-			else 
-			{
-				if (ndc > 0)
-					str.pStartPos += ndc;
-			}
+			int selStart = scrTextRegs.pScrEd.prevSelStart, selEnd = selStart + scrTextRegs.pScrEd.prevSelLen;
+			Func<int, int> moved = pos => pos < selStart ? pos : (pos >= selEnd ? pos + ndc : selStart);
+			int end = moved(str.pStartPos + str.pLength);
+			str.pStartPos = moved(str.pStartPos);
+			str.pLength = end - str.pStartPos;
 
 			List.Remove(str);
 
 			str.pColl = null;
 			// Removing a region paints its text back in the editor's fore colour.
-			str.SetColorOnRtf(scrTextRegs.pScrEd.rtb, scrTextRegs.pScrEd.ForeColor, false, true, false);
+			if (str.pLength > 0)
+				str.SetColorOnRtf(scrTextRegs.pScrEd.rtb, scrTextRegs.pScrEd.ForeColor, false, true, false);
 
 			for (int i = index; i < List.Count; i++)
 			{
@@ -376,6 +373,10 @@ namespace Cyvalio.Script.Utils
 				else 
 					ssl -= ssp;
 
+				// The text from the region before the edit to the one after it goes back to the fore
+				// colour, as the edited text takes the colour beside it; the rescan colours its matches.
+				new ScriptTextRegion(null, ssp, stra == null ? ssl : ssl - 1).SetColorOnRtf(pScrEd.rtb, pScrEd.ForeColor, false);
+
 				// Four characters of margin on each side, clamped to the text, let patterns that
 				// cross the edited span match again.
 				ssp -= 4;
@@ -396,8 +397,10 @@ namespace Cyvalio.Script.Utils
 				for (int i = 0; i < cnt; i++)
 					pTextRegs.RemoveAt(bind, ndc);
 
-				for (int i = bind; i < pTextRegs.Count; i++)
+				for (int j = bind; j < pTextRegs.Count; j++)
 				{
+					// After an insertion the last region moves first, so none lands on one not yet moved.
+					int i = ndc > 0 ? pTextRegs.Count - 1 + bind - j : j;
 					ScriptTextRegion str = pTextRegs[i, true];
 					pTextRegs.indsSortedList.Remove(str.pStartPos);
 
