@@ -128,6 +128,8 @@ namespace Microsoft.Xna.Framework
             Content = new Content.ContentManager();
             Components = new GameComponentCollection();
             Services = new GameServiceContainer();
+            // The keyboard state follows the key messages from the start, as XNA's does.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Keyboard).TypeHandle);
         }
 
         public TimeSpan TargetElapsedTime { get; set; }

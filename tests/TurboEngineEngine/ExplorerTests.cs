@@ -113,6 +113,38 @@ namespace Tests.TurboEngineEngine
             Assert.Equal(2.5f, container.Transform.pTransformMatrix.M42);
         }
 
+        [Fact]
+        public void MiddleDragOnATransformFieldChangesItUntilTheRelease()
+        {
+            Menu(scene, "createContainerToolStripMenuItem_Click");
+            Container container = (Container)scene.Children[0];
+            tree.SelectedNode = Node(container);
+            Control translation = (Control)typeof(TransformEditUserControl).GetField("translationVectorEditControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field("teUserControl"));
+            NumericUpDown y = Controls(translation).OfType<NumericUpDown>().ElementAt(1);
+            // Mono sends the press, the moves and the release to the text box, which keeps the mouse.
+            Control text = y.Controls.OfType<TextBox>().Single();
+            System.Drawing.Point press = text.PointToScreen(new System.Drawing.Point(4, text.Height / 2));
+            Send(text, press, 0x207, 0x10);
+            for (int i = 0; i < 28; i++)
+            {
+                Send(text, new System.Drawing.Point(press.X, press.Y - 5), 0x200, 0x10);
+                Assert.Equal(press, Cursor.Position);
+            }
+            Assert.Equal(0.7f, container.Transform.pTransformMatrix.M42, 3);
+            Send(text, new System.Drawing.Point(press.X, press.Y - 300), 0x208, 0);
+            Send(y, new System.Drawing.Point(press.X, press.Y - 350), 0x2A3, 0);
+            Assert.Equal(0.7f, container.Transform.pTransformMatrix.M42, 3);
+        }
+
+        // The pointer goes to the screen point, and the control gets the mouse message there.
+        static void Send(Control c, System.Drawing.Point screen, int msg, int buttons)
+        {
+            Cursor.Position = screen;
+            System.Drawing.Point p = c.PointToClient(screen);
+            typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(c, new object[] { Message.Create(c.Handle, msg, new IntPtr(buttons), new IntPtr(((p.Y & 0xffff) << 16) | (p.X & 0xffff))) });
+        }
+
         static Control[] Controls(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x))).ToArray(); }
 
         [Fact]

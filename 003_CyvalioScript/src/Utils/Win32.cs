@@ -176,7 +176,9 @@ namespace Cyvalio.Script.Utils
 		{
 			if (isWindows)
 				return NativeSetCursorPos(x, y);
-			Cursor.Position = new Point(x, y);
+			// Mono reports every warp as a mouse move, even to the point where the pointer already is.
+			if (Cursor.Position != new Point(x, y))
+				Cursor.Position = new Point(x, y);
 			return true;
 		}
 

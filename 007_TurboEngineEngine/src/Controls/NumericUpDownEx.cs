@@ -17,6 +17,14 @@ namespace TurboEngine.Engine.Controls
         private decimal mdValue;
         private int cdiff = 0;
 
+        public NumericUpDownEx()
+        {
+            // The text box and the buttons keep the mouse while the middle button is held, so
+            // their moves are handed on here with the point on this control.
+            foreach (Control c in this.Controls)
+                c.MouseMove += delegate(object sender, MouseEventArgs e) { OnMouseMove(new MouseEventArgs(e.Button, e.Clicks, e.X + ((Control)sender).Left, e.Y + ((Control)sender).Top, e.Delta)); };
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
@@ -78,8 +86,7 @@ namespace TurboEngine.Engine.Controls
         {
             base.OnMouseUp(mevent);
 
-            Control cc = this.GetChildAtPoint(mevent.Location);
-            if (cc != null && scrolling)
+            if (scrolling)
             {
                 scrolling = false;
                 Cursor.Show();
