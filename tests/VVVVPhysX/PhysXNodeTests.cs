@@ -131,6 +131,19 @@ namespace Tests.VVVVPhysX
         }
 
         [Fact]
+        public void GroundPlaneSwitchedOnRebuildsTheSceneWithEveryNode()
+        {
+            // The second box falls beside the floor until the ground plane holds it.
+            NodeHost boxes = Boxes(0, 5, 20, 5);
+            Frames(10);
+            scene.Pin<Pin<bool>>("GroundPlane")[0] = true;
+            Frames(200);
+            Assert.Equal(1.5f, Height(boxes, 0), 3);
+            Assert.Equal(0.5f, Height(boxes, 1), 3);
+            Assert.Equal(0f, Velocity(boxes, 1).Y);
+        }
+
+        [Fact]
         public void ConvexMeshWithoutIndicesCreatesNoActors()
         {
             NodeHost boxes = patch.Add(typeof(ConvexMesh));
@@ -222,6 +235,9 @@ namespace Tests.VVVVPhysX
             NodeHost cloth = Mesh(typeof(Cloth), Enumerable.Range(0, 6).Select(i => new Vector3(i / 2, 3, (i % 2) * 0.5f - 0.25f)).ToArray(), new[] { 0, 1, 3, 0, 3, 2, 2, 3, 5, 2, 5, 4 }, 0, 0);
             cloth.Pin<Pin<ClothFlag>>("Flag")[0] = ClothFlag.Gravity;
             patch.Connect(gate, "Actors", cloth, "AttachActors");
+            Frames(30);
+            // The rebuilt scene gives the box new actors, which the cloth attaches to.
+            scene.Pin<Pin<Vector3>>("Gravity")[0] = new Vector3(0, -6, 0);
             Frames(120);
             BinaryReader vertices = new BinaryReader(cloth.Mesh.LockVertexBuffer(LockFlags.None));
             float[] heights = Enumerable.Range(0, 6).Select(i => { vertices.ReadSingle(); float y = vertices.ReadSingle(); vertices.ReadSingle(); return y; }).ToArray();

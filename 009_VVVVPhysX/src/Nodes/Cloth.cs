@@ -290,10 +290,11 @@ namespace VVVV.PhysX.Nodes
 
                     cloth = scene.phScene.CreateCloth(clothDesc);
 
-                // Attaches to the first shape of each actor only; null slices are skipped.
+                // Attaches to the first shape of each actor only; null slices and actors of a
+                // released scene are skipped.
                 foreach (PhActor actor in attachActors)
                 {
-                    if (actor != null)
+                    if (actor != null && !actor.pActor.IsDisposed)
                     {
                         cloth.AttachToShape(actor.pActor.Shapes[0], ClothAttachmentFlag.None);
                     }
@@ -487,13 +488,13 @@ namespace VVVV.PhysX.Nodes
         public void Evaluate(int SpreadMax)
         {
             bool reset = false;
-            // A changed actor count detaches every old actor and attaches the new list, then
-            // forces a reset; a change of actors with the same count is not picked up here.
-            if (inAttachActors.SliceCount != attachActors.Length)
+            // Changed actors detach every old actor still in a scene and attach the new list, then
+            // force a reset.
+            if (inAttachActors.SliceCount != attachActors.Length || !attachActors.SequenceEqual(inAttachActors))
             {
                 foreach (PhActor pa in attachActors)
                 {
-                    if (pa != null)
+                    if (pa != null && !pa.pActor.IsDisposed)
                     {
                         cloth.DetachFromShape(pa.pActor.Shapes[0]);
                         reset = true;

@@ -206,11 +206,12 @@ namespace VVVV.PhysX.Nodes
                         item.OnSimulateDone();
                 }
 
-                // Gravity is only applied when the scene is built, so a change rebuilds the engine
-                // scene and re-creates every object in it.
-                if (inGravity[0] != gravity)
+                // Gravity and the ground plane are only applied when the scene is built, so a change
+                // rebuilds the engine scene and re-creates every object in it.
+                if (inGravity[0] != gravity || pGroundPlane != inGroundPlane[0])
                 {
                     gravity = inGravity[0];
+                    pGroundPlane = inGroundPlane[0];
                     // Keeps the contact and trigger reports alive across the rebuild so registered
                     // pairs are not lost.
                     PhRelease(false);
@@ -237,8 +238,7 @@ namespace VVVV.PhysX.Nodes
                     }
                 }
             }
-            // A ground plane change rebuilds the scene but does not re-create the registered
-            // objects.
+            // Before the scene is built, a ground plane change builds it with the new setting.
             if (pGroundPlane != inGroundPlane[0])
             {
                 pGroundPlane = inGroundPlane[0];
