@@ -1,7 +1,8 @@
 // Stand-in for the NXU stream library of the PhysX SDK 2.8: a collection keeps what is added to it (parameters, the
 // core, scenes with their actors, bodies and shapes, meshes, group flags and the other objects with their user
 // properties and ids); it is saved to a file in the stand-in's own plain form for each file type (lines of tab-separated
-// fields, written as binary strings or as XML records), loaded back, and instantiated into a new or a given scene.
+// fields, a backslash escaping tabs, line breaks and itself in a field, written as binary strings or as XML records),
+// loaded back, and instantiated into a new or a given scene.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,9 +41,10 @@ internal class CollectionState
     /// </summary>
     public static ActorState Snapshot(ActorState a)
     {
-        ActorState copy = new ActorState { Dynamic = a.Dynamic, Mass = a.Mass, Flags = a.Flags, BodyFlags = a.BodyFlags, Pose = a.Pose, Velocity = a.Velocity };
+        ActorState copy = new ActorState { Dynamic = a.Dynamic, Mass = a.Mass, Flags = a.Flags, BodyFlags = a.BodyFlags, Pose = a.Pose, Velocity = a.Velocity, AngularVelocity = a.AngularVelocity };
         foreach (ShapeState s in a.Shapes)
-            copy.Shapes.Add(new ShapeState { Type = s.Type, Flags = s.Flags, LocalPose = s.LocalPose, Mesh = s.Mesh });
+            copy.Shapes.Add(new ShapeState { Type = s.Type, Flags = s.Flags, LocalPose = s.LocalPose, Mesh = s.Mesh,
+                Radius = s.Radius, SuspensionTravel = s.SuspensionTravel, MotorTorque = s.MotorTorque, BrakeTorque = s.BrakeTorque });
         return copy;
     }
 
@@ -69,6 +71,13 @@ internal class CollectionState
 
     public const string Null = "\u2400";
 
+    public static string Escape(string v) { return v.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n"); }
+
+    public static string Unescape(string v)
+    {
+        return System.Text.RegularExpressions.Regex.Replace(v, @"\\(.)", m => m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value);
+    }
+
     /// <summary>
     /// The collection as records of fields; a null string is written as Null.
     /// </summary>
@@ -85,9 +94,10 @@ internal class CollectionState
             foreach (Tuple<string, string, ActorState> actor in scene.Actors)
             {
                 ActorState a = actor.Item3;
-                lines.Add(new[] { "actor", actor.Item1 ?? Null, actor.Item2 ?? Null, a.Dynamic ? "1" : "0", F(a.Mass), a.Flags.ToString(), a.BodyFlags.ToString(), Pose(a.Pose), Vec(a.Velocity) });
+                lines.Add(new[] { "actor", actor.Item1 ?? Null, actor.Item2 ?? Null, a.Dynamic ? "1" : "0", F(a.Mass), a.Flags.ToString(), a.BodyFlags.ToString(), Pose(a.Pose), Vec(a.Velocity), Vec(a.AngularVelocity) });
                 foreach (ShapeState s in a.Shapes)
-                    lines.Add(new[] { "shape", ((int)s.Type).ToString(), s.Flags.ToString(), Pose(s.LocalPose), Floats(s.Mesh.Points), string.Join(" ", s.Mesh.Triangles) });
+                    lines.Add(new[] { "shape", ((int)s.Type).ToString(), s.Flags.ToString(), Pose(s.LocalPose), Floats(s.Mesh.Points), string.Join(" ", s.Mesh.Triangles),
+                        Floats(new[] { s.Radius, s.SuspensionTravel, s.MotorTorque, s.BrakeTorque }) });
             }
         }
         lines.AddRange(Records);
@@ -107,12 +117,14 @@ internal class CollectionState
                 case "core": c.HasCore = true; break;
                 case "scene": c.Scenes.Add(c.Current = new CollectionScene { Name = l[1], UserProperties = s(2), Gravity = Vec(l[3]), GroundPlane = l[4] == "1" }); break;
                 case "actor":
-                    actor = new ActorState { Dynamic = l[3] == "1", Mass = F(l[4]), Flags = uint.Parse(l[5]), BodyFlags = uint.Parse(l[6]), Pose = Pose(l[7]), Velocity = Vec(l[8]) };
+                    actor = new ActorState { Dynamic = l[3] == "1", Mass = F(l[4]), Flags = uint.Parse(l[5]), BodyFlags = uint.Parse(l[6]), Pose = Pose(l[7]), Velocity = Vec(l[8]), AngularVelocity = Vec(l[9]) };
                     c.Current.Actors.Add(Tuple.Create(s(1), s(2), actor));
                     break;
                 case "shape":
+                    float[] wheel = Floats(l[6]);
                     actor.Shapes.Add(new ShapeState { Type = (NxShapeType)int.Parse(l[1]), Flags = uint.Parse(l[2]), LocalPose = Pose(l[3]),
-                        Mesh = new MeshState { Points = Floats(l[4]), Triangles = l[5].Length == 0 ? new int[0] : l[5].Split(' ').Select(int.Parse).ToArray() } });
+                        Mesh = new MeshState { Points = Floats(l[4]), Triangles = l[5].Length == 0 ? new int[0] : l[5].Split(' ').Select(int.Parse).ToArray() },
+                        Radius = wheel[0], SuspensionTravel = wheel[1], MotorTorque = wheel[2], BrakeTorque = wheel[3] });
                     break;
                 default: c.Records.Add(l); break;
             }
@@ -154,7 +166,7 @@ public static unsafe class NxuStream
                     BinaryWriter writer = new BinaryWriter(file);
                     writer.Write(Magic);
                     foreach (string[] record in collection.ToRecords())
-                        writer.Write(string.Join("\t", record));
+                        writer.Write(string.Join("\t", record.Select(CollectionState.Escape)));
                     writer.Flush();
                 }
                 else
@@ -163,7 +175,7 @@ public static unsafe class NxuStream
                         writer.WriteStartElement(type == NXU_FileType.FT_XML ? "NXUSTREAM" : "COLLADA");
                         writer.WriteAttributeString("source", Magic);
                         foreach (string[] record in collection.ToRecords())
-                            writer.WriteElementString("record", string.Join("\t", record));
+                            writer.WriteElementString("record", string.Join("\t", record.Select(CollectionState.Escape)));
                         writer.WriteEndElement();
                     }
             }
@@ -193,7 +205,7 @@ public static unsafe class NxuStream
                     if (reader.ReadString() != Magic)
                         throw new InvalidDataException("not a binary collection");
                     while (stream.Position < stream.Length)
-                        records.Add(reader.ReadString().Split('\t'));
+                        records.Add(reader.ReadString().Split('\t').Select(CollectionState.Unescape).ToArray());
                 }
                 else
                 {
@@ -202,7 +214,7 @@ public static unsafe class NxuStream
                     if (xml.DocumentElement.Name != (type == NXU_FileType.FT_XML ? "NXUSTREAM" : "COLLADA") || xml.DocumentElement.GetAttribute("source") != Magic)
                         throw new InvalidDataException("not a collection of this type");
                     foreach (XmlNode record in xml.DocumentElement.ChildNodes)
-                        records.Add(record.InnerText.Split('\t'));
+                        records.Add(record.InnerText.Split('\t').Select(CollectionState.Unescape).ToArray());
                 }
             }
             return Heap.New<NxuPhysicsCollection>(CollectionState.FromRecords(records));

@@ -69,19 +69,36 @@ namespace Tests.GalreNiaPhysX
         {
             Box(0, 3, 1);
             Box(5, 2, 0);
-            using (PhysicsCollection collection = Utilities.ExtractCollectionFromScene(scene))
-                Assert.True(Utilities.SaveCollection(collection, file, UtilitiesFileType.Xml));
-
-            using (PhysicsCollection loaded = Utilities.LoadCollection(file, UtilitiesFileType.Xml))
-            using (Scene copy = core.CreateScene(new SceneDescription { Gravity = new Vector3(0, -10, 0), GroundPlaneEnabled = true }))
+            // A body on a wheel, which its motor drives along z.
+            Actor car = Box(-5, 0.5f, 2);
+            ((WheelShape)car.CreateShape(new WheelShapeDescription { Radius = 0.5f })).MotorTorque = 1;
+            List<float> driven = new List<float>();
+            foreach (UtilitiesFileType type in new[] { UtilitiesFileType.Binary, UtilitiesFileType.Xml, UtilitiesFileType.Collada })
             {
-                Assert.True(loaded.InstantiateCollection(core, copy));
-                Assert.Equal(new[] { 3f, 2f }, copy.Actors.Select(a => a.GlobalPose.M42));
-                Assert.Equal(new[] { 0f, 5f }, copy.Actors.Select(a => a.GlobalPose.M41));
-                // The body falls and rests on its box shape's bottom; the static box stays.
-                Step(copy, 120);
-                Assert.Equal(new[] { 0.5f, 2f }, copy.Actors.Select(a => a.GlobalPose.M42));
+                using (Scene empty = core.CreateScene(new SceneDescription()))
+                using (PhysicsCollection collection = Utilities.ExtractCollectionFromScene(scene))
+                {
+                    Assert.True(collection.AddScene(empty, "team=red\thp=3", "tabbed\tscene"));
+                    Assert.True(Utilities.SaveCollection(collection, file, type));
+                }
+
+                using (PhysicsCollection loaded = Utilities.LoadCollection(file, type))
+                using (Scene copy = core.CreateScene(new SceneDescription { Gravity = new Vector3(0, -10, 0), GroundPlaneEnabled = true }))
+                {
+                    Assert.Equal("tabbed\tscene", loaded.GetSceneName(1));
+                    Assert.Equal("3", loaded.GetKeyValue("team=red\thp=3", "hp"));
+                    Assert.True(loaded.InstantiateCollection(core, copy));
+                    Assert.Equal(new[] { 3f, 2f, 0.5f }, copy.Actors.Select(a => a.GlobalPose.M42));
+                    Assert.Equal(new[] { 0f, 5f, -5f }, copy.Actors.Select(a => a.GlobalPose.M41));
+                    // The body falls and rests on its box shape's bottom; the static box stays.
+                    Step(copy, 120);
+                    Assert.Equal(new[] { 0.5f, 2f, 0.5f }, copy.Actors.Select(a => a.GlobalPose.M42));
+                    driven.Add(copy.Actors[2].GlobalPose.M43);
+                }
             }
+            Step(scene, 120);
+            Assert.True(car.GlobalPose.M43 > 1);
+            Assert.Equal(new[] { car.GlobalPose.M43, car.GlobalPose.M43, car.GlobalPose.M43 }, driven);
         }
 
         [Fact]
