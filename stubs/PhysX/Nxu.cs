@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 using NXU;
 
@@ -72,11 +73,6 @@ internal class CollectionState
     public const string Null = "\u2400";
 
     public static string Escape(string v) { return v.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n"); }
-
-    public static string Unescape(string v)
-    {
-        return System.Text.RegularExpressions.Regex.Replace(v, @"\\(.)", m => m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value);
-    }
 
     /// <summary>
     /// The collection as records of fields; a null string is written as Null.
@@ -205,7 +201,7 @@ public static unsafe class NxuStream
                     if (reader.ReadString() != Magic)
                         throw new InvalidDataException("not a binary collection");
                     while (stream.Position < stream.Length)
-                        records.Add(reader.ReadString().Split('\t').Select(CollectionState.Unescape).ToArray());
+                        records.Add(reader.ReadString().Split('\t').Select(Regex.Unescape).ToArray());
                 }
                 else
                 {
@@ -214,7 +210,7 @@ public static unsafe class NxuStream
                     if (xml.DocumentElement.Name != (type == NXU_FileType.FT_XML ? "NXUSTREAM" : "COLLADA") || xml.DocumentElement.GetAttribute("source") != Magic)
                         throw new InvalidDataException("not a collection of this type");
                     foreach (XmlNode record in xml.DocumentElement.ChildNodes)
-                        records.Add(record.InnerText.Split('\t').Select(CollectionState.Unescape).ToArray());
+                        records.Add(record.InnerText.Split('\t').Select(Regex.Unescape).ToArray());
                 }
             }
             return Heap.New<NxuPhysicsCollection>(CollectionState.FromRecords(records));
