@@ -135,6 +135,13 @@ namespace Tests.VVVVPhysX
         {
             // The second box falls beside the floor until the ground plane holds it.
             NodeHost boxes = Boxes(0, 5, 20, 5);
+            // Meshes whose Mesh pins are not linked yet have no shape to re-create.
+            foreach (System.Type type in new[] { typeof(ConvexMesh), typeof(PolyMesh) })
+            {
+                NodeHost empty = patch.Add(type);
+                Set(empty.Pin<Pin<Matrix>>("Transform"), At(0, 8));
+                patch.Connect(scene, "Scene", empty, "Scene");
+            }
             Frames(10);
             scene.Pin<Pin<bool>>("GroundPlane")[0] = true;
             Frames(200);
@@ -253,6 +260,14 @@ namespace Tests.VVVVPhysX
             Frames(3);
             Assert.Contains(scene.Logger.Lines, l => l.StartsWith("Error: createMesh"));
             Assert.Contains(scene.Logger.Lines, l => l.StartsWith("Error: NxScene::createCloth"));
+
+            // Its attach pin goes from one live actor to another.
+            NodeHost box = Boxes(0, 3);
+            Frames(1);
+            Set(cloth.Pin<Pin<PhActor>>("AttachActors"), box.Output<Pin<PhActor>>("Actors")[0]);
+            Frames(1);
+            Set(cloth.Pin<Pin<PhActor>>("AttachActors"), floor.Output<Pin<PhActor>>("Actors")[0]);
+            Frames(1);
         }
 
         [Fact]

@@ -494,7 +494,7 @@ namespace VVVV.PhysX.Nodes
             {
                 foreach (PhActor pa in attachActors)
                 {
-                    if (pa != null && !pa.pActor.IsDisposed)
+                    if (cloth != null && pa != null && !pa.pActor.IsDisposed)
                     {
                         cloth.DetachFromShape(pa.pActor.Shapes[0]);
                         reset = true;

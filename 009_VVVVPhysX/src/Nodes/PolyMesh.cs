@@ -39,7 +39,7 @@ namespace VVVV.PhysX.Nodes
 		// Holds mesh data
 		private Mesh mesh = null;
 		private VertexElement[] meshVertDec = null;
-		private TriangleMeshShapeDescription triMeshShapeDesc = null;
+		internal TriangleMeshShapeDescription triMeshShapeDesc = null;
 		internal IList<Actor> phActors = new List<Actor>();
 
 

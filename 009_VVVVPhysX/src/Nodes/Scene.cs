@@ -219,12 +219,14 @@ namespace VVVV.PhysX.Nodes
                     foreach (ConvexMesh item in ConvexMeshes)
                     {
                         item.scene = this;
-                        item.CreateActors();
+                        if (item.convexShapeDesc != null)
+                            item.CreateActors();
                     }
                     foreach (PolyMesh item in PolyMeshes)
                     {
                         item.scene = this;
-                        item.CreateActors();
+                        if (item.triMeshShapeDesc != null)
+                            item.CreateActors();
                     }
                     foreach (Cloth item in Cloths)
                     {
