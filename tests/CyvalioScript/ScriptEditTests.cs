@@ -54,13 +54,21 @@ namespace Tests.CyvalioScript
             Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, edit.Text.Length - 5).ToArgb());
         }
 
+        static readonly System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
         // Each character comes to the text box as the key messages of a key press.
         static void Type(Control box, string text)
         {
-            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             foreach (char c in text)
                 foreach (int msg in new[] { 0x100, 0x102, 0x101 })
                     wndProc.Invoke(box, new object[] { Message.Create(box.Handle, msg, new IntPtr(msg == 0x102 ? (c == '\n' ? '\r' : c) : (c == '\n' ? 13 : char.ToUpper(c))), IntPtr.Zero) });
+        }
+
+        // Ctrl held down over a letter's key press.
+        static void CtrlKey(Control box, char letter)
+        {
+            foreach (int[] m in new[] { new[] { 0x100, 0x11 }, new[] { 0x100, letter }, new[] { 0x102, letter - 64 }, new[] { 0x101, letter }, new[] { 0x101, 0x11 } })
+                wndProc.Invoke(box, new object[] { Message.Create(box.Handle, m[0], new IntPtr(m[1]), IntPtr.Zero) });
         }
 
         [Fact]
@@ -80,6 +88,16 @@ namespace Tests.CyvalioScript
                 Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 15).ToArgb());
                 Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 16).ToArgb());
                 Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 18).ToArgb());
+
+                // A line pasted at a line's end right after typing there.
+                box.Focus();
+                box.Select(17, 0);
+                Type(box, "x");
+                Clipboard.SetText("k = 3;\n");
+                box.ContextMenuStrip.Items[2].PerformClick();
+                Assert.Equal("var a = 1;\nm = 2;xk = 3;\n\nn = m;", edit.Text.Replace("\r", ""));
+                Assert.Equal(25, box.SelectionStart);
+                Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 22).ToArgb());
             }
         }
 
@@ -176,6 +194,42 @@ namespace Tests.CyvalioScript
             Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 11).ToArgb());
             Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 19).ToArgb());
             Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 20).ToArgb());
+        }
+
+        [Fact]
+        public void CtrlXAndCtrlVCutAndPastePlainText()
+        {
+            using (Form form = new Form())
+            {
+                ScriptEdit edit = NewEdit("");
+                edit.ScriptPatterns.Add(new ScriptPattern("\\b(\\d+)\\b", Color.Red));
+                edit.Text = "var a = 6;\nvar b = 7;\nvar c;\n";
+                edit.Dock = DockStyle.Fill;
+                form.Controls.Add(edit);
+                form.Show();
+                RichTextBoxEx box = Box(edit);
+                box.Focus();
+                box.Select(11, 9);
+                CtrlKey(box, 'X');
+                Assert.False(Clipboard.ContainsText(TextDataFormat.Rtf));
+                Assert.Equal("var b = 7", Clipboard.GetText());
+                Assert.Equal("var a = 6;\n;\nvar c;\n", edit.Text);
+                box.Select(19, 0);
+                CtrlKey(box, 'V');
+                Assert.Equal("var a = 6;\n;\nvar c;var b = 7\n", edit.Text);
+                Assert.Equal(28, box.SelectionStart);
+                // A letter typed right after the paste ends the number it joins.
+                Type(box, "x");
+                Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 19).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), ColorAt(edit, 27).ToArgb());
+                Assert.Equal(edit.Font.Size, box.SelectionFont.Size);
+
+                // The same text pasted over itself keeps its colours.
+                box.Select(19, 10);
+                CtrlKey(box, 'C');
+                CtrlKey(box, 'V');
+                Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 19).ToArgb());
+            }
         }
 
         [Fact]

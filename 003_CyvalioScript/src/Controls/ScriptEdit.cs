@@ -42,6 +42,7 @@ namespace Cyvalio.Script.Controls
             new ScriptTextRegion[0];
 		internal int prevSelStart = 0;
 		internal int prevSelLen = 0;
+		private bool pEditPending = false;
 		private string pLastErrMsg = "";
 		private int pErrorLine = -1;
 		private string pErrorText = "";
@@ -566,13 +567,16 @@ namespace Cyvalio.Script.Controls
             int[] sel = this.rtb.GetSelection();
             this.prevSelStart = sel[0];
             this.prevSelLen = sel[1];
+            // Until its text change, or the end of the message when the edit changed nothing.
+            pEditPending = true;
+            rtb.BeginInvoke((MethodInvoker)delegate { pEditPending = false; });
         }
         private void OnRtfSelectionChanged(object sender, EventArgs e)
         {
             // Skipped while the text box changes the selection for colouring, or moves the caret
             // in an edit whose text change is still to come, so the saved user selection is not
             // overwritten.
-            if (rtb.pDisableUpdate || rtb.TextLength != scrTextRegs.ScriptText.Length)
+            if (rtb.pDisableUpdate || pEditPending || rtb.TextLength != scrTextRegs.ScriptText.Length)
             {
                 return;
             }
@@ -584,7 +588,10 @@ namespace Cyvalio.Script.Controls
         }
         private void OnRtfTextChanged(object sender, EventArgs e)
         {
+            pEditPending = false;
             scrTextRegs.UpdateRegions(this, rtb.Text);
+            // The caret after this edit is where the next one starts.
+            OnRtfSelectionChanged(sender, e);
 
             if (f != null) f(this, EventArgs.Empty);
         }

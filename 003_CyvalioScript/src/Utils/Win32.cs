@@ -31,7 +31,7 @@ namespace Cyvalio.Script.Utils
 		public enum VKKeys
 		{
 			BACK = 0x08, TAB = 0x09, ENTER = 0x0D, SHIFT = 0x10, CTRL = 0x11, ALT = 0x12,
-			SPACE = 0x20, DELETE = 0x2E, C = 0x43
+			SPACE = 0x20, DELETE = 0x2E, C = 0x43, V = 0x56, X = 0x58
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
@@ -128,9 +128,6 @@ namespace Cyvalio.Script.Utils
 				case (int)WindowsMessage.EXSETSEL:
 					CHARRANGE range = (CHARRANGE)Marshal.PtrToStructure(lParam, typeof(CHARRANGE));
 					rtb.Select(range.min, range.max - range.min);
-					// Mono types at the caret in the colour last set there; text typed comes in the fore colour.
-					if (range.max == range.min)
-						rtb.SelectionColor = rtb.ForeColor;
 					break;
 				case (int)WindowsMessage.GETSCROLLPOS:
 					Marshal.StructureToPtr(new POINTAPI(), lParam, false);
