@@ -435,7 +435,8 @@ namespace Cyvalio.Script.Controls
                         }
                         else if ((key == (int)Win32.VKKeys.X || key == (int)Win32.VKKeys.V) && ctrlDown && !altDown && !shiftDown && !Win32.isWindows && !ReadOnly)
                         {
-                            // Mono cuts and pastes these keys itself, as RTF; they take the menu's plain-text path.
+                            // Mono cuts and pastes these keys itself, as RTF; they take the menu's
+                            // plain-text path.
                             Win32.SendMessage(Handle, key == (int)Win32.VKKeys.X ? (int)Win32.WindowsMessage.CUT : (int)Win32.WindowsMessage.PASTE, 0, 0);
                             return;
                         }
