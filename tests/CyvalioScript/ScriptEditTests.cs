@@ -26,6 +26,14 @@ namespace Tests.CyvalioScript
             return (RichTextBoxEx)edit.Controls[0].Controls[1];
         }
 
+        static RichTextBoxEx Shown(Form form, ScriptEdit edit)
+        {
+            edit.Dock = DockStyle.Fill;
+            form.Controls.Add(edit);
+            form.Show();
+            return Box(edit);
+        }
+
         static Color ColorAt(ScriptEdit edit, int pos, bool back = false)
         {
             RichTextBoxEx box = Box(edit);
@@ -78,10 +86,7 @@ namespace Tests.CyvalioScript
             {
                 ScriptEdit edit = NewEdit("var a = 1;\n");
                 edit.ScriptPatterns.Add(new ScriptPattern("\\b(\\d+)\\b", Color.Red));
-                edit.Dock = DockStyle.Fill;
-                form.Controls.Add(edit);
-                form.Show();
-                RichTextBoxEx box = Box(edit);
+                RichTextBoxEx box = Shown(form, edit);
                 box.Select(box.TextLength, 0);
                 Type(box, "m = 2;\nn = m;");
                 Assert.Equal("var a = 1;\nm = 2;\nn = m;", edit.Text.Replace("\r", ""));
@@ -98,6 +103,28 @@ namespace Tests.CyvalioScript
                 Assert.Equal("var a = 1;\nm = 2;xk = 3;\n\nn = m;", edit.Text.Replace("\r", ""));
                 Assert.Equal(25, box.SelectionStart);
                 Assert.Equal(Color.Red.ToArgb(), ColorAt(edit, 22).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void AfterTypingAPointPastALinesEndIsAtThatLinesEnd()
+        {
+            using (Form form = new Form())
+            {
+                ScriptEdit edit = NewEdit("var a = 1;\nb = 2;\nvar c;\nd = 4;\n");
+                RichTextBoxEx box = Shown(form, edit);
+                box.Focus();
+                box.Select(17, 0);
+                Type(box, " x");
+                // A line typed and broken at the text's end.
+                box.Select(box.TextLength, 0);
+                Type(box, "var e;\nf");
+                string[] lines = edit.Text.Split('\n');
+                for (int line = 0, start = 0; line < lines.Length - 1; start += lines[line++].Length + 1)
+                {
+                    Point p = box.GetPositionFromCharIndex(start);
+                    Assert.Equal(start + lines[line].Length, box.GetCharIndexFromPosition(new Point(box.ClientSize.Width - 10, p.Y + 2)));
+                }
             }
         }
 
@@ -204,10 +231,7 @@ namespace Tests.CyvalioScript
                 ScriptEdit edit = NewEdit("");
                 edit.ScriptPatterns.Add(new ScriptPattern("\\b(\\d+)\\b", Color.Red));
                 edit.Text = "var a = 6;\nvar b = 7;\nvar c;\n";
-                edit.Dock = DockStyle.Fill;
-                form.Controls.Add(edit);
-                form.Show();
-                RichTextBoxEx box = Box(edit);
+                RichTextBoxEx box = Shown(form, edit);
                 box.Focus();
                 box.Select(11, 9);
                 CtrlKey(box, 'X');

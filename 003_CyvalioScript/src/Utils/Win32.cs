@@ -134,17 +134,35 @@ namespace Cyvalio.Script.Utils
 					break;
 				case (int)WindowsMessage.SETCHARFORMAT:
 					int start = rtb.SelectionStart, len = rtb.SelectionLength;
-					if (wParam == (int)RtfCharSelectionFormat.ALL)
-						rtb.SelectAll();
+					string text = rtb.Text;
+					int from = wParam == (int)RtfCharSelectionFormat.ALL ? 0 : start;
+					int to = wParam == (int)RtfCharSelectionFormat.ALL ? text.Length : start + len;
 					uint mask = (uint)Marshal.ReadInt32(lParam, 4);
-					if ((mask & (uint)CharFormatMasks.COLOR) != 0)
-						rtb.SelectionColor = ColorTranslator.FromWin32(Marshal.ReadInt32(lParam,
-							(int)Marshal.OffsetOf(typeof(CHARFORMAT), "crTextColor")));
-					if ((mask & (uint)CharFormatMasks.BACKCOLOR) != 0)
-						rtb.SelectionBackColor = ColorTranslator.FromWin32(Marshal.ReadInt32(lParam,
-							(int)Marshal.OffsetOf(typeof(CHARFORMAT2), "crBackColor")));
-					if (wParam == (int)RtfCharSelectionFormat.ALL)
-						rtb.Select(start, len);
+					// Mono leaves an empty colour span past a line break that one call colours over, and takes a
+					// click past that line's end to it; each line's part is coloured on its own.
+					for (int part = from, end; part <= to; part = end + 1)
+					{
+						end = text.IndexOf('\n', part, to - part);
+						if (end < 0)
+							end = to;
+						if (end == part && from != to)
+							continue;
+						rtb.Select(part, end - part);
+						if ((mask & (uint)CharFormatMasks.COLOR) != 0)
+							rtb.SelectionColor = ColorTranslator.FromWin32(Marshal.ReadInt32(lParam,
+								(int)Marshal.OffsetOf(typeof(CHARFORMAT), "crTextColor")));
+						if ((mask & (uint)CharFormatMasks.BACKCOLOR) != 0)
+							rtb.SelectionBackColor = ColorTranslator.FromWin32(Marshal.ReadInt32(lParam,
+								(int)Marshal.OffsetOf(typeof(CHARFORMAT2), "crBackColor")));
+					}
+					// Each part leaves an empty span at its end; at the text's end a line break typed there pushes it
+					// past that line's end too, so the last line is tidied as Mono tidies a line after a deletion.
+					System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+					object doc = typeof(TextBoxBase).GetField("document", flags).GetValue(rtb);
+					int lines = (int)doc.GetType().GetProperty("Lines", flags).GetValue(doc, null);
+					object last = doc.GetType().GetMethod("GetLine", flags).Invoke(doc, new object[] { lines });
+					last.GetType().GetMethod("Streamline", flags).Invoke(last, new object[] { lines });
+					rtb.Select(start, len);
 					break;
 				case (int)WindowsMessage.CUT:
 				case (int)WindowsMessage.COPY:
