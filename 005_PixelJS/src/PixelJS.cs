@@ -114,7 +114,7 @@ namespace PixelJS
             jsCont.Run(jsPins);
 
             this.host.GetHostPath(out curFileName);
-            curFileName = curFileName.Substring(curFileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            curFileName = Path.GetFullPath(curFileName);
             curFileName = curFileName.Substring(0, curFileName.LastIndexOf('.'));
             curFileName = curFileName + "_JS_" + this.host.GetID().ToString() + ".xml";
 
@@ -348,9 +348,9 @@ namespace PixelJS
                 }
                 blockStartIdx = -1;
 
-                // The outer loop stops only once no opening brace is left after the current
-                // position.
-                if (sblStartIdx < 0)
+                // The outer loop stops once no opening brace, or no closing brace, is left after
+                // the current position.
+                if (sblStartIdx < 0 || blockEndIdx < 0)
                 {
                     doChk = false;
                 }
@@ -398,6 +398,10 @@ namespace PixelJS
                 }
 
             } while (tbr.Match(theScr).Groups.Count >= 2);
+
+            // Blocks outside any function (if, loops, object literals) go back in place of their markers.
+            for (int i = 0; i < blocks.Count; i++)
+                theScr = theScr.Replace("<!#-FNSCR" + (i + 1).ToString() + "-#$!>", blocks[i]);
 
             //---------------------------------------------------
             //Restore Text Blocks

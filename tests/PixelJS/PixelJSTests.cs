@@ -33,7 +33,7 @@ namespace Tests.PixelJS
         static NodeHost Node(string script)
         {
             File.WriteAllText("demo_JS_7.xml", script);
-            return new NodeHost(typeof(global::PixelJS.PixelJS), Path.Combine(Path.GetTempPath(), "demo.v4p"), 7);
+            return new NodeHost(typeof(global::PixelJS.PixelJS), Path.Combine(Environment.CurrentDirectory, "demo.v4p"), 7);
         }
 
         const string Doubler =
@@ -69,8 +69,11 @@ namespace Tests.PixelJS
         {
             NodeHost host = Node(Doubler);
             File.Delete("demo_JS_7.xml");
+            // The file is kept beside the patch whatever the working directory is.
+            Environment.CurrentDirectory = previousDirectory;
             host.Bang("Save");
             host.Evaluate();
+            Environment.CurrentDirectory = directory;
             Assert.Equal(Doubler, File.ReadAllText("demo_JS_7.xml"));
 
             File.WriteAllText("demo_JS_7.xml", "var input = new PinIn('Input', 'number');");
@@ -79,6 +82,14 @@ namespace Tests.PixelJS
             Assert.Equal("var input = new PinIn('Input', 'number');", host.Pin<Pin<string>>("Script")[0]);
             Assert.True(host.HasPin("Input"));
             Assert.False(host.HasPin("Output"));
+        }
+
+        [Fact]
+        public void BlocksOutsideFunctionsRunAndAnUnclosedBraceEndsTheScan()
+        {
+            NodeHost host = Node("var output = new PinOut('Output', 'number');\nvar v = [];\nfor (var i = 0; i < 2; i++) { v.push(i); }\noutput.SetValues(v);\n// {");
+            Assert.Equal("OK", RunState(host));
+            Assert.Equal(new double[] { 0, 1 }, host.Pin<ValuePin>("Output").Values);
         }
 
         [Fact]
