@@ -21,10 +21,10 @@ namespace PhysXTanks
         private Game game;
         private bool debug;
 
-        internal Camera(GraphicsDevice device, GameWindow window)
+        internal Camera(Game game, GraphicsDevice device, GameWindow window)
         {
-            // IsActive in MouseMoved is read from this instance.
-            game = new Game();
+            // IsActive in MouseMoved is read from the running game.
+            this.game = game;
             this.device = device;
             this.window = window;
             this.View = Matrix.CreateLookAt(new Vector3(0, 50, -80), new Vector3(0, 50, -75), new Vector3(0, 1, 0));

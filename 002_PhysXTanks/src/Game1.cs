@@ -31,7 +31,7 @@ namespace PhysXTanks
 
         protected override void LoadContent()
         {
-            camera = new Camera(GraphicsDevice, Window);
+            camera = new Camera(this, GraphicsDevice, Window);
             CurrentState.Instance.GameState = GameState.Running;
             grid = VertexGrid.CreateGrid(100, 100);
             tank = new Tank(new Vector3(50, 10, 50));

@@ -132,6 +132,7 @@ namespace Tests.GalreNiaPhysX
             using (Scene second = core.CreateScene(new SceneDescription { Gravity = new Vector3(0, -1, 0) }))
             using (PhysicsCollection collection = Utilities.ExtractCollectionFromScene(second))
             {
+                Assert.True(collection.AddCore(core));
                 Assert.True(collection.AddScene(scene, "level=1", "first"));
                 Assert.True(collection.AddActor(box, "team=red, hp=3", "box"));
                 Assert.True(collection.CloseCurrentSceneInstance());
