@@ -166,7 +166,27 @@ namespace Tests.CyvalioScript
 
             Assert.False(loaded.LoadFromFile(file));
             Assert.False(loaded.SaveToFile(Path.Combine(file, "missing", "x.txt")));
+            Assert.False(loaded.SaveToFile(Path.GetTempPath()));
+            Assert.False(loaded.LoadFromFile(Path.GetTempPath()));
             Assert.Equal(edit.Text, loaded.Text);
+        }
+
+        [Fact]
+        public void RegionRemovedOutOfStartOrderLeavesTheOthersInBothLists()
+        {
+            ScriptEdit edit = new ScriptEdit();
+            edit.ScriptPatterns.Add(new ScriptPattern("b", Color.Red));
+            edit.ScriptPatterns.Add(new ScriptPattern("a", Color.Blue));
+            edit.Text = "a b";
+            ScriptTextRegions regions = (ScriptTextRegions)typeof(ScriptEdit).GetField("scrTextRegs",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(edit);
+            regions.TextRegions.RemoveRegion(regions.TextRegions.FintRegionAfter(1));
+            Assert.Equal(Color.Blue.ToArgb(), ColorAt(edit, 0).ToArgb());
+            Assert.Equal(edit.ForeColor.ToArgb(), ColorAt(edit, 2).ToArgb());
+            Assert.Equal(regions.GetInfo(true), regions.GetInfo(false));
+            Assert.StartsWith("I: 0,\tE: F,\tS: 0,\tL: 1,\tT: [a]", regions.GetInfo(false));
+            regions.TextRegions.UpdateSortedList();
+            Assert.Same(regions.TextRegions[0], regions.TextRegions.FintRegionBefore(1));
         }
 
         [Fact]
@@ -175,11 +195,13 @@ namespace Tests.CyvalioScript
             string file = TempFile();
             ScriptEdit edit = NewEdit("");
             edit.ScriptPatterns.Add(new ScriptPattern("'[^']*'", Color.Brown, Color.Yellow));
+            edit.ScriptPatterns.Add(new ScriptPattern("a]]>b", Color.Red));
             edit.SaveToXml(file);
             ScriptEdit loaded = new ScriptEdit();
             loaded.LoadFromXml(file);
             File.Delete(file);
-            Assert.Equal(2, loaded.ScriptPatterns.Count);
+            Assert.Equal(3, loaded.ScriptPatterns.Count);
+            Assert.Equal("a]]>b", loaded.ScriptPatterns[2].Pattern);
             Assert.Equal("'[^']*'", loaded.ScriptPatterns[1].Pattern);
             Assert.Equal(Color.Brown.ToArgb(), loaded.ScriptPatterns[1].ForeColor.ToArgb());
             Assert.Equal(Color.Yellow.ToArgb(), loaded.ScriptPatterns[1].BackColor.ToArgb());
@@ -269,6 +291,29 @@ namespace Tests.CyvalioScript
                 square.Saturation = 1;
                 square.Brightness = 0.5f;
                 Assert.Equal(Color.FromArgb(0, 128, 0).ToArgb(), form.SelectedColor.ToArgb());
+                // A drag that leaves the square shows no message.
+                Assert.Empty(ModalDialogs.CloseWhile(delegate
+                {
+                    Invoke(square, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                    Invoke(square, "OnMouseLeave", EventArgs.Empty);
+                }));
+            }
+        }
+
+        static void Invoke(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        [Fact]
+        public void PickerPaintsFromItsBaseColourToWhite()
+        {
+            using (ColorPickerUserControl picker = new ColorPickerUserControl { BaseColor = Color.Blue })
+            using (Bitmap bitmap = new Bitmap(picker.Width, picker.Height))
+            {
+                picker.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(4, 10).ToArgb());
+                Assert.Equal(Color.FromArgb(127, 127, 255).ToArgb(), bitmap.GetPixel(bitmap.Width / 2, 10).ToArgb(), new ColorCloseness());
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Cyvalio.Script.Scripting;
 using Cyvalio.Script.Scripting.Extern;
+using Cyvalio.Script.Utils;
 using Xunit;
 
 namespace Tests.CyvalioScript
@@ -26,7 +27,7 @@ namespace Tests.CyvalioScript
         [Fact]
         public void ScriptRunsVariablesAssignmentsAndExternPrint()
         {
-            Assert.Equal("hi2later", Run("var a = 1.5;\nvar s = \"hi\";\nvar c;\nc = 'later';\na = 2;\next.print(s);\next.print(a);\next.print(c);"));
+            Assert.Equal("hi2latera, b", Run("var a = 1.5;\nvar s = \"hi\";\nvar c;\nc = 'later';\na = 2;\next.print(s);\next.print(a);\next.print(c);\next.print('a, b');"));
         }
 
         [Fact]
@@ -45,6 +46,7 @@ namespace Tests.CyvalioScript
         [InlineData("x = 1;", "Element: assign\nVariable [x] not declared!")]
         [InlineData("var a = 1; var a = 2;", "Variable with same name already exists!")]
         [InlineData("var a = abc;", "Error parsing variable value!")]
+        [InlineData("var q = ';", "Error parsing variable value!")]
         [InlineData("ext.print(1 + 2);", "External function has some bad parameters!")]
         [InlineData("ext.print('a', 'b');", "External function has wrong number of parameters!")]
         [InlineData("ext.nothing(1);", "External function not registered!")]
@@ -73,6 +75,14 @@ namespace Tests.CyvalioScript
             script.Compile(code);
             script.Run();
             Assert.Equal("65", output.Text);
+        }
+
+        [Fact]
+        public void MiscSplitsAtEachSeparatorAndDecompressesLargeData()
+        {
+            Assert.Equal(new[] { "", "a", "b" }, MSMisc.StringSplitByString(",a,b", ","));
+            byte[] data = System.Text.Encoding.ASCII.GetBytes(new string('a', 10000));
+            Assert.Equal(data, MSMisc.DataDecomp(MSMisc.DataComp(data)));
         }
 
         public class Counter

@@ -93,7 +93,7 @@ namespace Cyvalio.Script.Controls {
 		}
 
 		protected override void Dispose(bool disposing) {
-			if (disposing && (components != null)) {
+			if (disposing) {
 				if (colBm != null) {
 					colBm.Dispose();
 					colBm = null;
@@ -104,9 +104,9 @@ namespace Cyvalio.Script.Controls {
 				}
 				if (ptrBm != null) {
 					ptrBm.Dispose();
-					colBm = null;
+					ptrBm = null;
 				}
-				components.Dispose();
+				if (components != null) components.Dispose();
 			}
 			base.Dispose(disposing);
 		}
@@ -261,8 +261,8 @@ namespace Cyvalio.Script.Controls {
 
 				// Example: with height 256, pery is 1/256, so the top row scales by 1 and the
 				// bottom row by 1/256.
-				float perx = 1.0f / colBm.Width;
-				float pery = 1.0f / colBm.Height;
+				float perx = 1.0f / bmd.Width;
+				float pery = 1.0f / bmd.Height;
 
 				byte rstart = 0xff;
 				byte gstart = 0xff;
@@ -533,7 +533,6 @@ namespace Cyvalio.Script.Controls {
                 // get mouse position
 				mouseDown = false;
                 Point mPos = PointToClient(Cursor.Position);
-                MessageBox.Show(mPos.ToString());
 
                 float nval3 = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / (float)clRect.Height);
                 float nval4 = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / (float)clRect.Width);

@@ -99,19 +99,20 @@ namespace Cyvalio.Script.Controls
 			float rStep = (float)1 / (float)clRect.Width;
 			float gStep = (float)1 / (float)clRect.Height;
 			byte lowR = 255;
-			byte highR = 255;
+			byte highR = pBaseColor.R;
 
 			byte lowG = 255;
-			byte highG = 0;
+			byte highG = pBaseColor.G;
 
 			byte lowB = 255;
-			byte highB = 0;
+			byte highB = pBaseColor.B;
 
-			// Per-column step from high to low: green and blue run 0 up to 255 across the width,
-			// for example about +0.706 per column at width 361; red stays at 255.
-			float dstR = (float)(highR - lowR) / (float)clRect.Width;
-			float dstG = (float)(highG - lowG) / (float)clRect.Width;
-			float dstB = (float)(highB - lowB) / (float)clRect.Width;
+			// Per-column step from high (the base colour) to low (white): for the default red,
+			// green and blue run 0 up to 255 across the width, for example about +0.706 per column
+			// at width 361; red stays at 255.
+			float dstR = (float)(lowR - highR) / (float)clRect.Width;
+			float dstG = (float)(lowG - highG) / (float)clRect.Width;
+			float dstB = (float)(lowB - highB) / (float)clRect.Width;
 
 			byte tmpR = 0;
 			byte tmpG = 0;

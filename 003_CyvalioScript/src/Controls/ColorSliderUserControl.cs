@@ -208,9 +208,9 @@ namespace Cyvalio.Script.Controls
                         oldRect.Height += 10;
                         // Invalidating
                         Invalidate(oldRect);
-                        // New color
+                        // New color, taken on the marker line, pPadding below the slider's top
                         pSelectedColor =
-                           GetColorFromPoint(Point.Truncate(slRect.Location));
+                           GetColorFromPoint(Point.Truncate(new PointF(slRect.X, slRect.Y + pPadding)));
                         // Raising Event
                         RaiseColorChanged();
                     }
@@ -318,7 +318,7 @@ namespace Cyvalio.Script.Controls
             else if (pBorderStyle == BorderStyle.FixedSingle)
             {
                 e.Graphics.DrawRectangle(Pens.Black, ClientRectangle.X, ClientRectangle.Y,
-                    ClientRectangle.Width - 2, ClientRectangle.Height - 1);
+                    ClientRectangle.Width - 1, ClientRectangle.Height - 1);
             }
             #endregion
 

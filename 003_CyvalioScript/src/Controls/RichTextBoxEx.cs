@@ -357,14 +357,14 @@ namespace Cyvalio.Script.Controls
                     OnScrollStart(this, EventArgs.Empty);
                 // Each scroll message restarts the timer, so OnScrollStart can fire many times
                 // while OnScroll fires once.
-                scTimer.Enabled = true;
+                scTimer.Stop();
                 scTimer.Start();
             }
             else if (m.Msg == WM_MOUSEWHEEL)
             {
                 if (OnScrollStart != null)
                     OnScrollStart(this, EventArgs.Empty);
-                scTimer.Enabled = true;
+                scTimer.Stop();
                 scTimer.Start();
             }
             

@@ -412,7 +412,7 @@ namespace Cyvalio.Script.Controls
                 fileStream.Dispose();
 
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 pLastErrMsg = e.Message;
                 return false;
@@ -423,7 +423,7 @@ namespace Cyvalio.Script.Controls
         public bool LoadFromFile(string fileName)
         {
             this.pLastErrMsg = "";
-            FileStream fileStream;
+            FileStream fileStream = null;
             BinaryReader reader;
 
             try
@@ -462,9 +462,10 @@ namespace Cyvalio.Script.Controls
                 // zero.
                 this.Text = sb.ToString();
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 pLastErrMsg = e.Message;
+                if (fileStream != null) fileStream.Dispose();
                 return false;
             }
 

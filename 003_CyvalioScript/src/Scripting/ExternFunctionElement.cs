@@ -33,9 +33,9 @@ namespace Cyvalio.Script.Scripting
             string sparams = m.Groups["params"].ToString().Trim();
             if (sparams.Length > 0)
             {
-                // A plain comma split, so a comma inside a string literal would split that
-                // argument.
-                string[] parts = sparams.Split(',');
+                // Split at each comma that is followed by whole quoted strings only, so a comma
+                // inside a string literal stays in that argument.
+                string[] parts = Regex.Split(sparams, @",(?=(?:[^'""]*(?:'[^']*'|""[^""]*""))*[^'""]*$)");
                 this.parameters = new object[parts.Length];
                 int index = 0;
                 foreach (string part in parts)

@@ -36,14 +36,14 @@ namespace Cyvalio.Script.Scripting
 
             if (stringValue.Length > 0)
             {
-                // A value wrapped in matching quotes becomes a string with the quotes stripped. A
-                // lone quote character is length 1, so Substring(1, -1) throws here.
-                if ((stringValue[0] == '\'') && (stringValue[stringValue.Length - 1] == '\''))
+                // A value wrapped in matching quotes becomes a string with the quotes stripped; a
+                // lone quote character is no string and fails as a number below.
+                if ((stringValue.Length > 1) && (stringValue[0] == '\'') && (stringValue[stringValue.Length - 1] == '\''))
                 {
                     //String
                     value = stringValue.Substring(1, stringValue.Length - 2);
                 }
-                else if ((stringValue[0] == '"') && (stringValue[stringValue.Length - 1] == '"'))
+                else if ((stringValue.Length > 1) && (stringValue[0] == '"') && (stringValue[stringValue.Length - 1] == '"'))
                 {
                     value = stringValue.Substring(1, stringValue.Length - 2);
                     //String

@@ -23,12 +23,11 @@ namespace Cyvalio.Script.Utils {
 
             do {
 
-                // The loop only continues while the separator is found past index 0, so a
-                // separator at the very start ends the split and returns the whole string as one
-                // piece.
+                // The loop continues while the separator is found; a separator at the very start
+                // gives an empty first piece.
                 sepFoundPos = val.IndexOf(sep, startIndex);
 
-                if (sepFoundPos > 0) {
+                if (sepFoundPos >= 0) {
 
                     subVal = val.Substring(startIndex, sepFoundPos - startIndex);
                     list.Add(subVal);
@@ -42,7 +41,7 @@ namespace Cyvalio.Script.Utils {
                 }
 
                 // next
-            } while (sepFoundPos > 0);
+            } while (sepFoundPos >= 0);
 
             // The temporary list is converted to a plain string array so callers get a fixed-size
             // result.
@@ -285,8 +284,8 @@ namespace Cyvalio.Script.Utils {
 
 			xDoc.WriteTo(xwr);
 
-			// The text is taken before the writers are closed; anything still buffered in xwr at
-			// that point is not in the result.
+			// Whatever xwr still buffers is flushed before the text is taken.
+			xwr.Flush();
 			string retVal = stb.ToString();
 			ttx.Close();
 			stw.Close();
@@ -423,10 +422,11 @@ namespace Cyvalio.Script.Utils {
 				new System.IO.Compression.DeflateStream(
 					ms, System.IO.Compression.CompressionMode.Decompress);
 
-			// The output buffer is sized as input length plus 2000; ReadAllBytesFromStream has no
-			// growth, so larger decompressed data cannot fit.
-			byte[] retBytes = new byte[ms.Length + 2000];
-			int cp = ReadAllBytesFromStream(dfs, retBytes);
+			// The output grows with the decompressed data, whatever its size.
+			System.IO.MemoryStream outMs = new System.IO.MemoryStream();
+			dfs.CopyTo(outMs);
+			byte[] retBytes = outMs.ToArray();
+			int cp = retBytes.Length;
 	
 			byte[] resb = new byte[cp];
 			Array.Copy(retBytes, resb, cp);

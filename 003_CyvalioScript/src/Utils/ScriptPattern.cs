@@ -81,7 +81,7 @@ namespace Cyvalio.Script.Utils
 			set { this.pOver = value; }
 		}
 		[
-			DefaultValue( typeof( Color ), "" )
+			DefaultValue( typeof( Color ), "Black" )
 		]
 		public Color ForeColor
 		{
@@ -136,9 +136,10 @@ namespace Cyvalio.Script.Utils
 		{
 			XmlNode sPatt = xDoc.CreateElement( "script_pattern" );
 			XmlElement pat = xDoc.CreateElement( "pattern" );
-			// The pattern goes in a CDATA section so characters like < and & stay literal.
-			// FromXmlNode reads it back through InnerText, which returns the unwrapped text.
-			pat.InnerXml = "<![CDATA[" + this.pPatt + "]]>";
+			// The pattern goes in a CDATA section so characters like < and & stay literal; a "]]>"
+			// in it is split over two sections. FromXmlNode reads it back through InnerText, which
+			// returns the unwrapped text.
+			pat.InnerXml = "<![CDATA[" + this.pPatt.Replace( "]]>", "]]]]><![CDATA[>" ) + "]]>";
 			sPatt.AppendChild( pat );
 			XmlElement foreCol = xDoc.CreateElement( "fore_color" );
 			foreCol.InnerXml = System.Drawing.ColorTranslator.ToHtml( this.pForeColor );

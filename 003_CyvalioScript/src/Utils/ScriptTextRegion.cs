@@ -93,9 +93,10 @@ namespace Cyvalio.Script.Utils
 			if (str.pLength > 0)
 				str.SetColorOnRtf(scrTextRegs.pScrEd.rtb, scrTextRegs.pScrEd.ForeColor, false, true, false);
 
-			for (int i = index; i < List.Count; i++)
+			// The regions after it in insertion order move down one place.
+			for (int i = str.pIndex; i < List.Count; i++)
 			{
-				ScriptTextRegion str2 = this[i, true];
+				ScriptTextRegion str2 = this[i];
 				str2.pIndex--;
 			}
 		}
@@ -113,7 +114,6 @@ namespace Cyvalio.Script.Utils
 
 		public void SetRegionStartPos(ScriptTextRegion str, int nsp)
 		{
-			MessageBox.Show("SSP");
 			indsSortedList.Remove(str.pStartPos);
 			str.pStartPos = nsp;
 			indsSortedList.Add(str.pStartPos, str);
@@ -123,13 +123,11 @@ namespace Cyvalio.Script.Utils
 		public void RemoveRegion(ScriptTextRegion str) { RemoveRegion(str, true); }
 		public void RemoveRegion(ScriptTextRegion str, bool fillSpace)
 		{
-			MessageBox.Show("REMR");
 			// The sorted position must be read before RemoveAt, because the later neighbour
-			// lookups use it.
+			// lookups use it; RemoveAt takes the region out of both lists.
 			int pind = indsSortedList.IndexOfValue(str);
 
-			RemoveAt(str.pIndex);
-			indsSortedList.RemoveAt(pind);
+			RemoveAt(pind);
 
 			if (fillSpace)
 			{
@@ -173,14 +171,11 @@ namespace Cyvalio.Script.Utils
 
 		public void UpdateSortedList()
 		{
-			MessageBox.Show("USL");
 			indsSortedList.Clear();
 			int ind = 0;
 			foreach (ScriptTextRegion str in this)
 			{
-				// This stores the insertion index as the value, while every other path stores the
-				// region itself.
-				indsSortedList.Add(str.pStartPos, ind);
+				indsSortedList.Add(str.pStartPos, str);
 				ind++;
 			}
 		}
@@ -242,8 +237,6 @@ namespace Cyvalio.Script.Utils
 
 		public void CreateEmptyRegions(int scriptLength, int startIndex, int count)
 		{
-			MessageBox.Show("CEM");
-
 			// Nothing to do when the range holds no regions and the script is empty.
 			if (count - startIndex == 0 && scriptLength == 0)
 				return;
@@ -408,7 +401,14 @@ namespace Cyvalio.Script.Utils
 					// used is dropped.
 					str.pStartPos = str.pStartPos + ndc;
 					if (pTextRegs.indsSortedList.ContainsKey(str.pStartPos))
-						pTextRegs.RemoveAt(i);
+					{
+						// It goes back under its old start for RemoveAt to take it, and the one
+						// that takes its place is moved next.
+						str.pStartPos -= ndc;
+						pTextRegs.indsSortedList.Add(str.pStartPos, str);
+						pTextRegs.RemoveAt(i, ndc);
+						j--;
+					}
 					else
 						pTextRegs.indsSortedList.Add(str.pStartPos, str);
 				}
