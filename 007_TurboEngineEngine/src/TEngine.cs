@@ -179,6 +179,7 @@ namespace TurboEngine.Engine
 		public void Dispose()
 		{
 			Destroy();		
+			base.Dispose();
 		}
         /// <summary>
         /// Materials collection ChangedEvent handler.

@@ -118,6 +118,12 @@ namespace Tests.TurboEngineEngine
             Key(Keys.Left, false);
             Assert.True(car.cMesh.phActor.LinearVelocity.Z > 2 * heavy);
             Assert.Equal(1f, car.Steer);
+
+            // Steer runs from the right turn rotation to the left one, whichever is larger.
+            Vehicle other = new Vehicle(engine) { LeftTurnRotationY = -0.2f, RightTurnRotationY = 0.4f, Steer = -1 };
+            Assert.Equal(0.4f, other.SteerPos, 4);
+            other.Steer = 1;
+            Assert.Equal(-0.2f, other.SteerPos, 4);
         }
 
         [Fact]

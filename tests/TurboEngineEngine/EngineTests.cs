@@ -74,6 +74,9 @@ namespace Tests.TurboEngineEngine
             Assert.True(light.Initialize());
             scene.Children.Add(light);
             light.Position = new Vector3(4, 5, 6);
+            FlatPlane plane = new FlatPlane(engine) { Name = "Plane" };
+            scene.Children.Add(plane);
+            plane.MaterialName = "Red";
             Assert.True(engine.SaveComposition(File("level.xml")));
 
             engine.NewComposition();
@@ -90,6 +93,15 @@ namespace Tests.TurboEngineEngine
             Light lamp = (Light)loaded.Children["Light"];
             Assert.Equal(new Vector3(4, 5, 6), lamp.Position);
             Assert.Same(lamp, loaded.FindLightByName("Light"));
+            Assert.Equal("Red", ((FlatPlane)loaded.Children["Plane"]).MaterialName);
+
+            // A deleted light no longer shades.
+            engine.Render();
+            Assert.Equal(true, loaded.shEffect.eff.Parameters["l1Enabled"].Value);
+            loaded.Children.Remove(lamp);
+            lamp.Dispose();
+            engine.Render();
+            Assert.Equal(false, loaded.shEffect.eff.Parameters["l1Enabled"].Value);
         }
 
         [Fact]
@@ -111,9 +123,10 @@ namespace Tests.TurboEngineEngine
             Assert.Equal(new Color(0, 0, 255, 255), engine.Materials.FindByName("Red").Diffuse);
             Assert.Equal(new[] { "Red" }, engine.Materials.GetSortedNames());
 
-            Mesh mesh = new Mesh(engine) { pMeshName = "box" };
+            // The material is named before the mesh is initialized, and lists it once.
+            Mesh mesh = new Mesh(engine) { pMeshName = "box", Material = "Red" };
             engine.Scenes[0].Children.Add(mesh);
-            mesh.Material = "Red";
+            Assert.Single(mesh.pMaterial.matObjects);
             engine.Render();
             Assert.Equal(new Vector4(0, 0, 1, 1), mesh.pMaterial.pEffect.eff.Parameters["DiffuseColor"].Value);
         }

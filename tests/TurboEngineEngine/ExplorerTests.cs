@@ -134,6 +134,14 @@ namespace Tests.TurboEngineEngine
             Send(text, new System.Drawing.Point(press.X, press.Y - 300), 0x208, 0);
             Send(y, new System.Drawing.Point(press.X, press.Y - 350), 0x2A3, 0);
             Assert.Equal(0.7f, container.Transform.pTransformMatrix.M42, 3);
+
+            // A drag past the field's maximum stops at it.
+            y.Maximum = 1;
+            Send(text, press, 0x207, 0x10);
+            for (int i = 0; i < 28; i++)
+                Send(text, new System.Drawing.Point(press.X, press.Y - 5), 0x200, 0x10);
+            Send(text, press, 0x208, 0);
+            Assert.Equal(1f, container.Transform.pTransformMatrix.M42, 3);
         }
 
         // The pointer goes to the screen point, and the control gets the mouse message there.
@@ -201,6 +209,7 @@ namespace Tests.TurboEngineEngine
             dropDown.Pick = "Light";
             Assert.Equal("Light", new LightNamePropertyEditor().EditValue(dropDown, dropDown, ""));
             Assert.Equal(new[] { "", "Light" }, dropDown.Offered);
+            Assert.Null(new MaterialNamePropertyEditor().EditValue(dropDown, dropDown, null));
         }
     }
 }

@@ -58,10 +58,10 @@ namespace TurboEngine.Engine.Controls
                     cdiff += mouseDownPos.Y - Cursor.Position.Y;
                     Win32.SetCursorPos(mouseDownPos.X, mouseDownPos.Y);
 
-                    this.Value = mdValue + Convert.ToDecimal(cdiff * 0.005f);                    
+                    this.Value = Math.Max(Minimum, Math.Min(Maximum, mdValue + Convert.ToDecimal(cdiff * 0.005f)));
                 }
             }
-            else
+            else if (scrolling)
             {
                 scrolling = false;
                 Cursor.Show();
@@ -78,7 +78,7 @@ namespace TurboEngine.Engine.Controls
                 // Leaving the control still updates the value and pulls the cursor back, so the
                 // drag continues.
                 Win32.SetCursorPos(mouseDownPos.X, mouseDownPos.Y);
-                this.Value = mdValue + Convert.ToDecimal(cdiff * 0.005f);
+                this.Value = Math.Max(Minimum, Math.Min(Maximum, mdValue + Convert.ToDecimal(cdiff * 0.005f)));
             }
         }
 

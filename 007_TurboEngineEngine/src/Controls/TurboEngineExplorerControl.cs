@@ -131,6 +131,14 @@ namespace TurboEngine.Engine.Controls
             if(pEngine != null)
             {
                 pEngine.TriggerParentChildEvents = false;
+                // Its handlers are taken off too; a destroyed engine has no scenes left.
+                pEngine.OnNewComposition -= new EventHandler(pEngine_OnNewComposition);
+                if (pEngine.pScenes != null)
+                {
+                    pEngine.pScenes.ChildAdded -= new Objects.Events.ObjectBaseEventHandler(pScenes_ChildAdded);
+                    pEngine.pScenes.ChildRemoved -= new Objects.Events.ObjectBaseEventHandler(pScenes_ChildRemoved);
+                    pEngine.pScenes.ChildPropertyChanged -= new Objects.Events.ObjectBaseEventHandler(pScenes_ChildPropertyChanged);
+                }
             }
             pEngine = engine;
             pEngine.TriggerParentChildEvents = true;
@@ -168,7 +176,8 @@ namespace TurboEngine.Engine.Controls
             if (ignoreObjPropChange)
                 return;
             TreeNode tn = FindTreeNode(e.Object);
-            UpdateTreeNode(tn);
+            if (tn != null)
+                UpdateTreeNode(tn);
         }
 
         private void pScenes_ChildRemoved(object sender, Objects.Events.ObjectBaseEventArgs e)

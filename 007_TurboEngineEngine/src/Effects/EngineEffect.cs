@@ -158,6 +158,8 @@ namespace TurboEngine.Engine.Effects
             epView = this.FindParameter("View");
             epProjection = this.FindParameter("Projection");
             epUseVertexColor = this.FindParameter("UseVertexColor");
+            // The flag set before Initialize reaches the new effect.
+            UpdateUseVertexColor();
             pIsInit = true;
 
             return true;

@@ -277,6 +277,26 @@ namespace TurboEngine.Engine.Keyboard
             base.OnRemove(index, value);
         }
 
+        /// <summary>
+        /// A key stored through the index setter is bound in place of the one it replaces.
+        /// </summary>
+        protected override void OnSet(int index, object oldValue, object newValue)
+        {
+            ((TKeybKey)oldValue).pKeyb = null;
+            ((TKeybKey)newValue).pKeyb = pKeyb;
+            base.OnSet(index, oldValue, newValue);
+        }
+
+        /// <summary>
+        /// Clear unbinds every key, as a removal does.
+        /// </summary>
+        protected override void OnClear()
+        {
+            foreach (TKeybKey key in this)
+                key.pKeyb = null;
+            base.OnClear();
+        }
+
         protected override void OnInsertComplete(int index, object value)
         {
             base.OnInsertComplete(index, value);

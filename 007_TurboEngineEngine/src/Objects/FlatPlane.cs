@@ -227,6 +227,14 @@ namespace TurboEngine.Engine.Objects
                 rootNode.AppendChild(element);
             }
 
+            {
+                XmlNode rootNode = node["properties"];
+
+                XmlElement element = xmlDocument.CreateElement("material_name");
+                element.InnerText = pMaterialName;
+                rootNode.AppendChild(element);
+            }
+
             return node;
         }
 
@@ -243,6 +251,10 @@ namespace TurboEngine.Engine.Objects
             if (propNode["light_name"] != null)
             {
                 pLightName = propNode["light_name"].InnerText;
+            }
+            if (propNode["material_name"] != null)
+            {
+                MaterialName = propNode["material_name"].InnerText;
             }
         }
         #endregion

@@ -320,7 +320,8 @@ namespace TurboEngine.Engine.Objects
             {
                 pMaterial = pEngine.defaultMaterial;
             }
-            pMaterial.matObjects.Add(this);
+            if (!pMaterial.ContainsObject(this))
+                pMaterial.matObjects.Add(this);
             // The compiled .xnb is checked under the content root first. A missing file returns
             // false with mesh still null, and base.Initialize is not called. The material has
             // already been registered at that point.

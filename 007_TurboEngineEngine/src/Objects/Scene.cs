@@ -210,6 +210,10 @@ namespace TurboEngine.Engine.Objects
 
             }
 
+            // Slots without a light are switched off, so a removed light stops shading.
+            for (int i = lightsCount; i < 3; i++)
+                shEffect.eff.Parameters["l" + (i + 1) + "Enabled"].SetValue(false);
+            if (lightsCount == 0) shEffect.eff.Parameters["l1ShadowEnabled"].SetValue(false);
         }
 
         /// <summary>

@@ -308,8 +308,8 @@ namespace TurboEngine.Engine.Objects
         {
             float min = pLeftTurnRotationY - pRightTurnRotationY;
             float lr = (pSteer + 1.0f) / 2.0f;
-            float lmin = pLeftTurnRotationY;
-            if (pRightTurnRotationY < lmin) lmin = pRightTurnRotationY;
+            // Steer -1 gives the right turn rotation and 1 the left one, whichever is larger.
+            float lmin = pRightTurnRotationY;
 
             pSteerPos = lmin + lr * min;
 

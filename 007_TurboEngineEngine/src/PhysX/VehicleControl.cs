@@ -118,6 +118,9 @@ namespace TurboEngine.Engine.PhysX
             {
                 phActor.Dispose();
                 phActor = null;
+                // The wheels went with the actor; Initialize attaches them again.
+                frontLeft = frontRight = backLeft = backRight = null;
+                pIsInit = false;
             }
 
             ActorDescription actorDesc = new ActorDescription()
@@ -189,7 +192,8 @@ namespace TurboEngine.Engine.PhysX
 
                 for (int i = 0; i < meshIndices.Length; i++)
                 {
-                    indices[currentIndex] = meshIndices[i];
+                    // The part's indices count from its own first vertex.
+                    indices[currentIndex] = currentVertex - meshPart.NumVertices + meshIndices[i];
                     currentIndex++;
                 }
             }

@@ -29,8 +29,8 @@ namespace TurboEngine.Engine.Utils
 
         public static string FileNameRemovePathAndExtension(string fname)
         {
-            // The extension is stripped before the path.
-            return FileNameRemovePath(FileNameRemoveExtension(fname));
+            // The path is stripped before the extension, so a dot in a folder name is kept out.
+            return FileNameRemoveExtension(FileNameRemovePath(fname));
         }
         public static string NumberToCurrentCulture(string ns)
         {

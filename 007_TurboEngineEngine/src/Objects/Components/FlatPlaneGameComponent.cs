@@ -31,7 +31,7 @@ namespace TurboEngine.Engine.Objects.Components
         internal Vector3 size = new Vector3(1, 1, 0);
 
         /// <summary>
-        /// Fills the four corners in fan order. With pos (0,0,0) and size (1,1,0) they are (0,0),
+        /// Fills the four corners in strip order. With pos (0,0,0) and size (1,1,0) they are (0,0),
         /// (0,1), (1,0) and (1,1).
         /// </summary>
         public void UpdateVB() {
@@ -68,8 +68,8 @@ namespace TurboEngine.Engine.Objects.Components
             foreach (EffectPass pass in eff.eff.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                // Four vertices drawn as a triangle fan give two triangles that share vertex 0.
-                Game.GraphicsDevice.DrawUserPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleFan, verts, 0, 2);
+                // Four vertices drawn as a triangle strip give two triangles that cover the quad.
+                Game.GraphicsDevice.DrawUserPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleStrip, verts, 0, 2);
                 pass.End();
             }
             eff.eff.End();

@@ -48,7 +48,7 @@ namespace TurboEngine.Engine.Utils.PropertyEditors
             
 
             // Non-string values are returned unchanged.
-            if (value.GetType() != typeof(string))
+            if (value == null || value.GetType() != typeof(string))
                 return value;
 
             string Value = (string)value;
