@@ -194,6 +194,18 @@ namespace Tests.VVVVPhysX
                 patch.Frame();
                 Assert.False(contact.Output<Pin<bool>>("OnContact")[0]);
             }
+
+            // Given the floor the pair fires; with the floor taken away again the pair goes.
+            Set(contact.Pin<Pin<PhActor>>("Actor 2"), floor.Output<Pin<PhActor>>("Actors")[0]);
+            Frames(2);
+            Assert.True(contact.Output<Pin<bool>>("OnContact")[0]);
+            Set(contact.Pin<Pin<PhActor>>("Actor 2"), (PhActor)null);
+            Frames(2);
+            for (int frame = 1; frame <= 5; frame++)
+            {
+                patch.Frame();
+                Assert.False(contact.Output<Pin<bool>>("OnContact")[0]);
+            }
         }
 
         [Fact]
@@ -231,6 +243,39 @@ namespace Tests.VVVVPhysX
 
             patch.Delete(trigger);
             Assert.Equal(ShapeFlag.Visualization | ShapeFlag.ClothTwoWay | ShapeFlag.SoftBodyTwoWay, floor.Output<Pin<PhActor>>("Actors")[0].Actor.Shapes[0].Flags);
+        }
+
+        [Fact]
+        public void TriggerMovedToAnotherActorGivesTheFirstPlainFlags()
+        {
+            NodeHost boxes = Boxes(0, 1.5f), gate = Boxes(3, 3.5f);
+            NodeHost trigger = patch.Add(typeof(Trigger));
+            patch.Connect(boxes, "Actors", trigger, "Actor 1");
+            Frames(1);
+            Set(trigger.Pin<Pin<PhActor>>("Actor 2"), floor.Output<Pin<PhActor>>("Actors")[0]);
+            Frames(1);
+            Set(trigger.Pin<Pin<PhActor>>("Actor 2"), gate.Output<Pin<PhActor>>("Actors")[0]);
+            Frames(1);
+            Assert.Equal(ShapeFlag.Visualization | ShapeFlag.ClothTwoWay | ShapeFlag.SoftBodyTwoWay, floor.Output<Pin<PhActor>>("Actors")[0].Actor.Shapes[0].Flags);
+        }
+
+        [Fact]
+        public void VvvvMatrixConvertsBackToThePose()
+        {
+            GalreNia.PhysX.MathPrimitives.Matrix pose = new GalreNia.PhysX.MathPrimitives.Matrix(0, 1, 0, 0, -1, 0, 0, 0, 0, 0, 1, 0, 1, 2, 3, 1);
+            Assert.Equal(pose, VVVV.PhysX.Utils.Conv.VVVVToPhysXMatrix4x4(VVVV.PhysX.Utils.Conv.PhysXToVVVVMatrix4x4(pose)));
+        }
+
+        [Fact]
+        public void ClothMeshMadeBeforeASceneIsConnected()
+        {
+            NodeHost cloth = patch.Add(typeof(Cloth));
+            Set(cloth.Pin<Pin<Vector3>>("Mesh Position"), Corners);
+            Set(cloth.Pin<Pin<int>>("Mesh Indices"), Faces);
+            cloth.SetConnected("Mesh Position");
+            cloth.SetConnected("Mesh Indices");
+            Frames(2);
+            Assert.NotNull(cloth.Mesh);
         }
 
         [Fact]
@@ -283,6 +328,14 @@ namespace Tests.VVVVPhysX
             Frames(100);
             Assert.True(particles.Max(p => p.Y) < top);
             Assert.Equal(0f, particles.Min(p => p.Y));
+
+            // The scene is replaced: a new fluid falls in the new one.
+            patch.Delete(scene);
+            patch.Connect(patch.Add(typeof(Scene)), "Scene", fluid, "Scene");
+            Frames(2);
+            Assert.Equal(top, particles.Max(p => p.Y), 1);
+            Frames(20);
+            Assert.True(particles.Max(p => p.Y) < top);
         }
     }
 }

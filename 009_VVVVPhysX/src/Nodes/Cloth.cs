@@ -455,7 +455,7 @@ namespace VVVV.PhysX.Nodes
                     vOff += V2Len;
                 }
 
-                scene.Log(LogType.Message, "Update Mesh Data...");
+                if (scene != null) scene.Log(LogType.Message, "Update Mesh Data...");
                 
                 meshVertex.Add(VertexElement.VertexDeclarationEnd);
                 meshVertDec = meshVertex.ToArray();
@@ -477,8 +477,8 @@ namespace VVVV.PhysX.Nodes
                 mesh.UnlockVertexBuffer();
                 mesh.UnlockIndexBuffer();
                 // Forces fresh cooking so the cloth matches the vertex and index counts of the new
-                // Direct3D mesh.
-                CreatePh(true);
+                // Direct3D mesh, once a scene is there to hold it.
+                if (scene != null) CreatePh(true);
 
             }
         }
@@ -622,6 +622,7 @@ namespace VVVV.PhysX.Nodes
                         DataStream vb = mesh.LockVertexBuffer(LockFlags.None);
                         UpdateVertices(vb);
                         vb.Close();
+                        mesh.UnlockVertexBuffer();
                     }
                 }
             }
@@ -644,7 +645,8 @@ namespace VVVV.PhysX.Nodes
         void inScene_Disconnected(object sender, PinConnectionEventArgs args)
         {
             isClothInit = false;
-            scene.Cloths.Remove(this);
+            if (scene != null) scene.Cloths.Remove(this);
+            scene = null;
             while (phActors.Count > 0)
             {
                     GalreNia.PhysX.Actor actor = phActors[0];

@@ -60,18 +60,18 @@ namespace VVVV.PhysX.Nodes
 			bool reg = false;
 
 			#region Actor Register Actor
-			// A change on either actor input forces re-registration below; the actor must belong
-			// to a scene and not be disposed to count.
+			// A change on either actor input drops the old pair below; an actor that belongs to a
+			// scene and is not disposed gives the scene for the new one.
 			if (inActor1[0] != actor1)
 			{
 				actor1 = inActor1[0];
+				reg = true;
 
 				if (actor1 != null)
 				{
 					if (actor1.Scene != null && !actor1.Actor.IsDisposed)
 					{
 						scene = actor1.Scene;
-						reg = true;
 					}
 				}
 			}
@@ -79,13 +79,13 @@ namespace VVVV.PhysX.Nodes
 			if (inActor2[0] != actor2)
 			{
 				actor2 = inActor2[0];
+				reg = true;
 
 				if (actor2 != null)
 				{
 					if (actor2.Scene != null && !actor2.Actor.IsDisposed)
 					{
 						scene = actor2.Scene;
-						reg = true;
 					}
 				}
 			}

@@ -408,7 +408,7 @@ namespace VVVV.PhysX.Nodes
             if (isFixed != inFixed[0])
             {
                 isFixed = inFixed[0];
-                if (convexShapeDesc != null)
+                if (convexShapeDesc != null && scene != null)
                     CreateActors();
             }
 
@@ -422,7 +422,7 @@ namespace VVVV.PhysX.Nodes
             if (pInTransCount != inTransform.SliceCount)
             {
                 pInTransCount = inTransform.SliceCount;
-                if (convexShapeDesc != null)
+                if (convexShapeDesc != null && scene != null)
                     CreateActors();
             }
 
@@ -433,7 +433,7 @@ namespace VVVV.PhysX.Nodes
                 outVelocity[i] = Conv.PhysXToSlimDxVector3(phActors[i].LinearVelocity);
             }
 
-            if (reInit)
+            if (reInit && convexShapeDesc != null && scene != null)
                 CreateActors();
         }
 
@@ -450,8 +450,10 @@ namespace VVVV.PhysX.Nodes
 
         void inScene_Disconnected(object sender, PinConnectionEventArgs args)
         { 
-            // This node is removed from the scene's list, and then its actors are disposed.
-            scene.ConvexMeshes.Remove(this);
+            // This node is removed from the scene's list and leaves it, and then its actors are
+            // disposed.
+            if (scene != null) scene.ConvexMeshes.Remove(this);
+            scene = null;
             while (phActors.Count > 0)
             {
                 Actor a = phActors[0];

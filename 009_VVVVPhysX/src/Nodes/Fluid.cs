@@ -153,8 +153,15 @@ namespace VVVV.PhysX.Nodes
 
         void inScene_Disconnected(object sender, PinConnectionEventArgs args)
         {
-            // Unregisters so the scene stops stepping and resetting this node.
-            scene.Fluids.Remove(this);
+            // Unregisters so the scene stops stepping and resetting this node, and drops the fluid
+            // so the next scene gets a new one.
+            if (scene != null) scene.Fluids.Remove(this);
+            scene = null;
+            if (fluid != null)
+            {
+                fluid.Dispose();
+                fluid = null;
+            }
         }
 
         public void Evaluate(int SpreadMax)
@@ -171,7 +178,7 @@ namespace VVVV.PhysX.Nodes
             // Creates the fluid lazily on the first evaluation with a connected scene.
             if (fluid == null)
             {
-                if (inScene.PluginIO.IsConnected)
+                if (inScene.PluginIO.IsConnected && scene != null)
                 {
                     CreateFluid();
                 }

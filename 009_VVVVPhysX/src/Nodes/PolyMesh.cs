@@ -382,7 +382,7 @@ namespace VVVV.PhysX.Nodes
 			if(pInTransCount != inTransform.SliceCount)
 			{
 				pInTransCount = inTransform.SliceCount;
-				if (triMeshShapeDesc != null) CreateActors();
+				if (triMeshShapeDesc != null && scene != null) CreateActors();
 				
 			}
 			
@@ -408,6 +408,7 @@ namespace VVVV.PhysX.Nodes
 			// Actors are disposed here as well, since they belong to the scene that is being
 			// detached.
 			if (scene != null) scene.PolyMeshes.Remove(this);
+			scene = null;
 			while(phActors.Count > 0) 
 			{
 				var ph = phActors[0];

@@ -314,13 +314,14 @@ namespace VVVV.PhysX.Nodes
                 phScene = null;
                 Log(LogType.Message, "PhysX Released");
             }
-            // A full release also drops the reports; PhInit then creates fresh ones.
-            if (contactReport != null)
+            // A full release also drops the reports; PhInit then creates fresh ones. A rebuild
+            // keeps them for the new scene.
+            if (relContTrig && contactReport != null)
             {
                 contactReport.Dispose();
                 contactReport = null;
             }
-            if (triggerReport != null)
+            if (relContTrig && triggerReport != null)
             {
                 triggerReport.Dispose();
                 triggerReport = null;

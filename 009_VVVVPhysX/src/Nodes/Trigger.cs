@@ -74,6 +74,10 @@ namespace VVVV.PhysX.Nodes
 
 			if (inActor2[0] != actor2)
 			{
+				// The previous actor's first shape is given back fixed flags, as when the input
+				// goes null.
+				if (actor2 != null && trReportPair != null && !actor2.pActor.IsDisposed)
+					actor2.pActor.Shapes[0].Flags = ShapeFlag.Visualization | ShapeFlag.ClothTwoWay | ShapeFlag.SoftBodyTwoWay;
 				actor2 = inActor2[0];
 
 				if (actor2 != null)

@@ -48,9 +48,9 @@ namespace VVVV.PhysX.Utils
 
         public static GalreNia.PhysX.MathPrimitives.Matrix VVVVToPhysXMatrix4x4(Matrix4x4 mat)
         {
-            // Column k of the vvvv matrix becomes row k of the PhysX matrix, so col1 fills
-            // M11..M14; values are narrowed to float.
-            return new GalreNia.PhysX.MathPrimitives.Matrix((float)mat.col1[0], (float)mat.col1[1], (float)mat.col1[2], (float)mat.col1[3], (float)mat.col2[0], (float)mat.col2[1], (float)mat.col2[2], (float)mat.col2[3], (float)mat.col3[0], (float)mat.col3[1], (float)mat.col3[2], (float)mat.col3[3], (float)mat.col4[0], (float)mat.col4[1], (float)mat.col4[2], (float)mat.col4[3]);
+            // Row k of the vvvv matrix becomes row k of the PhysX matrix, as PhysXToVVVVMatrix4x4
+            // copies it; values are narrowed to float.
+            return new GalreNia.PhysX.MathPrimitives.Matrix((float)mat.m11, (float)mat.m12, (float)mat.m13, (float)mat.m14, (float)mat.m21, (float)mat.m22, (float)mat.m23, (float)mat.m24, (float)mat.m31, (float)mat.m32, (float)mat.m33, (float)mat.m34, (float)mat.m41, (float)mat.m42, (float)mat.m43, (float)mat.m44);
         }
 
         public static SlimDX.Matrix PhysXToSlimDxMatrix4x4(GalreNia.PhysX.MathPrimitives.Matrix mat)
