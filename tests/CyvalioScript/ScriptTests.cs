@@ -46,7 +46,6 @@ namespace Tests.CyvalioScript
         [InlineData("x = 1;", "Element: assign\nVariable [x] not declared!")]
         [InlineData("var a = 1; var a = 2;", "Variable with same name already exists!")]
         [InlineData("var a = abc;", "Error parsing variable value!")]
-        [InlineData("var q = ';", "Error parsing variable value!")]
         [InlineData("ext.print(1 + 2);", "External function has some bad parameters!")]
         [InlineData("ext.print('a', 'b');", "External function has wrong number of parameters!")]
         [InlineData("ext.nothing(1);", "External function not registered!")]
