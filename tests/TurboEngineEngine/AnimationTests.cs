@@ -132,6 +132,11 @@ namespace Tests.TurboEngineEngine
             MethodInfo keyDown = typeof(TurboEngineControl).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
             MethodInfo keyUp = typeof(TurboEngineControl).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance);
             Vector3 start = engine.DefaultCameraPosition;
+            // Keys stored through the index setter take the place of those they replace.
+            TurboEngine.Engine.Keyboard.TKeybKeysCollection keys = engine.pKeyb.pMonitorKeys;
+            for (int i = 0; i < keys.Count; i++)
+                if (keys[i].Key == Keys.Up)
+                    keys[i] = new TurboEngine.Engine.Keyboard.TKeybKey(Keys.Up);
             Key(Keys.Up, true);
             keyDown.Invoke(control, new object[] { new KeyEventArgs(System.Windows.Forms.Keys.Up) });
             Pump(300);

@@ -129,6 +129,11 @@ namespace Tests.TurboEngineEngine
             Assert.Single(mesh.pMaterial.matObjects);
             engine.Render();
             Assert.Equal(new Vector4(0, 0, 1, 1), mesh.pMaterial.pEffect.eff.Parameters["DiffuseColor"].Value);
+
+            // A vertex colour flag set before the effect is initialized reaches it.
+            TurboEngine.Engine.Effects.EngineEffect effect = new TurboEngine.Engine.Effects.EngineEffect(engine) { pFilePath = ".\\Effects\\DrawSimple", UseVertexColor = false };
+            effect.Initialize();
+            Assert.Equal(false, effect.eff.Parameters["UseVertexColor"].Value);
         }
 
         [Fact]
