@@ -39,6 +39,9 @@ namespace TurboEngine.Engine.Effects
 
         public void Dispose()
         {
+            // Only the basic effect made here is this object's own; a loaded one belongs to the
+            // content manager.
+            if (eff is BasicEffect) eff.Dispose();
         }
 
         public bool GetBoolParameter(string pname)
