@@ -17,7 +17,8 @@ namespace Examples
         public static void Run(string[] args)
         {
             bool edit = args.Last() == "edit";
-            // vvvv keeps each node's script beside its patch as <patch>_JS_<node id>.xml; the patch is in the working directory.
+            // vvvv keeps each node's script beside its patch as <patch>_JS_<node id>.xml; the patch is in the working
+            // directory.
             File.Copy(args[0], "example_JS_1.xml", true);
             NodeHost host = new NodeHost(typeof(PixelJS.PixelJS), Path.Combine(Environment.CurrentDirectory, "example.v4p"), 1);
             host.Evaluate();
