@@ -172,7 +172,7 @@ namespace PhysXTanks
         {
             if (!debug) return;
             Vector2 mousePosition      = new Vector2(mouseState.X, mouseState.Y);
-            Vector2 screenCenter       = new Vector2((float)(window.ClientBounds.Width / 2), (float)(window.ClientBounds.Height / 2));
+            Vector2 screenCenter       = new Vector2(window.ClientBounds.Width / 2, window.ClientBounds.Height / 2);
             // Measured from the window centre, because the cursor is moved back there after each
             // handled move.
             Vector2 mouseDeltaPosition = mousePosition - screenCenter;

@@ -65,7 +65,7 @@ namespace PhysXTanks.Entities
 
             // This check runs on every hit, so the message repeats for each further hit on a dead
             // tank.
-            if (this.hitPoints <= 0f)
+            if (this.hitPoints <= 0)
             {
                 Console.WriteLine("You are dead bro");
             }
