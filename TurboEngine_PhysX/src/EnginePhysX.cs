@@ -44,9 +44,7 @@ namespace TurboEngine_PhysX
 
         public void CreateActorFromMesh(Model model)
         {
-            PhysXModel phModel = null;
-
-            phModel = new PhysXModel();
+            PhysXModel phModel = new PhysXModel();
             phModel.Model = model;
             // Processing runs before Add, so a model whose processing throws is never stored.
             phModel.ProcessModel();

@@ -33,7 +33,7 @@ namespace TurboEngine_PhysX
          
                     // Builds one triangle mesh per mesh part, so a multi-part mesh yields several
                     // collision meshes.
-                    NxTriangleMesh *mesh = CreateTriangleMesh(mm, mmp);
+                    CreateTriangleMesh(mm, mmp);
                 }
             }
         }

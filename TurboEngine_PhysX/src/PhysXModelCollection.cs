@@ -15,8 +15,7 @@ namespace TurboEngine_PhysX
 		    {
 			    // Items added through the untyped IList interface can be any object, and the cast
 			    // then throws InvalidCastException.
-			    PhysXModel Model = (PhysXModel)List[index];
-			    return Model;
+			    return (PhysXModel)List[index];
 		    }
 		    set
 		    {
@@ -27,14 +26,12 @@ namespace TurboEngine_PhysX
 	    public int Add(PhysXModel value)
 	    {
 		    // Returns the index where the value was placed.
-		    int i = List.Add(value);
-		    return i;
+		    return List.Add(value);
 	    }
 
 	    public int IndexOf(PhysXModel value)
 	    {
-		    int i = List.IndexOf(value);
-		    return i;
+		    return List.IndexOf(value);
 	    }
 
 	    public void Insert(int index, PhysXModel value)
@@ -50,8 +47,7 @@ namespace TurboEngine_PhysX
 
 	    public bool Contains(PhysXModel value)
 	    {
-		    bool b = List.Contains(value);
-		    return b;
+		    return List.Contains(value);
 	    }
     }
 }
