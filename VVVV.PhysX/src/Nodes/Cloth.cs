@@ -150,7 +150,7 @@ namespace VVVV.PhysX.Nodes
             isClothInit = false;
             try
             {
-                bool isAttached = false;
+                bool hasBending = false;
                 bool hasTear = false;
                 // Static is the starting bit; it is toggled off with XOR below unless Static
                 // appears in the flag list, so flags ends up as the OR of all listed flags except
@@ -169,7 +169,7 @@ namespace VVVV.PhysX.Nodes
                             // passing the bending stiffness below.
                             if (flag == ClothFlag.Bending || flag == ClothFlag.BendingOrthogonal)
                             {
-                                isAttached = true;
+                                hasBending = true;
                             }
                             else if (flag == ClothFlag.Tearable)
                             {
@@ -228,11 +228,7 @@ namespace VVVV.PhysX.Nodes
                 clothMeshDesc.Flags = clothMeshDesc.Flags & ~MeshFlag.Indices16Bit;
                 if (hasTear)
                 {
-                    clothMeshDesc.Flags = clothMeshDesc.Flags | clothMeshDesc.Flags | (MeshFlag)ClothMeshFlag.Tearable;
-                }
-                else
-                {
-                    clothMeshDesc.Flags = clothMeshDesc.Flags | clothMeshDesc.Flags;
+                    clothMeshDesc.Flags = clothMeshDesc.Flags | (MeshFlag)ClothMeshFlag.Tearable;
                 }
 
                 if (createClothMesh || clothMesh == null)
@@ -247,7 +243,7 @@ namespace VVVV.PhysX.Nodes
                         // Cooking writes into a memory stream that is rewound before the core
                         // reads it back as a cloth mesh.
                         Cooking.InitializeCooking();
-                        Cooking.CookClothMesh(clothMeshDesc, (System.IO.Stream)stream);
+                        Cooking.CookClothMesh(clothMeshDesc, stream);
                         Cooking.CloseCooking();
                         stream.Position = 0;
                         clothMesh = scene.phCore.CreateClothMesh(stream);
@@ -258,7 +254,7 @@ namespace VVVV.PhysX.Nodes
                 clothDesc.ClothMesh = clothMesh;
                 clothDesc.Flags = flags;
 
-                if (isAttached)
+                if (hasBending)
                 {
                     clothDesc.BendingStiffness = inBendingStiffness[0];
                 }
@@ -427,31 +423,31 @@ namespace VVVV.PhysX.Nodes
             {
                 IList<VertexElement> meshVertex = new List<VertexElement>();
                 short vOff = 0;
-                meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Position, (byte)0));
+                meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Position, 0));
                 vOff += V3Len;
                 if (hasNormals)
                 {
-                    meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Normal, (byte)0));
+                    meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Normal, 0));
                     vOff += V3Len;
                 }
                 if (hasTangents)
                 {
-                    meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Tangent, (byte)0));
+                    meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Tangent, 0));
                     vOff += V3Len;
                 }
                 if (hasBinorms)
                 {
-                    meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Binormal, (byte)0));
+                    meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Binormal, 0));
                     vOff += V3Len;
                 }
                 if (hasDiffuse)
                 {
-                    meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float4, DeclarationMethod.Default, DeclarationUsage.Color, (byte)0));
+                    meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float4, DeclarationMethod.Default, DeclarationUsage.Color, 0));
                     vOff += V4Len;
                 }
                 if (hasTexCo)
                 {
-                    meshVertex.Add(new VertexElement(0, (short)vOff, DeclarationType.Float2, DeclarationMethod.Default, DeclarationUsage.TextureCoordinate, (byte)0));
+                    meshVertex.Add(new VertexElement(0, vOff, DeclarationType.Float2, DeclarationMethod.Default, DeclarationUsage.TextureCoordinate, 0));
                     vOff += V2Len;
                 }
 

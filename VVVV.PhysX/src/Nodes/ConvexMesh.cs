@@ -87,7 +87,7 @@ namespace VVVV.PhysX.Nodes
                     [Input("Scene", IsSingle = true)] Pin<Scene> pinScene,
                     [Input("Transform")] Pin<SlimDX.Matrix> pinTransorm,
                     [Input("Force")] Pin<Force> pinForce)
-            : base((IPluginHost)pluginHost)
+            : base(pluginHost)
         {
             host = pluginHost;
 
