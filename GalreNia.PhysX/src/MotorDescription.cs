@@ -30,7 +30,7 @@ namespace GalreNia.PhysX
         /// Copies this motor's values into an existing native descriptor and returns the same
         /// pointer so the call can be chained. The caller owns the memory.
         /// </summary>
-        internal static unsafe NxMotorDesc* op_Explicit(NxMotorDesc* motorDesc, MotorDescription motorDescription)
+        internal static unsafe NxMotorDesc* Assign(NxMotorDesc* motorDesc, MotorDescription motorDescription)
         {
             // The native side takes the free-spin flag as an integer, so true becomes 1 and false
             // becomes 0.

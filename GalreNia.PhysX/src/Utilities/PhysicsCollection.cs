@@ -20,7 +20,7 @@ namespace GalreNia.PhysX.Utilities
         List<TriangleMeshDescription> _triangleMeshDesc;
         List<HeightFieldDescription> _heightFieldDesc;
         List<ClothMeshDescription> _clothMeshDesc;
-        List<SoftBodyMeshDescription> _sofyBodyMeshDesc;
+        List<SoftBodyMeshDescription> _softBodyMeshDesc;
         List<SceneDescription> _sceneDesc;
 
         #endregion
