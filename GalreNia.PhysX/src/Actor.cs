@@ -69,7 +69,7 @@ namespace GalreNia.PhysX
 		}
 
 		/// <summary>
-		/// Wakes a sleeping actor; the stand-in's actors never sleep.
+		/// Wakes a sleeping actor.
 		/// </summary>
 		public unsafe void WakeUp()
 		{

@@ -87,7 +87,7 @@ namespace GalreNia.PhysX
             {
                 NxMaterialDesc* desc = _desc;
                 _desc = null;
-                NativeMethods.delete((void*)desc);
+                NativeMethods.delete(desc);
             }
         }
 

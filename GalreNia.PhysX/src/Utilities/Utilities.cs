@@ -13,7 +13,7 @@ namespace GalreNia.PhysX.Utilities
 
             unsafe
             {
-                return NxuStream.NxuStream_SaveCollection((NXU.NxuPhysicsCollection*)physicsCollection.UnmanagedPointer, Functions.ManagedToUnmanagedString(path), (NXU.NXU_FileType)fileType, saveDefaults, saveCookedData);
+                return NxuStream.NxuStream_SaveCollection(physicsCollection.UnmanagedPointer, Functions.ManagedToUnmanagedString(path), (NXU.NXU_FileType)fileType, saveDefaults, saveCookedData);
             }
         }
         /// <summary>
@@ -78,7 +78,7 @@ namespace GalreNia.PhysX.Utilities
                     if (value == null)
                         NxuStream.NxuStream_SetUserErrorReport(null);
                     else
-                        NxuStream.NxuStream_SetUserErrorReport((NXU.NxuErrorReport*)value.UnmanagedPointer);
+                        NxuStream.NxuStream_SetUserErrorReport(value.UnmanagedPointer);
                 }
             }
         }
