@@ -119,15 +119,15 @@ namespace Cyvalio.Script.Sudio.Controls
 
 					// Only variables of the main function are listed; each node keeps its
 					// VariableElement in Tag for the property grid.
-					TreeListNode m_cstl = objectsTreeList.AppendNode(new string[]{ve.name}, variablesNode.Id);
-					m_cstl.Tag = ve;
+					TreeListNode node = objectsTreeList.AppendNode(new string[]{ve.name}, variablesNode.Id);
+					node.Tag = ve;
 				}
 
 				ExternFunctionHandler[] functions = script.GetExternFunctionHandlers();
 				foreach (ExternFunctionHandler function in functions)
 				{
-					TreeListNode m_cstl = objectsTreeList.AppendNode(new string[]{function.functionName}, functionsNode.Id);
-					m_cstl.Tag = function;
+					TreeListNode node = objectsTreeList.AppendNode(new string[]{function.functionName}, functionsNode.Id);
+					node.Tag = function;
 				}
 			}
 			catch (Exception ex)
