@@ -245,7 +245,7 @@ namespace Cyvalio.Script.Controls {
 		}
 
 		private void DrawBitmap() {
-			DrawBitmap((Bitmap)null);
+			DrawBitmap(null);
 		}
 
 		private unsafe void DrawBitmap(Bitmap destBm) {
@@ -481,11 +481,11 @@ namespace Cyvalio.Script.Controls {
 				}
 
 				// Brightness grows upward: bottom edge gives 0, top edge gives 1.
-				float nval3 = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / (float)clRect.Height);
-				float nval4 = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / (float)clRect.Width);
+				float bright = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / clRect.Height);
+				float saturation = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / clRect.Width);
 
-				this.pBright = nval3;
-				this.pSaturation = nval4;
+				this.pBright = bright;
+				this.pSaturation = saturation;
 
 				this.Invalidate();
 				this.RaiseValueChanged();
@@ -513,11 +513,11 @@ namespace Cyvalio.Script.Controls {
 					mPos.Y = clRect.Bottom;
 				}
 
-				float nval3 = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / (float)clRect.Height);
-				float nval4 = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / (float)clRect.Width);
+				float bright = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / clRect.Height);
+				float saturation = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / clRect.Width);
 
-				this.pBright = nval3;
-				this.pSaturation = nval4;
+				this.pBright = bright;
+				this.pSaturation = saturation;
 
 				this.Invalidate();
 				this.RaiseValueChanged();
@@ -534,11 +534,11 @@ namespace Cyvalio.Script.Controls {
 				mouseDown = false;
                 Point mPos = PointToClient(Cursor.Position);
 
-                float nval3 = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / (float)clRect.Height);
-                float nval4 = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / (float)clRect.Width);
+                float bright = ColorTrans.Clamp1((float)(clRect.Bottom - mPos.Y) / clRect.Height);
+                float saturation = 1.0f - ColorTrans.Clamp1((float)(clRect.Right - mPos.X) / clRect.Width);
 
-                this.pBright = nval3;
-                this.pSaturation = nval4;
+                this.pBright = bright;
+                this.pSaturation = saturation;
 
                 this.Invalidate();
                 this.RaiseValueChanged();

@@ -96,8 +96,8 @@ namespace Cyvalio.Script.Controls
 
 			Color cl = Color.Blue;
 
-			float rStep = (float)1 / (float)clRect.Width;
-			float gStep = (float)1 / (float)clRect.Height;
+			float rStep = 1f / clRect.Width;
+			float gStep = 1f / clRect.Height;
 			byte lowR = 255;
 			byte highR = pBaseColor.R;
 
@@ -110,9 +110,9 @@ namespace Cyvalio.Script.Controls
 			// Per-column step from high (the base colour) to low (white): for the default red,
 			// green and blue run 0 up to 255 across the width, for example about +0.706 per column
 			// at width 361; red stays at 255.
-			float dstR = (float)(lowR - highR) / (float)clRect.Width;
-			float dstG = (float)(lowG - highG) / (float)clRect.Width;
-			float dstB = (float)(lowB - highB) / (float)clRect.Width;
+			float dstR = (float)(lowR - highR) / clRect.Width;
+			float dstG = (float)(lowG - highG) / clRect.Width;
+			float dstB = (float)(lowB - highB) / clRect.Width;
 
 			byte tmpR = 0;
 			byte tmpG = 0;

@@ -50,7 +50,7 @@ namespace Cyvalio.Script.Scripting
                     }
                     else
                     {
-                        function.script.OnCompileError((ScriptElement)this,
+                        function.script.OnCompileError(this,
                             "External function has some bad parameters!");
                         return false;
                     }
@@ -67,7 +67,7 @@ namespace Cyvalio.Script.Scripting
                 this.functionName, this.parameters);
             if (this.efHand == null)
             {
-                function.script.OnCompileError((ScriptElement)this,
+                function.script.OnCompileError(this,
                         "External function not registered!\nCode: " +
                         scriptText);
                 return false;

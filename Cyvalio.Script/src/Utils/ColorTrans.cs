@@ -132,7 +132,7 @@ namespace Cyvalio.Script.Utils
 
 		public static int ColorFromRGB(byte r, byte g, byte b)
 		{
-			return (int)(r | (g<<8) | (b<<16));
+			return r | (g<<8) | (b<<16);
 		}
 
 		public static Color ColorFromColorRGB(Win32.COLOR_RGBA rgbc)
