@@ -115,7 +115,7 @@ namespace TurboEngine.Engine.Objects
                 MathHelper.ToRadians(pFOV),
                 1,
                 pNearPlane,
-                pFatPlane);
+                pFarPlane);
         }
 
         private void UpdateViewMatrix()
@@ -197,8 +197,8 @@ namespace TurboEngine.Engine.Objects
 
         public float FarPlane
         {
-            get { return pFatPlane; }
-            set { pFatPlane = value; UpdateProjMatrix(); }
+            get { return pFarPlane; }
+            set { pFarPlane = value; UpdateProjMatrix(); }
         }
 
         #endregion
@@ -222,7 +222,7 @@ namespace TurboEngine.Engine.Objects
 
         internal int pFOV = 45;
 
-        internal float pNearPlane = 1, pFatPlane = 100;
+        internal float pNearPlane = 1, pFarPlane = 100;
 
         Matrix rotateLeftMatrix;
         Matrix rotateRightMatrix;

@@ -461,17 +461,17 @@ namespace TurboEngine.Engine.Objects
         public override void Load(XmlDocument xdoc, XmlNode objNode)
         {
             base.Load(xdoc, objNode);
-            XmlElement XMLOP = (XmlElement)objNode["properties"];
+            XmlElement propNode = objNode["properties"];
             // mesh_name and material must be present, since a missing element makes the indexer
             // return null. The other fallbacks match the field defaults. Only fields are set here;
             // the material and physics body are resolved in Initialize.
-            this.pMeshName = XMLOP["mesh_name"].InnerText;
-            this.pMaterialName = XMLOP["material"].InnerText;
-            this.pFixed = Conv.XmlElementBoolToBool(XMLOP["physx_fixed"], false);
-            this.pMass = Conv.XmlElementSingleToSingle(XMLOP["physx_mass"], 10);
-            this.pUsePhysX = Conv.XmlElementBoolToBool(XMLOP["use_physx"], false);
-            this.pWireframe = Conv.XmlElementBoolToBool(XMLOP["wireframe"], false);
-            this.pCastShadows = Conv.XmlElementBoolToBool(XMLOP["castshadows"], true);
+            this.pMeshName = propNode["mesh_name"].InnerText;
+            this.pMaterialName = propNode["material"].InnerText;
+            this.pFixed = Conv.XmlElementBoolToBool(propNode["physx_fixed"], false);
+            this.pMass = Conv.XmlElementSingleToSingle(propNode["physx_mass"], 10);
+            this.pUsePhysX = Conv.XmlElementBoolToBool(propNode["use_physx"], false);
+            this.pWireframe = Conv.XmlElementBoolToBool(propNode["wireframe"], false);
+            this.pCastShadows = Conv.XmlElementBoolToBool(propNode["castshadows"], true);
         }
         #endregion
         #endregion

@@ -304,17 +304,17 @@ namespace TurboEngine.Engine.Objects
             // loaded by passing their <object> element.
             if (objNode.Name == "object")
             {
-                objPropNode = (XmlElement)objNode["properties"];
-                objChNode = (XmlElement)objNode["children"];
+                objPropNode = objNode["properties"];
+                objChNode = objNode["children"];
             }
             else
             {
-                objPropNode = (XmlElement)objNode["object"]["properties"];
-                objChNode = (XmlElement)objNode["object"]["children"];
+                objPropNode = objNode["object"]["properties"];
+                objChNode = objNode["object"]["children"];
             }
 
             this.pName = objPropNode["name"].InnerText;
-            this.pVisible = Utils.Conv.XmlBoolElementToVector(objPropNode["visible"]);
+            this.pVisible = Utils.Conv.XmlBoolElementToBool(objPropNode["visible"]);
 
             if (this is ITransformable)
             {

@@ -120,7 +120,7 @@ namespace TurboEngine.Engine.Objects
             // the loaded gravity and ground plane before the children put their actors in it.
             pBackColor = Utils.Conv.XmlColorElementToColor(objNode["object"]["properties"]["backcolor"]);
             pGravity = Utils.Conv.XmlVectorElementToVector(objNode["object"]["properties"]["physx_gravity"]);
-            pGroundPlane = Utils.Conv.XmlBoolElementToVector(objNode["object"]["properties"]["physx_gp_enabled"]);
+            pGroundPlane = Utils.Conv.XmlBoolElementToBool(objNode["object"]["properties"]["physx_gp_enabled"]);
             phScene.Dispose();
             phScene = pEngine.phCore.CreateScene(new SceneDescription { Gravity = pGravity, GroundPlaneEnabled = pGroundPlane });
             base.Load(xdoc, objNode);

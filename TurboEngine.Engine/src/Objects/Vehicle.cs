@@ -276,7 +276,7 @@ namespace TurboEngine.Engine.Objects
             pRightTurnRotationY = Conv.XmlElementSingleToSingle(propNode["steer_right_rot_y"], 0);
 
             // Before initialization the flag is only stored; Initialize applies it.
-            pControlVehicle = Conv.XmlBoolElementToVector(propNode["control_vehicle"]);
+            pControlVehicle = Conv.XmlBoolElementToBool(propNode["control_vehicle"]);
 
             if (pIsInit)
             {
@@ -287,16 +287,16 @@ namespace TurboEngine.Engine.Objects
 
         #region Actor Methods
 
-        public void Accelerate(float gameTime)
+        public void Accelerate(float additionalMotorTorque)
         {
             if (cMesh == null) return;
-            cMesh.Accelerate(gameTime);
+            cMesh.Accelerate(additionalMotorTorque);
         }
 
-        public void Break(float gameTime)
+        public void Break(float breakTorque)
         {
             if (cMesh == null) return;
-            cMesh.Break(gameTime);
+            cMesh.Break(breakTorque);
         }
 
         /// <summary>

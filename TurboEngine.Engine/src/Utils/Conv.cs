@@ -68,7 +68,7 @@ namespace TurboEngine.Engine.Utils
         /// <summary>
         /// Whether the element's text is "true"; a missing element gives false.
         /// </summary>
-        public static bool XmlBoolElementToVector(XmlNode node)
+        public static bool XmlBoolElementToBool(XmlNode node)
         {
             return node != null && node.InnerText == "true";
         }

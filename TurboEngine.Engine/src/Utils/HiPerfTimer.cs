@@ -62,7 +62,7 @@ namespace TurboEngine.Engine.Utils
                 // Tick difference divided by ticks per second gives seconds. With freq 3,000,000
                 // and a 1,500,000-tick difference this is 0.5. It is only meaningful after Start
                 // and then Stop.
-                return (double)(stopTime - startTime) / (double)freq;
+                return (double)(stopTime - startTime) / freq;
             }
         }
 

@@ -88,7 +88,7 @@ namespace TurboEngine.Engine.Objects.Transform
         public void Load(XmlDocument xmlDocument, XmlNode parentNode)
         {
             // A missing transform element leaves transformEl null, and the next line then throws.
-            XmlElement transformEl = (XmlElement)parentNode["transform"];
+            XmlElement transformEl = parentNode["transform"];
 
             // The fields are set directly rather than through the properties, so a load does not
             // raise Changed.
