@@ -323,26 +323,26 @@ namespace VVVV.PhysX.Nodes
             // Sizes follow the declaration order in CreateDXMesh: position 12, normal 12, tangent
             // 12, binormal 12, colour 16, UV 8. With normals and UVs a vertex is 12 + 12 + 8 = 32
             // bytes, so vertex 3 starts at byte 96.
-            int vertSize = 12;
+            int vertSize = V3Len;
             if (hasNormals)
             {
-                vertSize += 12;
+                vertSize += V3Len;
             }
             if (hasTangents)
             {
-                vertSize += 12;
+                vertSize += V3Len;
             }
             if (hasBinorms)
             {
-                vertSize += 12;
+                vertSize += V3Len;
             }
             if (hasDiffuse)
             {
-                vertSize += 16;
+                vertSize += V4Len;
             }
             if (hasTexCo)
             {
-                vertSize += 8;
+                vertSize += V2Len;
             }
 
             // Only the first 12 bytes of each vertex are overwritten; the stride must match the
