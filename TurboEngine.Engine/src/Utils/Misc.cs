@@ -35,8 +35,7 @@ namespace TurboEngine.Engine.Utils
         public static string NumberToCurrentCulture(string ns)
         {
             // Every dot is replaced, e.g. "1.5" becomes "1,5" under a culture that uses a comma.
-            string res = ns.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-            return res;
+            return ns.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
         }
 
         public static string FileNameLeavePath(string fname)
