@@ -6,7 +6,7 @@ using GalreNia.PhysX.Utilities;
 namespace Examples
 {
     /// <summary>
-    /// GalreNia.PhysX collections (010): a scene with two boxes at different heights is extracted into a collection,
+    /// GalreNia.PhysX collections: a scene with two boxes at different heights is extracted into a collection,
     /// saved to FILE (collection.xml by default), loaded back, instantiated into a new scene and stepped; the poses
     /// of the new scene's actors are printed.
     /// </summary>

@@ -5,7 +5,7 @@ using Cyvalio.Script.Sudio.Controls;
 namespace Examples
 {
     /// <summary>
-    /// The 004 ScriptDebugger with buttons for its public Compile and Run.
+    /// The Cyvalio.Script.Sudio ScriptDebugger with buttons for its public Compile and Run.
     /// </summary>
     class DebuggerExample : Form
     {

@@ -6,8 +6,8 @@ using TurboEngine.Engine.Utils;
 namespace Examples
 {
     /// <summary>
-    /// The host of the 007 engine: its control and its scene explorer on one form, with a menu for compositions
-    /// (New, Open, Save), the animation (Play, Stop) and the keyboard mode (Camera, Vehicle).
+    /// The host of the TurboEngine.Engine engine: its control and its scene explorer on one form, with a menu for
+    /// compositions (New, Open, Save), the animation (Play, Stop) and the keyboard mode (Camera, Vehicle).
     /// </summary>
     class EngineExample : Form
     {

@@ -6,8 +6,8 @@ using GalreNia.PhysX.MathPrimitives;
 namespace Examples
 {
     /// <summary>
-    /// The 010 library: a core, a scene with the ground plane, and one box dropped onto it; its height is printed
-    /// after each step.
+    /// The GalreNia.PhysX library: a core, a scene with the ground plane, and one box dropped onto it; its height is
+    /// printed after each step.
     /// </summary>
     class PhysXExample : UserOutputStream
     {

@@ -10,8 +10,8 @@ using Cyvalio.Script.Utils;
 namespace Examples
 {
     /// <summary>
-    /// The 003 library: a ScriptEdit holding a script, Run compiles and runs it with ExternOutput into the box
-    /// below, Colour opens ColorEditForm and writes the chosen colour there.
+    /// The Cyvalio.Script library: a ScriptEdit holding a script, Run compiles and runs it with ExternOutput into the
+    /// box below, Colour opens ColorEditForm and writes the chosen colour there.
     /// </summary>
     class ScriptExample : Form
     {

@@ -11,7 +11,7 @@ using VVVV.PluginInterfaces.V2;
 namespace Examples
 {
     /// <summary>
-    /// vvvv's part for a patch of the PhysX nodes (009): a Scene without its ground plane; a ConvexMesh of two boxes
+    /// vvvv's part for a patch of the VVVV.PhysX nodes: a Scene without its ground plane; a ConvexMesh of two boxes
     /// falling from different heights onto a PolyMesh floor at y = 0.1; a fixed box that the higher box falls
     /// through, watched by a Trigger; a Contact between the higher box and the floor; a Force banged once on the
     /// higher box; a Cloth strip half inside the fixed box and attached to it; a Fluid. Every tenth frame prints the

@@ -1,5 +1,6 @@
-// Stand-in for the DevExpress WinForms suite: only the members that 004's ScriptDebugger calls, each over the
-// plain WinForms control that does the same work (TreeView, TabControl, SplitContainer, MessageBox, PropertyGrid).
+// Stand-in for the DevExpress WinForms suite: only the members that Cyvalio.Script.Sudio's ScriptDebugger calls, each
+// over the plain WinForms control that does the same work (TreeView, TabControl, SplitContainer, MessageBox,
+// PropertyGrid).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -15,7 +15,8 @@ using Container = TurboEngine.Engine.Objects.Container;
 namespace Tests.TurboEngineEngine
 {
     /// <summary>
-    /// Play in the engine's control with PhysX, the keyboard in Vehicle and Camera mode, and 008's triangle meshes.
+    /// Play in the engine's control with PhysX, the keyboard in Vehicle and Camera mode, and TurboEngine_PhysX's
+    /// triangle meshes.
     /// </summary>
     public class AnimationTests : EngineHost
     {
