@@ -51,13 +51,12 @@ namespace Cyvalio.Script.Scripting
         /// </summary>
         public static ScriptElementParseRegExAttribute GetParseAttributeByType(Type elType)
         {
-            ScriptElementParseRegExAttribute att = null;
             Object[] parseAtts = elType.GetCustomAttributes(typeof(ScriptElementParseRegExAttribute), true);
             if (parseAtts.Length == 1)
             {
                 return (ScriptElementParseRegExAttribute)parseAtts[0];
             }
-            return att;
+            return null;
         }
 
         public static ScriptElement Parse(FunctionElement parentFunction, string scriptText)
