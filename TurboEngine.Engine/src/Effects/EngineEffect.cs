@@ -30,7 +30,7 @@ namespace TurboEngine.Engine.Effects
         private string pSelTechniqueName = "";
         internal EffectTechnique pSelTechnique = null;
 
-        internal bool pUserVertexColor = true;
+        internal bool pUseVertexColor = true;
 
         public EngineEffect(TEngine engine)
         {
@@ -85,7 +85,7 @@ namespace TurboEngine.Engine.Effects
 
         private void UpdateUseVertexColor()
         {
-            if (epUseVertexColor != null) epUseVertexColor.SetValue(this.pUserVertexColor);
+            if (epUseVertexColor != null) epUseVertexColor.SetValue(this.pUseVertexColor);
         }
 
         /// <summary>
@@ -178,10 +178,10 @@ namespace TurboEngine.Engine.Effects
 
         public bool UseVertexColor
         {
-            get { return this.pUserVertexColor; }
+            get { return this.pUseVertexColor; }
             set
             {
-                this.pUserVertexColor = value;
+                this.pUseVertexColor = value;
                 this.UpdateUseVertexColor();
                 pEngine.OnChangeRender();
             }
