@@ -546,8 +546,7 @@ namespace PixelJS
         private JSPinDataType GetPinDataTypeFromString(string val)
         {
             // Matching ignores case; anything other than "number" or "string" gives Unknown.
-            string tmpVal = val.ToLower();
-            switch (tmpVal)
+            switch (val.ToLower())
             {
                 case "number":
                     return PixelJS.JSPinDataType.Number;
